@@ -1,0 +1,284 @@
+using Crestron.SimplSharp;
+using System.Collections.Generic;
+using Crestron.CRPC.MediaPlayer;
+using KodiDataHelper;
+using KodiMediaPlayerNS;
+using KodiMediaPlayerNS.Languages;
+using KodiSimplSharp.Files;
+
+/// <summary>
+/// Home menu whose entries are chosen by a bit mask; each HomeMenuTypes value enables one entry
+/// when all its bits are set.
+/// </summary>
+internal sealed class HomeMenu2 : KodiMenuBase
+{
+	public HomeMenu2(ushort menuOptions)
+	{
+		this.SetContext(new KodiMediaPlayerNS.Menus.Data.KodiMenuContext());
+		// Zero means no options were configured, so a default mask is used instead of an empty
+		// menu.
+		bool flag = menuOptions == 0;
+		if (flag)
+		{
+			menuOptions = 2014;
+		}
+		base.SetSelectedIndex(20);
+		this.SetTitleProvider(() => this.GetMenuTitle());
+		this.SetSubtitle("");
+		this.SetLoaded(true);
+		this.SetAdvancedEnabled(true);
+		this.SetItems(new List<KodiMenuItem>());
+		// Entries are added in a fixed order no matter how the bits are arranged in the mask.
+		KodiMenuItem kodiMenuItem;
+		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Movies))
+		{
+			this.GetItems().Add(new KodiLanguageMenuItem
+			{
+				GoToMenuID = 1,
+				Label = "Movies",
+				SecondaryLabel = ""
+			});
+		}
+		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.RecentMovies))
+		{
+			this.GetItems().Add(new KodiLanguageMenuItem
+			{
+				GoToMenuID = 12,
+				Label = "Recently added movies",
+				SecondaryLabel = ""
+			});
+		}
+		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.TVShows))
+		{
+			this.GetItems().Add(new KodiLanguageMenuItem
+			{
+				GoToMenuID = 2,
+				Label = "TV shows",
+				SecondaryLabel = ""
+			});
+		}
+		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.RecentEpisodes))
+		{
+			this.GetItems().Add(new KodiLanguageMenuItem
+			{
+				GoToMenuID = 13,
+				Label = "Recently added episodes",
+				SecondaryLabel = ""
+			});
+		}
+		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Music))
+		{
+			this.GetItems().Add(new KodiLanguageMenuItem
+			{
+				GoToMenuID = 21,
+				Label = "Music",
+				SecondaryLabel = ""
+			});
+		}
+		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.LiveTV))
+		{
+			this.GetItems().Add(new KodiLanguageMenuItem
+			{
+				GoToMenuID = 25,
+				Label = "TV",
+				SecondaryLabel = ""
+			});
+		}
+		// This entry is a plain KodiMenuItem, unlike the language items around it.
+		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.LiveTVGroups))
+		{
+			this.GetItems().Add(new KodiMenuItem
+			{
+				GoToMenuID = 26,
+				Label = "TV - Groups",
+				SecondaryLabel = ""
+			});
+		}
+		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Pictures))
+		{
+			this.GetItems().Add(new KodiLanguageMenuItem
+			{
+				GoToMenuID = 22,
+				Label = "Pictures",
+				SecondaryLabel = ""
+			});
+		}
+		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Video_Addons))
+		{
+			this.GetItems().Add(new KodiLanguageMenuItem
+			{
+				GoToMenuID = 23,
+				Label = "Video add-ons",
+				SecondaryLabel = ""
+			});
+		}
+		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Files_Video))
+		{
+			// All three file entries go to the same menu; CloneContext tells them apart by their
+			// translated labels.
+			kodiMenuItem = new KodiMenuItem();
+			kodiMenuItem.GoToMenuID = 27;
+			// The label is built by joining translations; string.Format with no arguments only
+			// checks the braces, so a translation containing a brace would throw.
+			kodiMenuItem.Label = string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Videos"), new object[0]);
+			kodiMenuItem.SecondaryLabel = "";
+			this.GetItems().Add(kodiMenuItem);
+		}
+		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Files_Audio))
+		{
+			kodiMenuItem = new KodiMenuItem();
+			kodiMenuItem.GoToMenuID = 27;
+			kodiMenuItem.Label = string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Music"), new object[0]);
+			kodiMenuItem.SecondaryLabel = "";
+			this.GetItems().Add(kodiMenuItem);
+		}
+		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Files_Pictures))
+		{
+			kodiMenuItem = new KodiMenuItem();
+			kodiMenuItem.GoToMenuID = 27;
+			kodiMenuItem.Label = string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Pictures"), new object[0]);
+			kodiMenuItem.SecondaryLabel = "";
+			this.GetItems().Add(kodiMenuItem);
+		}
+	}
+
+	/// <summary>
+	/// With a multi-bit type every bit must be set, not just one.
+	/// </summary>
+	private bool IsOptionEnabled(int options, HomeMenuTypes type)
+	{
+		return (options & (int)type) == (int)type;
+	}
+
+	public override bool Load()
+	{
+		return true;
+	}
+
+	public override bool PlayFirst()
+	{
+		return false;
+	}
+
+	public override bool Play(int index)
+	{
+		return false;
+	}
+
+	public override bool SelectItem(int index)
+	{
+		return false;
+	}
+
+	/// <summary>
+	/// The pop-up rows come back as options 1 to 5 in OnItemSelected, so adding or reordering rows
+	/// here must match there.
+	/// </summary>
+	public override MenuStatusMsg GetAdvancedPopUp()
+	{
+		this.SetPopUpType(KodiMenuIDs.PopUPType.AdvancedSettings);
+		IResourceManager resources = ResourceProvider.GetResourceManager();
+		MenuStatusMsg menuStatusMsg = new MenuStatusMsg
+		{
+			text = resources.Translate("Content scanning options"),
+			timeoutSec = 0,
+			userInputRequired = "confirmation",
+			initialUserInput = "",
+			show = true,
+			textForItems = new string[]
+			{
+				resources.Translate("Scan for new content") + " : " + resources.Translate("Videos"),
+				resources.Translate("Scan for new content") + " : " + resources.Translate("Music"),
+				resources.Translate("Clean library") + " : " + resources.Translate("Videos"),
+				resources.Translate("Clean library") + " : " + resources.Translate("Music"),
+				"Display "
+			},
+			localExit = false
+		};
+		string[] textForItems = menuStatusMsg.textForItems;
+		int num = 4;
+		// The last row names the filter the toggle would switch to: "all" when unwatched-only is
+		// on, otherwise "unwatched only".
+		textForItems[num] += (this.GetContext().UnWatched ? "all" : "unwatched only");
+		return menuStatusMsg;
+	}
+
+	protected override void OnItemSelected(int option)
+	{
+		int num = option;
+		switch (num)
+		{
+		case 1:
+			this.GetClient().VideoLibrary.Scan(true);
+			break;
+		case 2:
+			this.GetClient().AudioLibrary.Scan(true);
+			break;
+		case 3:
+			this.GetClient().VideoLibrary.Clean(true);
+			break;
+		case 4:
+			this.GetClient().AudioLibrary.Clean(true);
+			break;
+		case 5:
+			// Flips the unwatched filter on the shared context, so menus cloned after this inherit
+			// the new setting.
+			this.GetContext().UnWatched = !this.GetContext().UnWatched;
+			break;
+		}
+	}
+
+	/// <summary>
+	/// Sets the file media type by comparing the selected label with the same translated strings
+	/// used to build the items; a label that matches none leaves the base value.
+	/// </summary>
+	public override KodiMediaPlayerNS.Menus.Data.KodiMenuContext CloneContext()
+	{
+		KodiMediaPlayerNS.Menus.Data.KodiMenuContext context = base.CloneContext();
+		bool flag = this.GetSelectedItem().Label == this.ResourceManager.Translate("Video add-ons");
+		if (flag)
+		{
+			context.FilesType = Media.Video;
+		}
+		else
+		{
+			bool flag2 = this.GetSelectedItem().Label == string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Videos"), new object[0]);
+			if (flag2)
+			{
+				context.FilesType = Media.Video;
+			}
+			else
+			{
+				bool flag3 = this.GetSelectedItem().Label == string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Music"), new object[0]);
+				if (flag3)
+				{
+					context.FilesType = Media.Music;
+				}
+				else
+				{
+					bool flag4 = this.GetSelectedItem().Label == string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Pictures"), new object[0]);
+					if (flag4)
+					{
+						context.FilesType = Media.Pictures;
+					}
+					else
+					{
+						// No entry built by the constructor has this label, so the Programs branch
+						// is reached only if such an item is added elsewhere.
+						bool flag5 = this.GetSelectedItem().Label == string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Programs"), new object[0]);
+						if (flag5)
+						{
+							context.FilesType = Media.Programs;
+						}
+					}
+				}
+			}
+		}
+		return context;
+	}
+
+	private string GetMenuTitle()
+	{
+		return this.ResourceManager.Translate("Home");
+	}
+}

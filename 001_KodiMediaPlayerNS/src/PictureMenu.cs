@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using Crestron.SimplSharp;
+
+using KodiMediaPlayerNS;
+using KodiMediaPlayerNS.Menus.Data;
+
+using KodiSimplSharp.List;
+using KodiSimplSharp.List.Item;
+using KodiSimplSharp.Playlist;
+
+using Media = KodiSimplSharp.Files.Media;
+using OptionsType = KodiSimplSharp.Methods.Player.OptionsType;
+using PlaylistItem = KodiSimplSharp.Playlist.Item;
+using Repeat = KodiSimplSharp.Player.Repeat;
+
+///<summary>
+/// On-screen menus for browsing the Files>Pictures.
+///</summary>
+internal sealed class PictureMenu : KodiLabeledMenu
+{
+    public PictureMenu() : base()
+    {
+        SetContext(new KodiMenuContext());
+        SetTitleProvider(() => ResourceManager.Translate("Pictures"));
+        SetSubtitle("");
+        SetSelectedIndex(22);
+        SetPlayAllEnabled(true);
+        SetSort(new Sort(true, Sort.methodEnum.label, Sort.orderEnum.ascending));
+    }
+
+    /// <summary>
+    /// With no label the menu lists picture sources; otherwise it lists the directory whose path is
+    /// in the label. Failures are logged and reported as false.
+    /// </summary>
+    public override bool Load()
+    {
+        try
+        {
+            if (string.IsNullOrEmpty(GetContext().Label))
+            {
+                // At the root of the tree listing.
+				var response = GetClient().Files.GetSources(Media.pictures);
+				var sources = response.sources;
+				SetItems(new List<KodiMenuItem>());
+                foreach (var s in sources)
+                {
+                    var item = new KodiMenuItem
+                    {
+                        L1 = s.label,
+                        File = s.file,
+                    };
+
+                    // Sources under "addons" open menu 23; every other source opens menu 22 again,
+                    // one level deeper.
+                    if(s.file.StartsWith("addons"))
+                    {
+                        item.GoToMenuID = 23;
+                    }
+                    else
+                    {
+                        item.GoToMenuID = 22;
+                    }
+
+                    GetItems().Add(item);
+                }
+            }
+            else
+            {
+                // Deeper into the tree.
+                var fileJson = GetClient().Files.GetDirectory(GetContext().Label, Media.pictures, GetSort());
+                // An empty directory shows one placeholder item carrying the same path, so the
+                // list is never empty.
+                if (fileJson.limits.total == 0)
+                {
+                    var item = new KodiMenuItem();
+                    item.L1 = "<Empty Directory>";
+                    item.File = GetContext().Label;
+                    item.GoToMenuID = 22;
+                    SetItems(new List<KodiMenuItem>());
+                    GetItems().Add(item);
+                }
+                else
+                {
+                    var fileThumbnails = fileJson.files;
+                    SetItems(new List<KodiMenuItem>());
+                    foreach (var file in fileThumbnails)
+                    {
+                        var item = new KodiMenuItem();
+
+                        item.L1 = file.label;
+                        item.File = file.file;
+
+                        /* If the file is a directory, go to the next menu implicitly. 
+                         * If it's a file set information related to the file. */
+                        if (file.filetype == filetypeEnum.directory)
+                        {
+                            item.GoToMenuID = 22;
+                        }
+                        else
+                        {
+                            // The thumbnail is derived from the file name and replaces the one in
+                            // the response.
+                            file.thumbnail = KodiUtils.ThumbnailFromFilenameAndType(file.file, Media.pictures);
+                            item.icon = ThumbnailGenerator.DecodeThumbnailUri(file.thumbnail);
+                        }
+
+                        GetItems().Add(item);
+                    }
+                }
+            }
+            SetReady(false);
+            return true;
+        }
+        catch (Exception e)
+        {
+            CrestronConsole.PrintLine("RefreshItemListIfDirty error. " + e.Message + "\n" + e.StackTrace);
+            return false;
+        }
+    }
+
+    public override bool PlayFirst()
+    {
+        return Play(0);
+    }
+
+    /// <summary>
+    /// Every item, directories included, is added to picture playlist 2, and the slideshow opens at
+    /// the chosen index with repeat-all so it loops. Errors are logged and true is still returned.
+    /// </summary>
+    public override bool Play(int item)
+    {
+        try
+        {
+            ClearPlaylist(KodiPlayerType.Picture);
+
+            var files = new List<PlaylistItem>();
+
+            var items = GetItems();
+
+            foreach (var menuItem in items)
+            {
+                var filePlayItem = new FileItem(menuItem.File);
+                files.Add(filePlayItem);
+            }
+            GetClient().Playlist.Add(2, files);
+            var optionsType = new OptionsType();
+            optionsType.shuffled = false;
+            optionsType.resume = false;
+            optionsType.repeat = Repeat.all;
+
+            var open = new PlaylistPosition<int, int>(2, item);
+            GetClient().Player.Open(open, optionsType);
+        }
+        catch (Exception e)
+        {
+            KodiUtils.SendErrorMessageToConsole(e.Message);
+            CrestronConsole.PrintLine("KodiPictureMenu.Play error. " + e.Message + "\n" + e.StackTrace);
+        }
+        return true;
+    }
+
+    public override KodiMenuContext CloneContext()
+    {
+        var kodiMenuContextRecord = base.CloneContext();
+        // Compared with the translated label, so this depends on the source label matching the
+        // current translation.
+        if(GetSelectedItem().L1 == ResourceManager.Translate("Add-ons"))
+        {
+            kodiMenuContextRecord.FilesType = Media.pictures;
+        }
+        return kodiMenuContextRecord;
+    }
+}

@@ -1,0 +1,41 @@
+using Crestron.SimplSharp;
+using Crestron.CRPC.MediaPlayer;
+using KodiMediaPlayerNS;
+
+/// <summary>
+/// Lists search results, leaving out the entry labelled with the translated word "Search".
+/// </summary>
+internal sealed class SearchMenu2 : AddonItemsMenu
+{
+	protected override void PopulateItems(KodiSimplSharp.List.Item.FileBaseFile[] itemList)
+	{
+
+		this.SetItems(new System.Collections.Generic.List<KodiMenuItem>());
+
+		KodiMenuItem menuItemToAdd;
+		var searchLabel = ResourceManager.Translate("Search");
+		foreach (var item in itemList)
+		{
+			// The comparison is exact and uses the current language, so an item labelled in
+			// another language is kept.
+			if (item.label != searchLabel) //add all except item search
+			{
+				menuItemToAdd = new KodiMenuItem();
+				menuItemToAdd.Label = item.label;
+				menuItemToAdd.File = item.file;
+				if (!string.IsNullOrEmpty(item.thumbnail))
+				{
+					menuItemToAdd.icon = ThumbnailGenerator.DecodeThumbnailUri(item.thumbnail);
+				}
+
+				// Only folders get a target menu (40); files have none and are meant to be played.
+				if (item.filetype == KodiSimplSharp.List.Item.filetypeEnum.DIRECTORY)
+				{
+					menuItemToAdd.GoToMenuID = 40;
+				}
+
+				GetItems().Add(menuItemToAdd);
+			}
+		}
+	}
+}
