@@ -1,5 +1,4 @@
 using System;
-using KodiDataHelper;
 using KodiMediaPlayerNS;
 
 /// <summary>
@@ -36,7 +35,7 @@ internal sealed class ActionCommand : ICommand
         if (_input == null)
         {
             // The executor is created lazily on the first Execute and then reused.
-            _input = AppHost.Instance().JsonRpcActionFactory();
+            _input = AppHost.Instance().GetActiveClient();
         }
         if (String.IsNullOrEmpty(GetParameter()))
         {
@@ -47,6 +46,6 @@ internal sealed class ActionCommand : ICommand
         {
             throw new ArgumentOutOfRangeException("ActionType is empty or null");
         }
-        _input.SendButtonPress(GetActionType(), GetParameter());
+        _input.SendAction(GetActionType(), GetParameter());
     }
 }

@@ -1,5 +1,4 @@
 using Crestron.SimplSharp;
-using KodiMediaPlayerNS.Logger;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,7 +42,7 @@ class AddonItemsMenu : AddonMenu
                 null
             );
 
-            // A null listing keeps the previous items and only reads the start offset; the menu is
+            // A null listing shows a single "No results found" row; the menu is
             // still marked as loaded.
             if (list != null)
             {
@@ -51,7 +50,7 @@ class AddonItemsMenu : AddonMenu
             }
             else
             {
-                GetStartOffset();
+                SetNoResultsItem();
             }
 
             SetReady(false);

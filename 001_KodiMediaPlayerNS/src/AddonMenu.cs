@@ -95,10 +95,10 @@ class AddonMenu : KodiFilesMenu
 
     protected virtual void PopulateItems(FileBaseFile[] response)
     {
-        // A null response leaves the current items untouched and only reads the start offset.
+        // A null response shows a single "No results found" row.
         if (response == null)
         {
-            GetStartOffset();
+            SetNoResultsItem();
             return;
         }
 

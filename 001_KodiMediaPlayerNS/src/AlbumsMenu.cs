@@ -1,6 +1,5 @@
 using Crestron.SimplSharp;
 using KodiSimplSharp.List;
-using KodiDataHelper;
 using KodiMediaPlayerNS;
 using KodiSimplSharp.Player;
 

@@ -41,7 +41,7 @@ internal sealed class ArtistMenu : MusicMenu
 			}
 		}
 
-		this.SetTitle(base.GetTitle());
+		this.SetExtraData(base.GetTitle());
 
 		KodiMenuItem menuItemToAdd;
 

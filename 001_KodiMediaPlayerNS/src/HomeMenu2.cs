@@ -1,7 +1,6 @@
 using Crestron.SimplSharp;
 using System.Collections.Generic;
 using Crestron.CRPC.MediaPlayer;
-using KodiDataHelper;
 using KodiMediaPlayerNS;
 using KodiMediaPlayerNS.Languages;
 using KodiSimplSharp.Files;
@@ -177,7 +176,7 @@ internal sealed class HomeMenu2 : KodiMenuBase
 	public override MenuStatusMsg GetAdvancedPopUp()
 	{
 		this.SetPopUpType(KodiMenuIDs.PopUPType.AdvancedSettings);
-		IResourceManager resources = ResourceProvider.GetResourceManager();
+		IResourceManager resources = ResourceProvider.Instance();
 		MenuStatusMsg menuStatusMsg = new MenuStatusMsg
 		{
 			text = resources.Translate("Content scanning options"),

@@ -62,7 +62,7 @@ internal class AlbumMenu : MusicMenu
 			}
 		}
 
-		this.SetTitle(base.GetTitle());
+		this.SetExtraData(base.GetTitle());
 
 		KodiMenuItem menuItemToAdd;
 

@@ -189,7 +189,7 @@ internal class KodiFilesMenu : KodiLabeledMenu
             // All three playlists are cleared before anything is queued.
             this.ClearPlaylist(KodiPlayerType.Video);
             this.ClearPlaylist(KodiPlayerType.Audio);
-            this.ClearPlaylist(KodiPlayerType.Pictures);
+            this.ClearPlaylist(KodiPlayerType.Picture);
 
             if (this.GetContext().FilesType == KodiSimplSharp.Files.Media.Music || this.GetContext().FilesType == KodiSimplSharp.Files.Media.Video)
             {
@@ -304,10 +304,9 @@ internal class KodiFilesMenu : KodiLabeledMenu
     }
 
     /// <summary>
-    /// The new keyword hides the base GetStartOffset for calls made through this type;
-    /// base.GetStartOffset is still used to read the stored offset.
+    /// Replaces the list with a single "No results found" row.
     /// </summary>
-    protected new void GetStartOffset()
+    protected void SetNoResultsItem()
     {
         // Reset the current menu item list
         this.SetItems(new List<KodiMenuItem>());

@@ -1,7 +1,6 @@
 using Crestron.SimplSharp;
 using Crestron.CRPC.MediaPlayer;
 using KodiMediaPlayerNS.Menus.Data;
-using KodiMediaPlayerNS.Menus.Events;
 using System.Collections.Generic;
 using KodiMediaPlayerNS;
 using KodiSimplSharp.Files;

@@ -6,7 +6,6 @@ using KodiMediaPlayerNS.Languages;
 using KodiSimplSharp.Library;
 using KodiMediaPlayerNS;
 using Crestron.CRPC.MediaPlayer;
-using KodiMediaPlayerNS.Interfaces;
 using KodiMediaPlayerNS.Menus.Data;
 using KodiSimplSharp.Files;
 using KodiSimplSharp.List;
@@ -146,7 +145,7 @@ class MusicMenu : KodiMenuBase
 
     public override Crestron.CRPC.MediaPlayer.MenuStatusMsg BuildOptions()
     {
-        IResourceManager resourceManager = ResourceProvider.GetResourceManager();
+        IResourceManager resourceManager = ResourceProvider.Instance();
 
         SetPopUpType(KodiMenuIDs.PopUPType.ListItem);
 

@@ -47,7 +47,7 @@ internal sealed class PictureMenu : KodiLabeledMenu
                 {
                     var item = new KodiMenuItem
                     {
-                        L1 = s.label,
+                        Label = s.label,
                         File = s.file,
                     };
 
@@ -74,7 +74,7 @@ internal sealed class PictureMenu : KodiLabeledMenu
                 if (fileJson.limits.total == 0)
                 {
                     var item = new KodiMenuItem();
-                    item.L1 = "<Empty Directory>";
+                    item.Label = "<Empty Directory>";
                     item.File = GetContext().Label;
                     item.GoToMenuID = 22;
                     SetItems(new List<KodiMenuItem>());
@@ -88,7 +88,7 @@ internal sealed class PictureMenu : KodiLabeledMenu
                     {
                         var item = new KodiMenuItem();
 
-                        item.L1 = file.label;
+                        item.Label = file.label;
                         item.File = file.file;
 
                         /* If the file is a directory, go to the next menu implicitly. 
@@ -165,7 +165,7 @@ internal sealed class PictureMenu : KodiLabeledMenu
         var kodiMenuContextRecord = base.CloneContext();
         // Compared with the translated label, so this depends on the source label matching the
         // current translation.
-        if(GetSelectedItem().L1 == ResourceManager.Translate("Add-ons"))
+        if(GetSelectedItem().Label == ResourceManager.Translate("Add-ons"))
         {
             kodiMenuContextRecord.FilesType = Media.pictures;
         }

@@ -32,11 +32,11 @@ internal sealed class PlaylistMenu : KodiFilesMenu
             string extension = Path.GetExtension(file.file);
             if(file.label.EndsWith(extension))
             {
-                item.L1 = file.label.Substring(0, file.label.LastIndexOf(extension));
+                item.Label = file.label.Substring(0, file.label.LastIndexOf(extension));
             }
             else
             {
-                item.L1 = file.label;
+                item.Label = file.label;
             }
             GetItems().Add(item);
         }
@@ -77,7 +77,7 @@ internal sealed class PlaylistMenu : KodiFilesMenu
         {
             case 1:
                 // Added as a music window favourite whatever the playlist contents.
-                GetClient().Favourites.AddWindowFavourite(GetItems()[focusIndex].L1, "music",
+                GetClient().Favourites.AddWindowFavourite(GetItems()[focusIndex].Label, "music",
                     GetItems()[focusIndex].File, GetItems()[focusIndex].icon);
                 break;
         }

@@ -33,8 +33,8 @@ namespace KodiMediaPlayerNS
         public void Connect(string IPAddress, ushort Port)
         {
             // Each call replaces the previous connection object without disconnecting it.
-            _kodi = AppHost.Instance().New (IPAddress, Port);
-            _kodi.Connect ();
+            _kodi = AppHost.Instance().GetClient(IPAddress, Port);
+            _kodi.ConnectDefault();
         }
 
         public void Disconnect()
@@ -48,47 +48,47 @@ namespace KodiMediaPlayerNS
         /// </summary>
         public void Up_Press()
         {
-            _kodi.SendKeypress("up", "R1", ButtonFlagsType.BTN_DOWN);
+            _kodi.SendNamedButtonDefault("up", "R1", ButtonFlagsType.BTN_DOWN);
         }
 
         public void Up_Release()
         {
-            _kodi.SendKeypress("up", "R1", ButtonFlagsType.BTN_UP);
+            _kodi.SendNamedButtonDefault("up", "R1", ButtonFlagsType.BTN_UP);
         }
 
         public void Down_Press()
         {
-            _kodi.SendKeypress("down", "R1", ButtonFlagsType.BTN_DOWN);
+            _kodi.SendNamedButtonDefault("down", "R1", ButtonFlagsType.BTN_DOWN);
         }
 
         public void Down_Release()
         {
-            _kodi.SendKeypress("down", "R1", ButtonFlagsType.BTN_UP);
+            _kodi.SendNamedButtonDefault("down", "R1", ButtonFlagsType.BTN_UP);
         }
 
         public void Left_Press()
         {
-            _kodi.SendKeypress("left", "R1", ButtonFlagsType.BTN_DOWN);
+            _kodi.SendNamedButtonDefault("left", "R1", ButtonFlagsType.BTN_DOWN);
         }
 
         public void Left_Release()
         {
-            _kodi.SendKeypress("left", "R1", ButtonFlagsType.BTN_UP);
+            _kodi.SendNamedButtonDefault("left", "R1", ButtonFlagsType.BTN_UP);
         }
 
         public void Right_Press()
         {
-            _kodi.SendKeypress("right", "R1", ButtonFlagsType.BTN_DOWN);
+            _kodi.SendNamedButtonDefault("right", "R1", ButtonFlagsType.BTN_DOWN);
         }
 
         public void Right_Release()
         {
-            _kodi.SendKeypress("right", "R1", ButtonFlagsType.BTN_UP);
+            _kodi.SendNamedButtonDefault("right", "R1", ButtonFlagsType.BTN_UP);
         }
 
         public void VolumeUp_Press()
         {
-            _kodi.SendKeypress("volumeplus", "R1", ButtonFlagsType.BTN_DOWN);
+            _kodi.SendNamedButtonDefault("volumeplus", "R1", ButtonFlagsType.BTN_DOWN);
         }
 
         public void VolumeUp_Release()
@@ -96,23 +96,23 @@ namespace KodiMediaPlayerNS
             // The 50 ms pause keeps a quick tap from sending up straight after down, so at least
             // one volume step registers.
             Crestron.SimplSharp.CrestronEnvironment.Sleep(50);
-            _kodi.SendKeypress("volumeplus", "R1", ButtonFlagsType.BTN_UP);
+            _kodi.SendNamedButtonDefault("volumeplus", "R1", ButtonFlagsType.BTN_UP);
         }
 
         public void VolumeDown_Press()
         {
-            _kodi.SendKeypress("volumeminus", "R1", ButtonFlagsType.BTN_DOWN);
+            _kodi.SendNamedButtonDefault("volumeminus", "R1", ButtonFlagsType.BTN_DOWN);
         }
 
         public void VolumeDown_Release()
         {
             Crestron.SimplSharp.CrestronEnvironment.Sleep(50);
-            _kodi.SendKeypress("volumeminus", "R1", ButtonFlagsType.BTN_UP);
+            _kodi.SendNamedButtonDefault("volumeminus", "R1", ButtonFlagsType.BTN_UP);
         }
 
         public void Minimize()
         {
-            _kodi.SendRaw(ActionType.ACTION_EXECBUILTIN, "Minimize");
+            _kodi.SendAction(ActionType.ACTION_EXECBUILTIN, "Minimize");
         }
 
         public void Button_Zero()
@@ -171,12 +171,12 @@ namespace KodiMediaPlayerNS
 
         public void CloseFavourites()
         {
-            _kodi.SendRaw(ActionType.ACTION_EXECBUILTIN, "Dialog.Close(favourites)");
+            _kodi.SendAction(ActionType.ACTION_EXECBUILTIN, "Dialog.Close(favourites)");
         }
 
         public void CloseAllDialogs()
         {
-            _kodi.SendRaw(ActionType.ACTION_EXECBUILTIN, "Dialog.Close(all)");
+            _kodi.SendAction(ActionType.ACTION_EXECBUILTIN, "Dialog.Close(all)");
         }
 
         private void SendButtonPress(string buttonName)
@@ -190,9 +190,9 @@ namespace KodiMediaPlayerNS
         /// </summary>
         private void SendButtonPress(string buttonName, string deviceMap)
         {
-            _kodi.SendKeypress(buttonName, deviceMap, ButtonFlagsType.BTN_DOWN | ButtonFlagsType.BTN_NO_REPEAT);
+            _kodi.SendNamedButtonDefault(buttonName, deviceMap, ButtonFlagsType.BTN_DOWN | ButtonFlagsType.BTN_NO_REPEAT);
             Crestron.SimplSharp.CrestronEnvironment.Sleep(50);
-            _kodi.SendKeypress(buttonName, deviceMap, ButtonFlagsType.BTN_UP | ButtonFlagsType.BTN_NO_REPEAT);
+            _kodi.SendNamedButtonDefault(buttonName, deviceMap, ButtonFlagsType.BTN_UP | ButtonFlagsType.BTN_NO_REPEAT);
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace KodiMediaPlayerNS
         /// </summary>
         public void BuiltInFunction(string command)
         {
-            _kodi.SendRaw(ActionType.ACTION_EXECBUILTIN, command);
+            _kodi.SendAction(ActionType.ACTION_EXECBUILTIN, command);
         }
 
 		/// <summary>
@@ -209,7 +209,7 @@ namespace KodiMediaPlayerNS
 		/// </summary>
 		public void SendActionID(string actionID)
 		{
-			_kodi.SendRaw(ActionType.ACTION_BUTTON, actionID);
+			_kodi.SendAction(ActionType.ACTION_BUTTON, actionID);
 		}
 
 		/// <summary>

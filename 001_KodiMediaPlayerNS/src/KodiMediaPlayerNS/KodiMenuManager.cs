@@ -10,7 +10,6 @@ using KodiSimplSharp.MediaPlayer;
 using System;
 using KodiMediaPlayerNS.Menus.Lobjects;
 using KodiMediaPlayerNS.Menus.Data;
-using KodiMediaPlayerNS.MainItems;
 using KodiMediaPlayerNS.Languages;
 using KodiMediaPlayerNS.Settings;
 
@@ -32,7 +31,7 @@ namespace KodiMediaPlayerNS
 		private int _Level;
 		private Stack<int> menu_stack = new Stack<int>();
 		private KodiLabelStack labelStack = new KodiLabelStack();
-		private IResourceManager rm = ResourceProvider.GetResourceManager();
+		private IResourceManager rm = ResourceProvider.Instance();
 		private Dictionary<int, KodiMenuBase> menu_holder;
 		public readonly string Name;
 		private string filter = "";
@@ -747,7 +746,7 @@ namespace KodiMediaPlayerNS
                         break;
                 }
 
-                if (ParentClass.UseArtInMenuLists == true)
+                if (ParentClass.Settings.UseArtInMenuLists == true)
                     menuItem.URL = this.menu_holder[currentMenuID].GetItems()[counter].icon;
                 else
                     menuItem.URL = "";
@@ -936,9 +935,9 @@ namespace KodiMediaPlayerNS
         {
             int menuID = menu_stack.Peek();
             KodiMenuBase currentMenu = menu_holder[menuID];
-            if (currentMenu.CloneContext() != null)
+            if (currentMenu.GetAdvancedPopUp() != null)
             {
-                TriggerStatusMsgMenuChangedEvent(currentMenu.CloneContext());
+                TriggerStatusMsgMenuChangedEvent(currentMenu.GetAdvancedPopUp());
             }
             return;
         }

@@ -36,9 +36,9 @@ namespace KodiMediaPlayerNS
 
         public KodiPlaylist()
         {
-            playlists.Add((int)KodiPlayerType.AUDIO, audioPlaylist);
-            playlists.Add((int)KodiPlayerType.VIDEO, videoPlaylist);
-            playlists.Add((int)KodiPlayerType.PICTURE, picturePlaylist);
+            playlists.Add((int)KodiPlayerType.Audio, audioPlaylist);
+            playlists.Add((int)KodiPlayerType.Video, videoPlaylist);
+            playlists.Add((int)KodiPlayerType.Picture, picturePlaylist);
         }
 
         public KodiMediaPlayer MP

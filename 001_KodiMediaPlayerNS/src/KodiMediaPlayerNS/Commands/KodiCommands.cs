@@ -56,15 +56,15 @@ namespace KodiMediaPlayerNS.Commands
 		{
 			// The executor is fetched on first use and then cached.
 			if (this.button == null)
-				this.button = AppHost.GetInstance().GetActionExecutor();
+				this.button = AppHost.Instance().GetActiveClient();
 
 			// Fails before any button is sent when no name is set.
 			if (string.IsNullOrEmpty(ButtonName))
 				throw new ArgumentOutOfRangeException("ButtonName is empty or null");
 			
-			this.button.SendButton(this.ButtonName, "R1", ButtonFlagsType.BTN_DOWN | ButtonFlagsType.BTN_NO_REPEAT, 0);
+			this.button.SendNamedButton(this.ButtonName, "R1", ButtonFlagsType.BTN_DOWN | ButtonFlagsType.BTN_NO_REPEAT, 0);
 			CrestronEnvironment.Sleep(50);
-			this.button.SendButton(this.ButtonName, "R1", ButtonFlagsType.BTN_UP | ButtonFlagsType.BTN_NO_REPEAT, 0);
+			this.button.SendNamedButton(this.ButtonName, "R1", ButtonFlagsType.BTN_UP | ButtonFlagsType.BTN_NO_REPEAT, 0);
 		}
 	}
 
