@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Crestron.CRPC.MediaPlayer;
-using KodiDataHelper;
 using KodiMediaPlayerNS;
 using KodiSimplSharp.Playlist;
 using Crestron.SimplSharp;
@@ -159,7 +158,7 @@ internal sealed class FavouritesMenu : KodiMenuBase
 		return result;
 	}
 
-	public override MenuStatusMsg GetListItemPopUp()
+	public override MenuStatusMsg BuildOptions()
 	{
 		this.SetPopUpType(KodiMenuIDs.PopUPType.ListItem);
 		// The pop-up shows the label of the row at the start offset, with two choices that come
@@ -203,7 +202,7 @@ internal sealed class FavouritesMenu : KodiMenuBase
 		}
 	}
 
-	protected override void BuildOptions()
+	protected override void UpdateContextOptions()
 	{
 		IList<string> list = new List<string>
 		{

@@ -12,7 +12,7 @@ using GenreField = KodiSimplSharp.Library.Fields.GenreItem;
 ///<summary>
 /// On-screen menus for browsing the music genres of the Kodi Library.
 ///</summary>
-internal sealed class GenreMenu : MusicMenu
+internal class GenreMenu : MusicMenu
 {
     public GenreMenu() : base()
     {
@@ -43,7 +43,7 @@ internal sealed class GenreMenu : MusicMenu
             GetItems().Add(new KodiMenuItem
             {
                 ID = g.genreid,
-                L1 = g.label,
+                Label = g.label,
                 GoToMenuID = 11,
             });
         }
@@ -69,7 +69,7 @@ internal sealed class GenreMenu : MusicMenu
             case 1:
                 // The favourite points at the genre's music database path, built from the genre
                 // ID.
-                GetClient().Favourites.AddWindowFavourite(GetItems()[focusIndex].L1, "music",
+                GetClient().Favourites.AddWindowFavourite(GetItems()[focusIndex].Label, "music",
                     string.Format("musicdb://genres/{0}/", GetItems()[focusIndex].ID), null);
                 break;
         }
@@ -87,6 +87,6 @@ internal sealed class GenreMenu : MusicMenu
     /// </summary>
     public override void InheritFrom(KodiMenuBase menu)
     {
-        SetTitle(menu.GetSelectedItem().L1);
+        SetTitle(menu.GetSelectedItem().Label);
     }
 }

@@ -15,7 +15,7 @@ using KodiSimplSharp.List;
 
 internal abstract class KodiMenuBase
 {
-    protected IResourceManager ResourceManager = ResourceProvider.GetResourceManager();
+    protected IResourceManager ResourceManager = ResourceProvider.Instance();
 
     public IKodiThumbnailGenerator ThumbnailGenerator;
 
@@ -67,11 +67,11 @@ internal abstract class KodiMenuBase
 
     public abstract bool Load();
 
-    public abstract bool PlayFirst();
+    public virtual bool PlayFirst() { return false; }
 
-    public abstract bool Play(int i);
+    public virtual bool Play(int i) { return false; }
 
-    public abstract bool SelectItem(int i);
+    public virtual bool SelectItem(int i) { return false; }
 
     protected KodiMenuBase()
     {
@@ -384,6 +384,14 @@ internal abstract class KodiMenuBase
     /// </summary>
     /// <returns>BrowseListStatusMsg instance that has been altered</returns>
     public virtual MenuStatusMsg BuildOptions()
+    {
+        return null;
+    }
+
+    /// <summary>
+    /// The popup behind the Advanced button; null when the menu has none.
+    /// </summary>
+    public virtual MenuStatusMsg GetAdvancedPopUp()
     {
         return null;
     }

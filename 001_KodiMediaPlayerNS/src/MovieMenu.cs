@@ -154,27 +154,27 @@ internal class MovieMenu : KodiMenuBase
     {
         var item = new KodiMenuItem();
         item.ID = m.movieid;
-        item.L1 = m.label;
+        item.Label = m.label;
 
         // Year to the right of title
         if (m.year > 0)
         {
-            item.L1 = item.L1 + " (" + m.year + ")";
+            item.Label = item.Label + " (" + m.year + ")";
         }
 
         // Under genre sort the second line shows genres instead of the rating, so the grouping key
         // is visible.
         if (m.rating > 0 && GetSort().method != Sort.methodEnum.genre)
         {
-            item.L2 = string.Format("{0}: {1}", ResourceManager.Translate("Rating"), m.rating.ToString("F1"));
+            item.SecondaryLabel = string.Format("{0}: {1}", ResourceManager.Translate("Rating"), m.rating.ToString("F1"));
             if (!string.IsNullOrEmpty(m.votes))
             {
-                item.L2 += string.Format(" ({0} {1})", m.votes, ResourceManager.Translate("Votes"));
+                item.SecondaryLabel += string.Format(" ({0} {1})", m.votes, ResourceManager.Translate("Votes"));
             }
         }
         else if (m.genre != null && m.genre.Length > 0)
         {
-            item.L2 = ResourceManager.Translate("Genre") + ": " + KodiMediaPlayerNS.KodiUtils.Convert1DStringArray(m.genre);
+            item.SecondaryLabel = ResourceManager.Translate("Genre") + ": " + KodiMediaPlayerNS.KodiUtils.Convert1DStringArray(m.genre);
         }
         
         // Any positive playcount counts as watched; ToggleWatched writes only 0 or 1.
@@ -253,7 +253,7 @@ internal class MovieMenu : KodiMenuBase
         SetPopUpType(KodiMenuIDs.PopUPType.ListItem);
         var popup = new MenuStatusMsg
         {
-            text = GetItems()[GetStartOffset()].L1,
+            text = GetItems()[GetStartOffset()].Label,
             timeoutSec = 0,
             userInputRequired = "confirmation",
             textForItems = new string[4]{ResourceManager.Translate("Play item"),
@@ -305,7 +305,7 @@ internal class MovieMenu : KodiMenuBase
         SetPopUpType(KodiMenuIDs.PopUPType.Resume);
         var popup = new MenuStatusMsg
         {
-            text = GetItems()[GetStartOffset()].L1,
+            text = GetItems()[GetStartOffset()].Label,
             timeoutSec = 0,
             userInputRequired = "confirmation",
             textForItems = new string[2],
@@ -348,7 +348,7 @@ internal class MovieMenu : KodiMenuBase
     /// <summary>
     /// Entry order matches OnItemSelected cases 1 to 4.
     /// </summary>
-    public override MenuStatusMsg CloneContext()
+    public override MenuStatusMsg GetAdvancedPopUp()
     {
         SetPopUpType(KodiMenuIDs.PopUPType.AdvancedSettings);
         var popup = new MenuStatusMsg
