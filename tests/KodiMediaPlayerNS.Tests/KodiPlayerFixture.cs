@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Crestron.CRPC.MediaPlayer;
+using KodiMediaPlayerNS;
+
+namespace KodiMediaPlayerNS.Tests
+{
+    /// <summary>
+    /// A KodiMediaPlayer started against the Kodi test host (env KODI_HOST, KODI_HTTP_PORT, KODI_TCP_PORT,
+    /// KODI_ES_PORT, KODI_USER, KODI_PASS), and helpers to read and wait for the current list.
+    /// </summary>
+    public sealed class KodiPlayerFixture : IDisposable
+    {
+        public static readonly string Host = Env("KODI_HOST", "127.0.0.1");
+        public static readonly ushort HttpPort = ushort.Parse(Env("KODI_HTTP_PORT", "8080"));
+        public static readonly ushort TcpPort = ushort.Parse(Env("KODI_TCP_PORT", "9090"));
+        public static readonly ushort EsPort = ushort.Parse(Env("KODI_ES_PORT", "9777"));
+
+        /// <summary>Every home item (HomeMenuTypes), Movies included.</summary>
+        public const ushort AllHomeItems = 8191;
+
+        public KodiMediaPlayer Player { get; private set; }
+        public KodiMenuManager Menu { get { return Player.MenuManager; } }
+        public List<string> Errors { get; private set; }
+
+        public KodiPlayerFixture() : this(AllHomeItems, 0) { }
+
+        public KodiPlayerFixture(ushort homeItems, ushort homeMenu)
+        {
+            // The login has no start parameter: it goes in through the settings file.
+            string settingsFile = Path.Combine(Path.GetTempPath(), "kmp-test-settings-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(settingsFile, "<settings><httpusername>" + Env("KODI_USER", "kodi") + "</httpusername><httppassword>"
+                + Env("KODI_PASS", "kodi") + "</httppassword></settings>");
+            Errors = new List<string>();
+            Player = new KodiMediaPlayer();
+            Player.ErrorOcurred += (s, e) => { lock (Errors) Errors.Add(e.ErrorMessage); };
+            Player.Start(settingsFile, Host, TcpPort, HttpPort, EsPort, "", 0, homeItems, homeMenu, "en", 65535);
+            File.Delete(settingsFile);
+            if (Menu == null)
+                throw new InvalidOperationException("KodiMediaPlayer did not start: " + string.Join("; ", Errors));
+        }
+
+        /// <summary>All items of the current menu, read page by page as a panel does.</summary>
+        public MenuItem[] Items()
+        {
+            var items = new List<MenuItem>();
+            for (int item = 1; item <= Menu.ItemCnt; item += 20)
+                items.AddRange(Menu.GetData(20, item));
+            return items.ToArray();
+        }
+
+        public string[] Labels()
+        {
+            return Items().Select(i => i.L1).ToArray();
+        }
+
+        /// <summary>The 1-based position of the first item with this label, as Select takes it.</summary>
+        public int IndexOf(string label)
+        {
+            return Array.IndexOf(Labels(), label) + 1;
+        }
+
+        /// <summary>Polls the current list until done(list) holds; throws after the timeout.</summary>
+        public MenuItem[] WaitForList(Func<MenuItem[], bool> done, int timeoutMs = 10000)
+        {
+            var watch = Stopwatch.StartNew();
+            while (true)
+            {
+                MenuItem[] items = Items();
+                if (done(items))
+                    return items;
+                if (watch.ElapsedMilliseconds > timeoutMs)
+                    throw new TimeoutException("List not as expected: " + string.Join(", ", items.Select(i => i.L1)));
+                Thread.Sleep(200);
+            }
+        }
+
+        public void Dispose()
+        {
+            if (Player.Client != null)
+                Player.Client.Disconnect();
+        }
+
+        private static string Env(string name, string fallback)
+        {
+            string value = Environment.GetEnvironmentVariable(name);
+            return string.IsNullOrEmpty(value) ? fallback : value;
+        }
+    }
+}
