@@ -49,11 +49,12 @@ namespace KodiSimplSharp.List
         }
     }
 
-    /// <summary>Kodi's List.Limits; end -1 means no end.</summary>
+    /// <summary>Kodi's List.Limits: {"start", "end"}; an unset end is left out, which means no end.</summary>
+    [JsonObject(ItemNullValueHandling = NullValueHandling.Ignore)]
     public class Limits
     {
         public int start;
-        public int end = -1;
+        public int? end;
     }
 
     /// <summary>The "limits" of an answer.</summary>
