@@ -33,6 +33,7 @@ class MusicMenu : KodiMenuBase
         SetSubtitle("");
         SetSelectedIndex((int) KodiMenuIDs.Menu.Music);
         SetItems(new System.Collections.Generic.List<KodiMenuItem>());
+        SetContext(new md.KodiMenuContext());
         // The labels are stored untranslated. CloneContext and InheritFrom compare the selected
         // label with the translated text, so those branches only match when the two strings agree.
         var descriptions = new[]
