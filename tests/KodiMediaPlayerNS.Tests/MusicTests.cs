@@ -1,0 +1,225 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace KodiMediaPlayerNS.Tests
+{
+    /// <summary>
+    /// The music jobs: artists, albums, genres, songs and playlists; play, queue, play all, favourites.
+    /// </summary>
+    public class MusicTests
+    {
+        [Fact]
+        public void MusicAsHomeMenuListsItsEntriesAndTheFirstSelectWorks()
+        {
+            Run(kodi =>
+            {
+                Assert.Equal("Music", kodi.Menu.Title);
+                Assert.Equal(new[] { "Artists", "Albums", "Genres", "Add-ons", "Playlists" }, kodi.Labels());
+                Go(kodi, "Artists");
+                Assert.Equal(new[] { "Aurora Lane", "Copper Kettle" }, kodi.Labels());
+            }, 2);
+        }
+
+        [Fact]
+        public void ArtistAlbumSongPlaysFromPlaylistZeroWithTheSettingsRepeat()
+        {
+            Run(kodi =>
+            {
+                Go(kodi, "Music", "Artists", "Aurora Lane");
+                Assert.Equal(new[] { "All Songs", "Evening Tide", "First Light" }, kodi.Labels());
+                Go(kodi, "Evening Tide", "2 - Slow Current");
+                Playing("Slow Current");
+                var p = Rpc("Player.GetProperties", new { playerid = 0, properties = new[] { "playlistid", "position", "repeat" } });
+                Assert.Equal(new object[] { 0, 1, "all" }, new object[] { (int)p["playlistid"], (int)p["position"], (string)p["repeat"] });
+            }, 0, "<repeatplaylist>all</repeatplaylist>");
+        }
+
+        [Fact]
+        public void AlbumsListSongsAndHoldPlaysQueuesAndAddsAFavourite()
+        {
+            Run(kodi =>
+            {
+                Go(kodi, "Music", "Albums");
+                Assert.Equal(new[] { "Evening Tide", "First Light", "Steam" }, kodi.Labels());
+                Go(kodi, "Evening Tide");
+                Assert.Equal(new[] { "1 - Blue Hour", "2 - Slow Current" }, kodi.Labels());
+                kodi.Menu.Back();
+                Hold(kodi, "First Light", 1);
+                Playing("Morning Road");
+                Hold(kodi, "Evening Tide", 2);
+                Assert.Equal(new[] { "Morning Road", "Open Sky", "Blue Hour", "Slow Current" }, Playlist());
+                Hold(kodi, "Steam", 3);
+                Assert.Contains(Favourites(), f => (string)f["windowparameter"] == "musicdb://albums/" + AlbumId("Steam") + "/");
+                kodi.Menu.PlayAll();
+                Until(() => (bool)Rpc("Player.GetProperties", new { playerid = 0, properties = new[] { "partymode" } })["partymode"]);
+            });
+        }
+
+        [Fact]
+        public void SharedGenreListsItsAlbumsFromBothArtistsAndPlaysThemAll()
+        {
+            Run(kodi =>
+            {
+                Go(kodi, "Music", "Genres");
+                Assert.Equal(new[] { "Jazz", "Rock" }, kodi.Labels());
+                Go(kodi, "Rock");
+                Assert.Equal(new[] { "First Light", "Steam" }, kodi.Labels());
+                kodi.Menu.PlayAll();
+                Playing("Morning Road");
+                Assert.Equal(5, Playlist().Length);
+                Go(kodi, "Steam");
+                Assert.Equal(new[] { "1 - Pressure", "2 - Whistle", "3 - Boiling Point" }, kodi.Labels());
+            });
+        }
+
+        [Fact]
+        public void PlayAllOnSongsAndAlbumsAndHoldOnSongsAndArtists()
+        {
+            Run(kodi =>
+            {
+                Go(kodi, "Music", "Artists");
+                Hold(kodi, "Copper Kettle", 1);
+                Assert.Contains(Favourites(), f => (string)f["title"] == "Copper Kettle" && ((string)f["windowparameter"]).StartsWith("musicdb://artists/"));
+                Go(kodi, "Aurora Lane");
+                kodi.Menu.PlayAll();
+                Until(() => Playlist().Length == 4);
+                Go(kodi, "Evening Tide");
+                kodi.Menu.PlayAll();
+                Until(() => Playlist().SequenceEqual(new[] { "Blue Hour", "Slow Current" }));
+                Hold(kodi, "2 - Slow Current", 1);
+                Playing("Slow Current");
+                Hold(kodi, "1 - Blue Hour", 2);
+                Assert.Equal(new[] { "Blue Hour", "Slow Current", "Blue Hour" }, Playlist());
+                Hold(kodi, "1 - Blue Hour", 3);
+                Assert.Contains(Favourites(), f => ((string)f["path"] ?? "").EndsWith("/01 Blue Hour.mp3"));
+            });
+        }
+
+        [Fact]
+        public void MusicPlaylistIsListedAndPlays()
+        {
+            Run(kodi =>
+            {
+                Go(kodi, "Music", "Playlists");
+                Assert.Equal(new[] { "Road Trip" }, kodi.Labels());
+                Go(kodi, "Road Trip");
+                Playing("Morning Road");
+                Assert.Equal(new[] { "Morning Road", "Pressure", "Blue Hour" }, Playlist());
+            });
+        }
+
+        [Fact]
+        public void StartingMusicKeepsTheSlideshowRunning()
+        {
+            Run(kodi =>
+            {
+                string pictures = (string)Rpc("Files.GetSources", new { media = "pictures" })["sources"][0]["file"];
+                Rpc("Playlist.Add", new { playlistid = 2, item = new { directory = pictures } });
+                Rpc("Player.Open", new { item = new { playlistid = 2, position = 0 } });
+                Until(() => Players().Contains(2));
+                Go(kodi, "Music", "Albums", "Steam", "1 - Pressure");
+                Playing("Pressure");
+                Assert.Contains(2, Players());
+            });
+        }
+
+        // Runs a job on a started player, then leaves Kodi as found: players stopped, playlists
+        // cleared, and favourites the job added toggled off again (AddFavourite on one removes it).
+        private static void Run(Action<KodiPlayerFixture> job, ushort homeMenu = 0, string settings = "")
+        {
+            var before = Favourites().Select(f => (string)f["title"]).ToList();
+            try
+            {
+                using (var kodi = new KodiPlayerFixture(KodiPlayerFixture.AllHomeItems, homeMenu, settings))
+                {
+                    job(kodi);
+                    Assert.Empty(kodi.Errors);
+                }
+            }
+            finally
+            {
+                foreach (int id in Players())
+                {
+                    if (id == 0) Rpc("Player.SetRepeat", new { playerid = 0, repeat = "off" });
+                    Rpc("Player.Stop", new { playerid = id });
+                }
+                Until(() => Players().Length == 0);
+                foreach (int id in new[] { 0, 1, 2 }) Rpc("Playlist.Clear", new { playlistid = id });
+                foreach (var f in Favourites().Where(f => !before.Contains((string)f["title"])))
+                    Rpc("Favourites.AddFavourite", f);
+            }
+        }
+
+        private static void Go(KodiPlayerFixture kodi, params string[] labels)
+        {
+            foreach (string label in labels)
+            {
+                int item = kodi.IndexOf(label);
+                Assert.True(item > 0, label + " not in " + string.Join(", ", kodi.Labels()));
+                kodi.Menu.Select(item);
+            }
+        }
+
+        // Press and hold on a row, then pick the popup's option (1-based).
+        private static void Hold(KodiPlayerFixture kodi, string label, int option)
+        {
+            Assert.True(kodi.Menu.PressAndHold(kodi.IndexOf(label)));
+            kodi.Menu.StatusMsgResponseMenu(option, "", 0, false);
+        }
+
+        private static void Playing(string song)
+        {
+            Until(() => Players().Contains(0) && (string)Rpc("Player.GetItem", new { playerid = 0 })["item"]["label"] == song);
+        }
+
+        private static string[] Playlist()
+        {
+            var items = Rpc("Playlist.GetItems", new { playlistid = 0, properties = new[] { "title" } })["items"];
+            return items == null ? new string[0] : items.Select(i => (string)i["title"]).ToArray();
+        }
+
+        private static int[] Players()
+        {
+            return Rpc("Player.GetActivePlayers", new { }).Select(p => (int)p["playerid"]).ToArray();
+        }
+
+        private static JToken[] Favourites()
+        {
+            var favs = Rpc("Favourites.GetFavourites", new { properties = new[] { "window", "windowparameter", "path", "thumbnail" } })["favourites"];
+            return favs == null ? new JToken[0] : favs.ToArray();
+        }
+
+        private static int AlbumId(string title)
+        {
+            return (int)Rpc("AudioLibrary.GetAlbums", new { }).SelectToken("albums[?(@.label == '" + title + "')].albumid");
+        }
+
+        private static void Until(Func<bool> done)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done())
+            {
+                if (watch.ElapsedMilliseconds > 5000) throw new TimeoutException("Kodi did not get there in 5 s");
+                Thread.Sleep(100);
+            }
+        }
+
+        private static readonly HttpClient http = new HttpClient();
+
+        private static JToken Rpc(string method, object parameters)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, "http://" + KodiPlayerFixture.Host + ":" + KodiPlayerFixture.HttpPort + "/jsonrpc");
+            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(
+                (Environment.GetEnvironmentVariable("KODI_USER") ?? "kodi") + ":" + (Environment.GetEnvironmentVariable("KODI_PASS") ?? "kodi"))));
+            request.Content = new StringContent(JsonConvert.SerializeObject(new { jsonrpc = "2.0", id = 1, method, @params = parameters }), Encoding.UTF8, "application/json");
+            return JObject.Parse(http.SendAsync(request).Result.Content.ReadAsStringAsync().Result)["result"];
+        }
+    }
+}
