@@ -526,6 +526,8 @@ namespace KodiMediaPlayerNS
 				return true;
             }
 
+            // The context from before it is replaced, for the unwatched test below.
+            KodiMenuContext oldContext = nextMenu.GetContext();
             if (currentMenu != null)
             {
                 // A label is pushed only when both menus are labeled. Back pops one only for menus
@@ -570,7 +572,7 @@ namespace KodiMediaPlayerNS
                 // a reload.
                 if (((goToMenuID == 1) ||
                     (goToMenuID == 4)) &&
-                    nextMenu.GetContext().UnWatched != currentMenu.GetContext().UnWatched ||
+                    oldContext.UnWatched != currentMenu.GetContext().UnWatched ||
                     (nextMenu is ChannelGroupMenu ||
                     nextMenu is ChannelMenu ||
                     currentMenu is SearchMenu))
