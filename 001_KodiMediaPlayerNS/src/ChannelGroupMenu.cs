@@ -78,9 +78,4 @@ internal sealed class ChannelGroupMenu : KodiMenuBase
 
 		return context;
 	}
-
-	public override void InheritFrom(KodiMenuBase menu)
-	{
-		this.SetTitle(ResourceManager.Translate("TV") + " - " +  menu.GetSelectedItem().Label);
-	}
 }

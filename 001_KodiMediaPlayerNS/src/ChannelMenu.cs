@@ -106,6 +106,17 @@ internal sealed class ChannelMenu : KodiMenuBase
 		return true;
 	}
 
+	/// <summary>
+	/// A group's channels are titled by the group; from Home the title is "TV" again.
+	/// </summary>
+	public override void InheritFrom(KodiMenuBase menu)
+	{
+		if (menu is ChannelGroupMenu)
+			this.SetTitle(ResourceManager.Translate("TV") + " - " +  menu.GetSelectedItem().Label);
+		else
+			this.SetTitleProvider(() => ResourceManager.Translate("TV"));
+	}
+
 	private static KodiSimplSharp.PVR.Fields.Channel get_channel_fields()
 	{
 		return new KodiSimplSharp.PVR.Fields.Channel { KodiSimplSharp.PVR.Fields.ChannelItem.THUMBNAIL };

@@ -29,12 +29,12 @@ namespace KodiMediaPlayerNS.Tests
 
         public KodiPlayerFixture() : this(AllHomeItems, 0) { }
 
-        public KodiPlayerFixture(ushort homeItems, ushort homeMenu)
+        public KodiPlayerFixture(ushort homeItems, ushort homeMenu, string settings = "")
         {
             // The login has no start parameter: it goes in through the settings file.
             string settingsFile = Path.Combine(Path.GetTempPath(), "kmp-test-settings-" + Guid.NewGuid().ToString("N") + ".xml");
             File.WriteAllText(settingsFile, "<settings><httpusername>" + Env("KODI_USER", "kodi") + "</httpusername><httppassword>"
-                + Env("KODI_PASS", "kodi") + "</httppassword></settings>");
+                + Env("KODI_PASS", "kodi") + "</httppassword>" + settings + "</settings>");
             Errors = new List<string>();
             Player = new KodiMediaPlayer();
             Player.ErrorOcurred += (s, e) => { lock (Errors) Errors.Add(e.ErrorMessage); };
