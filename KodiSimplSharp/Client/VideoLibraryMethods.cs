@@ -55,9 +55,11 @@ namespace KodiSimplSharp.Client
             return rpc.Call<GetSeasonsResponse>("VideoLibrary.GetSeasons", new { tvshowid = tvshowid, properties = properties, limits = limits, sort = sort });
         }
 
-        /// <summary>VideoLibrary.GetEpisodes; a null tvshowid or season is left out (all shows, all seasons).</summary>
+        /// <summary>VideoLibrary.GetEpisodes; a null or 0 tvshowid (a context with no show, e.g. a search) leaves out the show and the season: all episodes.</summary>
         public GetEpisodesResponse GetEpisodes(int? tvshowid = null, int? season = null, global::KodiSimplSharp.Video.Fields.Episode properties = null, Limits limits = null, Sort sort = null, object filter = null)
         {
+            if (!(tvshowid > 0))
+                tvshowid = season = null;
             return rpc.Call<GetEpisodesResponse>("VideoLibrary.GetEpisodes", new { tvshowid = tvshowid, season = season, properties = properties, limits = limits, sort = sort, filter = filter });
         }
 
