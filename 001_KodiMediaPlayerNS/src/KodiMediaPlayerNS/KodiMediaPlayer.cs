@@ -31,9 +31,14 @@ namespace KodiMediaPlayerNS
         public event EventHandler StateChangedByBrowseContext;
 
         /// <summary>
-        /// Raised by the panel's Create button: the host shows or hides its remote control.
+        /// Raised by the panel's Create button after RemoteControlVisible has been toggled.
         /// </summary>
         public event EventHandler RemoteControlRequested;
+
+        /// <summary>
+        /// Whether the host shows its remote control; the panel's Create button toggles it.
+        /// </summary>
+        public bool RemoteControlVisible { get; private set; }
 
         public IKodiMediaPlayerSettings Settings { get { return settings; } }
 
@@ -45,6 +50,11 @@ namespace KodiMediaPlayerNS
         /// The menus the touch panels browse; null until Start has run.
         /// </summary>
         public KodiMenuManager MenuManager { get { return menuManager; } }
+
+        /// <summary>
+        /// Copies of Kodi's audio, video and picture playlists; null until Start has run.
+        /// </summary>
+        public KodiPlaylist Playlist { get { return playlist; } }
 
         /// <summary>
         /// True while Kodi's picture player is active.
@@ -91,12 +101,26 @@ namespace KodiMediaPlayerNS
                 client.Playlist.OnClear += playlist.Clear;
                 client.Playlist.OnAdd += playlist.Add;
                 client.Playlist.OnRemove += playlist.Remove;
+                playlist.RetrievePlaylists();
             }
             catch (Exception e)
             {
                 KodiUtils.SendErrorMessageToConsole("KODI_MEDIA_PLAYER: Start failed. " + e.Message);
                 OnErrorOcurred(new KodiErrorEventArgs(e.Message));
             }
+        }
+
+        /// <summary>
+        /// Switches the menus' language (a key of KodiDictionaries.json, e.g. "en" or "de") and
+        /// has the menus re-send the current list.
+        /// </summary>
+        public void SetCulture(string Culture)
+        {
+            settings.Culture = Culture;
+            ResourceProvider.Instance().SetCulture(Culture);
+            EventHandler handler = CultureChanged;
+            if (handler != null)
+                handler(this, EventArgs.Empty);
         }
 
         public void OnErrorOcurred(KodiErrorEventArgs e)
@@ -115,6 +139,7 @@ namespace KodiMediaPlayerNS
 
         public void ShowOrHideRemoteControl()
         {
+            RemoteControlVisible = !RemoteControlVisible;
             EventHandler handler = RemoteControlRequested;
             if (handler != null)
                 handler(this, EventArgs.Empty);

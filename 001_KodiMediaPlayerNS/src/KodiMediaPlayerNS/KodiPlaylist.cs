@@ -402,9 +402,10 @@ namespace KodiMediaPlayerNS
                         var kli = new KodiListItem();
                         kli.ID = li.id;
                         kli.ItemType = li.type;
-                        // Setting the title from the player's label makes the later details
-                        // lookups skip these items, though their ids are still queued.
-                        kli.Title = li.label;
+                        // Only items outside the library keep the player's label: library items
+                        // get title, labels and art from the details lookup QueueItem starts.
+                        if (li.id == 0)
+                            kli.Title = li.label;
                         this.QueueItem(kli, audioPlaylist);
                     }
                 }
@@ -418,7 +419,8 @@ namespace KodiMediaPlayerNS
                         var kli = new KodiListItem();
                         kli.ID = li.id;
                         kli.ItemType = li.type;
-                        kli.Title = li.label;
+                        if (li.id == 0)
+                            kli.Title = li.label;
                         this.QueueItem(kli, videoPlaylist);
                     }
                 }
@@ -432,7 +434,8 @@ namespace KodiMediaPlayerNS
                         var kli = new KodiListItem();
                         kli.ID = li.id;
                         kli.ItemType = li.type;
-                        kli.Title = li.label;
+                        if (li.id == 0)
+                            kli.Title = li.label;
                         this.QueueItem(kli, picturePlaylist);
                     }
                 }
