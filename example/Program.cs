@@ -1,6 +1,7 @@
 // Plays the Crestron host's part: starts KodiMediaPlayer against a Kodi and makes the touch panel's
 // calls from typed commands.
-// Usage: dotnet run --project example [ip] [httpport] [tcpport] [eventserverport] [user] [password]
+// Usage: dotnet run --project example [ip] [httpport] [tcpport] [eventserverport] [user] [password] [settingsfile]
+// (a settingsfile, or "" for \NVRAM\kmp_settings.xml, is read instead of a written one with user and password)
 using System;
 using System.IO;
 using System.Threading;
@@ -17,13 +18,14 @@ static class Program
         ushort httpPort = ushort.Parse(Arg(args, 1, "8080")), tcpPort = ushort.Parse(Arg(args, 2, "9090"));
         ushort esPort = ushort.Parse(Arg(args, 3, "9777"));
         // The login has no start parameter: it comes from the settings file.
-        string settingsFile = Path.Combine(Path.GetTempPath(), "kodi-example-settings.xml");
-        File.WriteAllText(settingsFile, "<settings><httpusername>" + Arg(args, 4, "kodi") + "</httpusername><httppassword>"
+        string settingsFile = Arg(args, 6, Path.Combine(Path.GetTempPath(), "kodi-example-settings.xml"));
+        if (args.Length < 7)
+            File.WriteAllText(settingsFile, "<settings><httpusername>" + Arg(args, 4, "kodi") + "</httpusername><httppassword>"
             + Arg(args, 5, "kodi") + "</httppassword></settings>");
 
         var player = new KodiMediaPlayer();
         player.ErrorOcurred += (s, e) => Console.WriteLine("! error: " + e.ErrorMessage);
-        player.RemoteControlRequested += (s, e) => Console.WriteLine("! show/hide remote control");
+        player.RemoteControlRequested += (s, e) => Console.WriteLine("! remote control visible: " + player.RemoteControlVisible);
         // 8191: every home item; home menu 0: the home menu; 65535: notification buffer size.
         player.Start(settingsFile, ip, tcpPort, httpPort, esPort, "", 0, 8191, 0, "en", 65535);
         menu = player.MenuManager;
@@ -37,7 +39,7 @@ static class Program
 
         Print(20, 1);
         Console.WriteLine("commands: select N, hold N, back, top, reset, page COUNT ITEM, find TEXT, playall, favorites, advanced,"
-            + " create, answer ID TEXT STATE, connect, key NAME, builtin TEXT, disconnect, quit");
+            + " create, answer ID TEXT STATE, culture NAME, playlists, connect, key NAME, builtin TEXT, disconnect, quit");
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -64,6 +66,12 @@ static class Program
                     case "favorites": menu.Favorites(); break;
                     case "advanced": menu.Advanced(); break;
                     case "create": menu.Create(); break;
+                    case "culture": player.SetCulture(rest); break;
+                    case "playlists":
+                        foreach (KodiPlayerType t in new[] { KodiPlayerType.Audio, KodiPlayerType.Video, KodiPlayerType.Picture })
+                            foreach (KodiListItem i in player.Playlist.Playlist(t))
+                                Console.WriteLine(t + ": " + i.Title + " | " + i.Label1 + " | " + i.Label2 + " | " + i.Thumbnail);
+                        continue;
                     case "answer":
                         menu.StatusMsgResponseMenu(int.Parse(n[0]), n.Length > 1 ? n[1] : "", n.Length > 2 ? int.Parse(n[2]) : 0, false);
                         break;
