@@ -69,17 +69,15 @@ namespace KodiMediaPlayerNS.Tests
             {
                 keys.BuiltInFunction("ActivateWindow(Pictures)");
                 Assert.True(Until(() => Label("System.CurrentWindow") == "Pictures"));
-                keys.SendActionID("Back");
-                Assert.True(Until(() => Label("System.CurrentWindow") == "Home"));
+                // A window that is still opening may drop an action: Tap sends it again.
+                Assert.True(Tap(() => keys.SendActionID("Back"), () => { }, () => Label("System.CurrentWindow") == "Home"));
 
                 keys.BuiltInFunction("ActivateWindow(favourites)");
                 Assert.True(Until(() => Is("Window.IsVisible(favourites)")));
-                keys.CloseFavourites();
-                Assert.True(Until(() => !Is("Window.IsVisible(favourites)")));
+                Assert.True(Tap(keys.CloseFavourites, () => { }, () => !Is("Window.IsVisible(favourites)")));
                 keys.BuiltInFunction("ActivateWindow(favourites)");
                 Assert.True(Until(() => Is("Window.IsVisible(favourites)")));
-                keys.CloseAllDialogs();
-                Assert.True(Until(() => !Is("Window.IsVisible(favourites)")));
+                Assert.True(Tap(keys.CloseAllDialogs, () => { }, () => !Is("Window.IsVisible(favourites)")));
             }
             finally
             {
@@ -125,7 +123,8 @@ namespace KodiMediaPlayerNS.Tests
 
         /// <summary>
         /// Presses a key as a panel button does (down a moment, then up) until Kodi shows its effect. Kodi reads a
-        /// button that is down once a frame, so a busy Kodi may miss a press: it is tried three times.
+        /// button that is down once a frame, so a busy Kodi may miss a press (or a window in transition an
+        /// action): it is tried three times.
         /// </summary>
         private static bool Tap(Action press, Action release, Func<bool> done)
         {
