@@ -87,6 +87,7 @@ internal class KodiFilesMenu : KodiLabeledMenu
 
             // Reset the current menu item list
             this.SetItems(new List<KodiMenuItem>());
+            this.Thumbnails = new List<string>();
 
             // Populate with new values
             foreach (var source in sources)
@@ -95,11 +96,12 @@ internal class KodiFilesMenu : KodiLabeledMenu
                 var newMenuItem = new KodiMenuItem();
                 newMenuItem.Label = source.label;
                 newMenuItem.File = source.file;
-                newMenuItem.icon = @"\\images\\source.png";
+                newMenuItem.icon = @"\images\source.png";
                 // Each source opens another files menu when selected.
                 newMenuItem.GoToMenuID = FilesMenuId;
 
                 this.GetItems().Add(newMenuItem);
+                this.Thumbnails.Add(null);
             }
         }
         else
@@ -123,6 +125,7 @@ internal class KodiFilesMenu : KodiLabeledMenu
                 // Reset Current Entries
                 this.SetItems(new List<KodiMenuItem>());
                 this.GetItems().Add(emptyFileItem);
+                this.Thumbnails = new List<string> { null };
             }
             else
             {
