@@ -133,6 +133,8 @@ internal sealed class PictureMenu : KodiLabeledMenu
         try
         {
             ClearPlaylist(KodiPlayerType.Picture);
+            // Kodi ends this clear (a slideshow stop) in the background: an Open right after it is now and then closed at once.
+            CrestronEnvironment.Sleep(100);
 
             var files = new List<PlaylistItem>();
 
