@@ -29,12 +29,13 @@ namespace KodiMediaPlayerNS.Tests
 
         public KodiPlayerFixture() : this(AllHomeItems, 0) { }
 
-        public KodiPlayerFixture(ushort homeItems, ushort homeMenu)
+        /// <param name="settings">more settings file elements, e.g. "&lt;justplayonefile&gt;true&lt;/justplayonefile&gt;"</param>
+        public KodiPlayerFixture(ushort homeItems, ushort homeMenu, string settings = "")
         {
             // The login has no start parameter: it goes in through the settings file.
             string settingsFile = Path.Combine(Path.GetTempPath(), "kmp-test-settings-" + Guid.NewGuid().ToString("N") + ".xml");
             File.WriteAllText(settingsFile, "<settings><httpusername>" + Env("KODI_USER", "kodi") + "</httpusername><httppassword>"
-                + Env("KODI_PASS", "kodi") + "</httppassword></settings>");
+                + Env("KODI_PASS", "kodi") + "</httppassword>" + settings + "</settings>");
             Errors = new List<string>();
             Player = new KodiMediaPlayer();
             Player.ErrorOcurred += (s, e) => { lock (Errors) Errors.Add(e.ErrorMessage); };
@@ -85,7 +86,7 @@ namespace KodiMediaPlayerNS.Tests
                 Player.Client.Disconnect();
         }
 
-        private static string Env(string name, string fallback)
+        internal static string Env(string name, string fallback)
         {
             string value = Environment.GetEnvironmentVariable(name);
             return string.IsNullOrEmpty(value) ? fallback : value;
