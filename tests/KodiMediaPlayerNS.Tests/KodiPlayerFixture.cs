@@ -29,6 +29,7 @@ namespace KodiMediaPlayerNS.Tests
 
         public KodiPlayerFixture() : this(AllHomeItems, 0) { }
 
+        /// <param name="settings">more settings file elements, e.g. "&lt;justplayonefile&gt;true&lt;/justplayonefile&gt;"</param>
         public KodiPlayerFixture(ushort homeItems, ushort homeMenu, string settings = "")
         {
             // The login has no start parameter: it goes in through the settings file.
@@ -85,7 +86,7 @@ namespace KodiMediaPlayerNS.Tests
                 Player.Client.Disconnect();
         }
 
-        private static string Env(string name, string fallback)
+        internal static string Env(string name, string fallback)
         {
             string value = Environment.GetEnvironmentVariable(name);
             return string.IsNullOrEmpty(value) ? fallback : value;
