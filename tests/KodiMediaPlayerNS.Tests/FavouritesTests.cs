@@ -47,7 +47,7 @@ namespace KodiMediaPlayerNS.Tests
                     Assert.True(kodi.Menu.Select(kodi.IndexOf("Night Train")));
                     FilesTests.WaitFor(() => kodi.Player.Client.Player.GetActivePlayers().Any(p => p.playerid == 1));
                     Assert.Equal(new[] { "Night Train" }, kodi.Player.Client.Playlist.GetItems(1).items.Select(i => i.label));
-                    Rpc.StopAndClear(1);
+                    FilesTests.StopAndClear(1);
                     FilesTests.WaitFor(() => kodi.Player.Client.XBMC.GetInfoLabel("System.CurrentWindow") == "Home");
 
                     Assert.True(kodi.Menu.Select(kodi.IndexOf("Movies")));
@@ -57,7 +57,7 @@ namespace KodiMediaPlayerNS.Tests
                 }
                 finally
                 {
-                    Rpc.StopAndClear(1);
+                    FilesTests.StopAndClear(1);
                     kodi.Player.Client.GUI.ActivateWindow(KodiSimplSharp.GUI.Window.home);
                 }
             }

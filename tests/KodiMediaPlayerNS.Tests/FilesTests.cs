@@ -1,13 +1,10 @@
 using System;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Text;
 using System.Threading;
 using Crestron.CRPC.MediaPlayer;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static KodiMediaPlayerNS.Tests.KodiPlayerFixture;
 
 namespace KodiMediaPlayerNS.Tests
 {
@@ -55,12 +52,12 @@ namespace KodiMediaPlayerNS.Tests
                     Assert.True(kodi.Menu.Select(2));
                     Assert.Equal(new[] { "Blue Harbour", "Night Train", "Silent Forest" }, PlaylistLabels(kodi, 1));
                     WaitFor(() => kodi.Player.Client.Player.GetActivePlayers().Any(p => p.playerid == 1));
-                    JToken video = Rpc.Call("Player.GetProperties", new { playerid = 1, properties = new[] { "position", "repeat" } });
-                    Rpc.Call("Player.SetRepeat", new { playerid = 1, repeat = "off" });
+                    JToken video = Rpc("Player.GetProperties", new { playerid = 1, properties = new[] { "position", "repeat" } });
+                    Rpc("Player.SetRepeat", new { playerid = 1, repeat = "off" });
                     Assert.Equal(1, (int)video["position"]);
                     Assert.Equal("all", (string)video["repeat"]);
                 }
-                Rpc.StopAndClear(1);
+                StopAndClear(1);
                 using (var kodi = new KodiPlayerFixture(KodiPlayerFixture.AllHomeItems, 0, "<justplayonefile>true</justplayonefile>"))
                 {
                     Open(kodi, "Files - Videos");
@@ -73,7 +70,7 @@ namespace KodiMediaPlayerNS.Tests
             }
             finally
             {
-                Rpc.StopAndClear(1);
+                StopAndClear(1);
             }
         }
 
@@ -134,7 +131,7 @@ namespace KodiMediaPlayerNS.Tests
             }
             finally
             {
-                Rpc.StopAndClear(2);
+                StopAndClear(2);
             }
         }
 
@@ -178,29 +175,12 @@ namespace KodiMediaPlayerNS.Tests
             Assert.Equal("Add to favourites", popup.TextForItems[0]);
             Assert.True(kodi.Menu.StatusMsgResponseMenu(1, "", 0, false));
         }
-    }
-
-    /// <summary>Kodi calls the player itself never makes (stopping players, repeat), for the tests' own checks and clean-up.</summary>
-    internal static class Rpc
-    {
-        public static JToken Call(string method, object parameters)
-        {
-            using (var http = new HttpClient())
-            {
-                string login = KodiPlayerFixture.Env("KODI_USER", "kodi") + ":" + KodiPlayerFixture.Env("KODI_PASS", "kodi");
-                http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(login)));
-                string body = JsonConvert.SerializeObject(new { jsonrpc = "2.0", id = 1, method = method, @params = parameters });
-                var answer = http.PostAsync("http://" + KodiPlayerFixture.Host + ":" + KodiPlayerFixture.HttpPort + "/jsonrpc",
-                    new StringContent(body, Encoding.UTF8, "application/json")).Result;
-                return JObject.Parse(answer.Content.ReadAsStringAsync().Result)["result"];
-            }
-        }
 
         /// <summary>Stops the player of this playlist (0 audio, 1 video, 2 pictures) if it runs, and clears the playlist.</summary>
-        public static void StopAndClear(int playlist)
+        internal static void StopAndClear(int playlist)
         {
-            Call("Player.Stop", new { playerid = playlist });
-            Call("Playlist.Clear", new { playlistid = playlist });
+            Rpc("Player.Stop", new { playerid = playlist });
+            Rpc("Playlist.Clear", new { playlistid = playlist });
             Thread.Sleep(300);
         }
     }

@@ -4,7 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using Xunit;
-using static KodiMediaPlayerNS.Tests.LiveTvTests;
+using static KodiMediaPlayerNS.Tests.KodiPlayerFixture;
 
 namespace KodiMediaPlayerNS.Tests
 {
@@ -34,6 +34,7 @@ namespace KodiMediaPlayerNS.Tests
         {
             var keys = new KodiKeypressClient();
             keys.Connect(KodiPlayerFixture.Host, KodiPlayerFixture.EsPort);
+            Home();
             int volume = Volume();
             try
             {
@@ -65,6 +66,7 @@ namespace KodiMediaPlayerNS.Tests
         {
             var keys = new KodiKeypressClient();
             keys.Connect(KodiPlayerFixture.Host, KodiPlayerFixture.EsPort);
+            Home();
             try
             {
                 keys.BuiltInFunction("ActivateWindow(Pictures)");
@@ -139,11 +141,12 @@ namespace KodiMediaPlayerNS.Tests
             return false;
         }
 
-        /// <summary>Closes any dialog and goes back to Kodi's home window.</summary>
+        /// <summary>Closes any dialog and goes back to Kodi's home window (where an earlier test may have left another).</summary>
         private static void Home()
         {
             Rpc("Input.ExecuteAction", "{\"action\":\"close\"}");
             Rpc("GUI.ActivateWindow", "{\"window\":\"home\"}");
+            Until(() => Label("System.CurrentWindow") == "Home");
         }
 
         private static string Label(string name)

@@ -6,6 +6,9 @@ using System.Linq;
 using System.Threading;
 using Crestron.CRPC.MediaPlayer;
 using KodiMediaPlayerNS;
+using MideZo.NetworkTools;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace KodiMediaPlayerNS.Tests
 {
@@ -84,6 +87,26 @@ namespace KodiMediaPlayerNS.Tests
         {
             if (Player.Client != null)
                 Player.Client.Disconnect();
+        }
+
+        /// <summary>
+        /// Calls Kodi's JSON-RPC on the test host directly, for the tests' own set-up, checks and clean-up
+        /// (stopping players, repeat, resume points). The parameters are an object or JSON text.
+        /// </summary>
+        public static JToken Rpc(string method, object parameters = null)
+        {
+            string json = parameters as string ?? JsonConvert.SerializeObject(parameters ?? new { });
+            var http = new HttpClientWrapper(Host, HttpPort, Env("KODI_USER", "kodi"), Env("KODI_PASS", "kodi"));
+            return JObject.Parse(http.QueryKodi(method, "{\"jsonrpc\":\"2.0\",\"id\":1,\"method\":\"" + method + "\",\"params\":" + json + "}"))["result"];
+        }
+
+        /// <summary>Polls until done holds or the time is up; returns done's last answer.</summary>
+        public static bool Until(Func<bool> done, int timeoutMs = 5000)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < timeoutMs)
+                Thread.Sleep(100);
+            return done();
         }
 
         internal static string Env(string name, string fallback)

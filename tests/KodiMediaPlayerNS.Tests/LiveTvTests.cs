@@ -1,7 +1,7 @@
 using System;
-using MideZo.NetworkTools;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static KodiMediaPlayerNS.Tests.KodiPlayerFixture;
 
 namespace KodiMediaPlayerNS.Tests
 {
@@ -77,20 +77,6 @@ namespace KodiMediaPlayerNS.Tests
                 Rpc("Player.Stop", "{\"playerid\":" + p["playerid"] + "}");
         }
 
-        /// <summary>Polls until done holds or the time is up; returns done's last answer.</summary>
-        internal static bool Until(Func<bool> done, int timeoutMs = 5000)
-        {
-            var end = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (!done() && DateTime.Now < end)
-                System.Threading.Thread.Sleep(100);
-            return done();
-        }
 
-        internal static JToken Rpc(string method, string args = "{}")
-        {
-            var http = new HttpClientWrapper(KodiPlayerFixture.Host, KodiPlayerFixture.HttpPort,
-                Environment.GetEnvironmentVariable("KODI_USER") ?? "kodi", Environment.GetEnvironmentVariable("KODI_PASS") ?? "kodi");
-            return JObject.Parse(http.QueryKodi(method, "{\"jsonrpc\":\"2.0\",\"id\":1,\"method\":\"" + method + "\",\"params\":" + args + "}"))["result"];
-        }
     }
 }

@@ -1,14 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Text;
 using System.Threading;
 using Crestron.CRPC.MediaPlayer;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static KodiMediaPlayerNS.Tests.KodiPlayerFixture;
 
 namespace KodiMediaPlayerNS.Tests
 {
@@ -27,7 +24,7 @@ namespace KodiMediaPlayerNS.Tests
                 var movies = kodi.WaitForList(items => items.Length == 3);
                 Assert.Equal("Night Train (2001)", movies[1].L1);
                 Assert.Equal("Rating: 7.4 (120 Votes)", movies[1].L2);
-                foreach (JToken m in Video.Rpc("VideoLibrary.GetMovies", new { properties = new[] { "thumbnail" } })["movies"])
+                foreach (JToken m in Rpc("VideoLibrary.GetMovies", new { properties = new[] { "thumbnail" } })["movies"])
                 {
                     string url = movies.First(i => i.L1.StartsWith((string)m["label"])).URL;
                     if ((string)m["thumbnail"] == "")
@@ -60,7 +57,7 @@ namespace KodiMediaPlayerNS.Tests
         public void ResumePopupResumesOrPlaysFromTheBeginning()
         {
             int id = Video.MovieId("Night Train");
-            Video.Rpc("VideoLibrary.SetMovieDetails", new { movieid = id, resume = new { position = 6, total = 10 } });
+            Rpc("VideoLibrary.SetMovieDetails", new { movieid = id, resume = new { position = 6, total = 10 } });
             using (var kodi = new KodiPlayerFixture())
             {
                 try
@@ -80,7 +77,7 @@ namespace KodiMediaPlayerNS.Tests
                     Assert.InRange(playing.Item2, 0, 4.5);
                     Assert.Equal(new[] { id }, Video.PlaylistIds());
                 }
-                finally { Video.Stop(); Video.Rpc("VideoLibrary.SetMovieDetails", new { movieid = id, resume = new { position = 0, total = 0 } }); }
+                finally { Video.Stop(); Rpc("VideoLibrary.SetMovieDetails", new { movieid = id, resume = new { position = 0, total = 0 } }); }
             }
         }
 
@@ -116,16 +113,16 @@ namespace KodiMediaPlayerNS.Tests
 
                     kodi.Menu.PressAndHold(row);
                     Video.Answer(kodi, 4);
-                    Assert.Equal(1, (int)Video.Rpc("VideoLibrary.GetMovieDetails", new { movieid = blue, properties = new[] { "playcount" } })["moviedetails"]["playcount"]);
+                    Assert.Equal(1, (int)Rpc("VideoLibrary.GetMovieDetails", new { movieid = blue, properties = new[] { "playcount" } })["moviedetails"]["playcount"]);
                     kodi.Menu.Back();
                     kodi.Menu.Select(kodi.IndexOf("Movies"));
                     Assert.EndsWith("(Watched)", kodi.Items()[row - 1].L2);
                     Assert.Equal("Mark as unwatched", Video.Popup(kodi, () => kodi.Menu.PressAndHold(row))[4]);
                     Video.Answer(kodi, 4);
-                    Assert.Equal(0, (int)Video.Rpc("VideoLibrary.GetMovieDetails", new { movieid = blue, properties = new[] { "playcount" } })["moviedetails"]["playcount"]);
+                    Assert.Equal(0, (int)Rpc("VideoLibrary.GetMovieDetails", new { movieid = blue, properties = new[] { "playcount" } })["moviedetails"]["playcount"]);
                     Assert.Empty(kodi.Errors);
                 }
-                finally { Video.Stop(); Video.Rpc("VideoLibrary.SetMovieDetails", new { movieid = blue, playcount = 0 }); }
+                finally { Video.Stop(); Rpc("VideoLibrary.SetMovieDetails", new { movieid = blue, playcount = 0 }); }
             }
         }
 
@@ -154,10 +151,10 @@ namespace KodiMediaPlayerNS.Tests
                 {
                     kodi.Menu.Select(kodi.IndexOf("Movies"));
                     int row = kodi.IndexOf("Silent Forest (2012)") - 1;
-                    Video.Rpc("VideoLibrary.SetMovieDetails", new { movieid = id, playcount = 1 });
+                    Rpc("VideoLibrary.SetMovieDetails", new { movieid = id, playcount = 1 });
                     kodi.WaitForList(items => items[row].L2.EndsWith("(Watched)"));
                 }
-                finally { Video.Rpc("VideoLibrary.SetMovieDetails", new { movieid = id, playcount = 0 }); }
+                finally { Rpc("VideoLibrary.SetMovieDetails", new { movieid = id, playcount = 0 }); }
             }
         }
 
@@ -165,7 +162,7 @@ namespace KodiMediaPlayerNS.Tests
         public void RecentlyAddedMoviesListPlayAndResume()
         {
             int id = Video.MovieId("Silent Forest");
-            Video.Rpc("VideoLibrary.SetMovieDetails", new { movieid = id, resume = new { position = 6, total = 10 } });
+            Rpc("VideoLibrary.SetMovieDetails", new { movieid = id, resume = new { position = 6, total = 10 } });
             using (var kodi = new KodiPlayerFixture())
             {
                 try
@@ -181,7 +178,7 @@ namespace KodiMediaPlayerNS.Tests
                     Assert.Equal(id, playing.Item1);
                     Assert.InRange(playing.Item2, 4.5, 10);
                 }
-                finally { Video.Stop(); Video.Rpc("VideoLibrary.SetMovieDetails", new { movieid = id, resume = new { position = 0, total = 0 } }); }
+                finally { Video.Stop(); Rpc("VideoLibrary.SetMovieDetails", new { movieid = id, resume = new { position = 0, total = 0 } }); }
             }
         }
     }
@@ -191,17 +188,6 @@ namespace KodiMediaPlayerNS.Tests
     /// </summary>
     internal static class Video
     {
-        private static readonly HttpClient http = new HttpClient();
-
-        public static JToken Rpc(string method, object parameters = null)
-        {
-            var request = new HttpRequestMessage(HttpMethod.Post, "http://" + KodiPlayerFixture.Host + ":" + KodiPlayerFixture.HttpPort + "/jsonrpc");
-            request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                (Environment.GetEnvironmentVariable("KODI_USER") ?? "kodi") + ":" + (Environment.GetEnvironmentVariable("KODI_PASS") ?? "kodi"))));
-            request.Content = new StringContent(JsonConvert.SerializeObject(new { jsonrpc = "2.0", id = 1, method, @params = parameters ?? new { } }),
-                Encoding.UTF8, "application/json");
-            return JObject.Parse(new StreamReader(http.Send(request).Content.ReadAsStream()).ReadToEnd())["result"];
-        }
 
         public static int MovieId(string title)
         {

@@ -1,12 +1,8 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
-using System.Threading;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static KodiMediaPlayerNS.Tests.KodiPlayerFixture;
 
 namespace KodiMediaPlayerNS.Tests
 {
@@ -58,7 +54,7 @@ namespace KodiMediaPlayerNS.Tests
                 Hold(kodi, "Steam", 3);
                 Assert.Contains(Favourites(), f => (string)f["windowparameter"] == "musicdb://albums/" + AlbumId("Steam") + "/");
                 kodi.Menu.PlayAll();
-                Until(() => (bool)Rpc("Player.GetProperties", new { playerid = 0, properties = new[] { "partymode" } })["partymode"]);
+                Assert.True(Until(() => (bool)Rpc("Player.GetProperties", new { playerid = 0, properties = new[] { "partymode" } })["partymode"]));
             });
         }
 
@@ -89,10 +85,10 @@ namespace KodiMediaPlayerNS.Tests
                 Assert.Contains(Favourites(), f => (string)f["title"] == "Copper Kettle" && ((string)f["windowparameter"]).StartsWith("musicdb://artists/"));
                 Go(kodi, "Aurora Lane");
                 kodi.Menu.PlayAll();
-                Until(() => Playlist().Length == 4);
+                Assert.True(Until(() => Playlist().Length == 4));
                 Go(kodi, "Evening Tide");
                 kodi.Menu.PlayAll();
-                Until(() => Playlist().SequenceEqual(new[] { "Blue Hour", "Slow Current" }));
+                Assert.True(Until(() => Playlist().SequenceEqual(new[] { "Blue Hour", "Slow Current" })));
                 Hold(kodi, "2 - Slow Current", 1);
                 Playing("Slow Current");
                 Hold(kodi, "1 - Blue Hour", 2);
@@ -123,7 +119,7 @@ namespace KodiMediaPlayerNS.Tests
                 string pictures = (string)Rpc("Files.GetSources", new { media = "pictures" })["sources"][0]["file"];
                 Rpc("Playlist.Add", new { playlistid = 2, item = new { directory = pictures } });
                 Rpc("Player.Open", new { item = new { playlistid = 2, position = 0 } });
-                Until(() => Players().Contains(2));
+                Assert.True(Until(() => Players().Contains(2)));
                 Go(kodi, "Music", "Albums", "Steam", "1 - Pressure");
                 Playing("Pressure");
                 Assert.Contains(2, Players());
@@ -176,7 +172,7 @@ namespace KodiMediaPlayerNS.Tests
 
         private static void Playing(string song)
         {
-            Until(() => Players().Contains(0) && (string)Rpc("Player.GetItem", new { playerid = 0 })["item"]["label"] == song);
+            Assert.True(Until(() => Players().Contains(0) && (string)Rpc("Player.GetItem", new { playerid = 0 })["item"]["label"] == song));
         }
 
         private static string[] Playlist()
@@ -201,25 +197,6 @@ namespace KodiMediaPlayerNS.Tests
             return (int)Rpc("AudioLibrary.GetAlbums", new { }).SelectToken("albums[?(@.label == '" + title + "')].albumid");
         }
 
-        private static void Until(Func<bool> done)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!done())
-            {
-                if (watch.ElapsedMilliseconds > 5000) throw new TimeoutException("Kodi did not get there in 5 s");
-                Thread.Sleep(100);
-            }
-        }
 
-        private static readonly HttpClient http = new HttpClient();
-
-        private static JToken Rpc(string method, object parameters)
-        {
-            var request = new HttpRequestMessage(HttpMethod.Post, "http://" + KodiPlayerFixture.Host + ":" + KodiPlayerFixture.HttpPort + "/jsonrpc");
-            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                (Environment.GetEnvironmentVariable("KODI_USER") ?? "kodi") + ":" + (Environment.GetEnvironmentVariable("KODI_PASS") ?? "kodi"))));
-            request.Content = new StringContent(JsonConvert.SerializeObject(new { jsonrpc = "2.0", id = 1, method, @params = parameters }), Encoding.UTF8, "application/json");
-            return JObject.Parse(http.SendAsync(request).Result.Content.ReadAsStringAsync().Result)["result"];
-        }
     }
 }

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using KodiSimplSharp.Files;
 using KodiSimplSharp.Playlist;
-using MideZo.NetworkTools;
 using Xunit;
+using static KodiMediaPlayerNS.Tests.KodiPlayerFixture;
 
 namespace KodiMediaPlayerNS.Tests
 {
@@ -62,7 +60,7 @@ namespace KodiMediaPlayerNS.Tests
                     }
                     Rpc("Playlist.Remove", "{\"playlistid\":0,\"position\":0}");
                     client.Playlist.Clear(2);
-                    Until(() => kodi.Player.Playlist.Playlist(KodiPlayerType.Audio).Count == 0 && kodi.Player.Playlist.Playlist(KodiPlayerType.Picture).Count == 0);
+                    Assert.True(Until(() => kodi.Player.Playlist.Playlist(KodiPlayerType.Audio).Count == 0 && kodi.Player.Playlist.Playlist(KodiPlayerType.Picture).Count == 0, 10000));
                     Assert.Single(kodi.Player.Playlist.Playlist(KodiPlayerType.Video));
                 }
                 finally
@@ -76,8 +74,8 @@ namespace KodiMediaPlayerNS.Tests
         /// <summary>Waits for one row in each playlist and checks the song's and movie's details and art.</summary>
         static void CheckRows(KodiPlaylist mirror)
         {
-            Until(() => mirror.Playlist(KodiPlayerType.Video).Count == 1 && mirror.Playlist(KodiPlayerType.Audio).Count == 1
-                && mirror.Playlist(KodiPlayerType.Picture).Count == 1 && mirror.GetItem(KodiPlayerType.Video, 0).Title != "" && mirror.GetItem(KodiPlayerType.Audio, 0).Title != "");
+            Assert.True(Until(() => mirror.Playlist(KodiPlayerType.Video).Count == 1 && mirror.Playlist(KodiPlayerType.Audio).Count == 1
+                && mirror.Playlist(KodiPlayerType.Picture).Count == 1 && mirror.GetItem(KodiPlayerType.Video, 0).Title != "" && mirror.GetItem(KodiPlayerType.Audio, 0).Title != "", 10000));
             KodiListItem row = mirror.GetItem(KodiPlayerType.Audio, 0);
             Assert.Equal(new[] { "Morning Road", "Aurora Lane", "First Light", "1" }, new[] { row.Title, row.Label1, row.Label2, row.Label3 });
             Assert.NotEmpty(row.Thumbnail);
@@ -125,33 +123,18 @@ namespace KodiMediaPlayerNS.Tests
                     // Not through the picture menu: Kodi drops its Player.Open at times when a
                     // Playlist.Clear of the pictures comes just before.
                     kodi.Player.Client.Player.Open(new { path = kodi.Player.Client.Files.GetSources(Media.pictures).sources[0].file + "Holiday/" });
-                    Until(() => kodi.Player.SlideshowIsPlaying);
+                    Assert.True(Until(() => kodi.Player.SlideshowIsPlaying, 10000));
                 }
                 finally
                 {
                     Rpc("Player.Stop", "{\"playerid\":2}");
                     kodi.Player.Client.Playlist.Clear(2);
                 }
-                Until(() => !kodi.Player.SlideshowIsPlaying);
+                Assert.True(Until(() => !kodi.Player.SlideshowIsPlaying, 10000));
                 Assert.Empty(kodi.Errors);
             }
         }
 
-        static void Until(Func<bool> done)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!done())
-            {
-                Assert.True(watch.ElapsedMilliseconds < 10000, "timed out");
-                Thread.Sleep(100);
-            }
-        }
 
-        /// <summary>A JSON-RPC call the player's client has no method for.</summary>
-        static void Rpc(string method, string parameters)
-        {
-            new HttpClientWrapper(KodiPlayerFixture.Host, KodiPlayerFixture.HttpPort, SettingsTests.Env("KODI_USER", "kodi"), SettingsTests.Env("KODI_PASS", "kodi"))
-                .QueryKodi(method, "{\"jsonrpc\":\"2.0\",\"id\":1,\"method\":\"" + method + "\",\"params\":" + parameters + "}");
-        }
     }
 }

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using MideZo.NetworkTools;
 using Xunit;
-using static KodiMediaPlayerNS.Tests.LiveTvTests;
+using static KodiMediaPlayerNS.Tests.KodiPlayerFixture;
 
 namespace KodiMediaPlayerNS.Tests
 {

@@ -1,5 +1,6 @@
 using System.Linq;
 using Xunit;
+using static KodiMediaPlayerNS.Tests.KodiPlayerFixture;
 
 namespace KodiMediaPlayerNS.Tests
 {
@@ -10,7 +11,7 @@ namespace KodiMediaPlayerNS.Tests
     {
         private static int EpisodeId(string title)
         {
-            return (int)Video.Rpc("VideoLibrary.GetEpisodes")["episodes"].First(e => ((string)e["label"]).EndsWith(title))["episodeid"];
+            return (int)Rpc("VideoLibrary.GetEpisodes")["episodes"].First(e => ((string)e["label"]).EndsWith(title))["episodeid"];
         }
 
         private static void OpenSeason(KodiPlayerFixture kodi)
@@ -46,7 +47,7 @@ namespace KodiMediaPlayerNS.Tests
         [Fact]
         public void SeasonAndShowOptions()
         {
-            int show = (int)Video.Rpc("VideoLibrary.GetTVShows")["tvshows"][0]["tvshowid"];
+            int show = (int)Rpc("VideoLibrary.GetTVShows")["tvshows"][0]["tvshowid"];
             using (var kodi = new KodiPlayerFixture())
             {
                 try
@@ -82,7 +83,7 @@ namespace KodiMediaPlayerNS.Tests
         public void EpisodeOptionsAndResume()
         {
             int pilot = EpisodeId("Pilot"), next = EpisodeId("New Neighbours");
-            Video.Rpc("VideoLibrary.SetEpisodeDetails", new { episodeid = next, resume = new { position = 6, total = 10 } });
+            Rpc("VideoLibrary.SetEpisodeDetails", new { episodeid = next, resume = new { position = 6, total = 10 } });
             using (var kodi = new KodiPlayerFixture())
             {
                 try
@@ -131,8 +132,8 @@ namespace KodiMediaPlayerNS.Tests
                 finally
                 {
                     Video.Stop();
-                    Video.Rpc("VideoLibrary.SetEpisodeDetails", new { episodeid = pilot, playcount = 0 });
-                    Video.Rpc("VideoLibrary.SetEpisodeDetails", new { episodeid = next, resume = new { position = 0, total = 0 } });
+                    Rpc("VideoLibrary.SetEpisodeDetails", new { episodeid = pilot, playcount = 0 });
+                    Rpc("VideoLibrary.SetEpisodeDetails", new { episodeid = next, resume = new { position = 0, total = 0 } });
                 }
             }
         }
@@ -160,8 +161,8 @@ namespace KodiMediaPlayerNS.Tests
         public void UnwatchedOnlyHidesWatchedMoviesAndEpisodes()
         {
             int blue = Video.MovieId("Blue Harbour"), pilot = EpisodeId("Pilot");
-            Video.Rpc("VideoLibrary.SetMovieDetails", new { movieid = blue, playcount = 1 });
-            Video.Rpc("VideoLibrary.SetEpisodeDetails", new { episodeid = pilot, playcount = 1 });
+            Rpc("VideoLibrary.SetMovieDetails", new { movieid = blue, playcount = 1 });
+            Rpc("VideoLibrary.SetEpisodeDetails", new { episodeid = pilot, playcount = 1 });
             using (var kodi = new KodiPlayerFixture())
             {
                 try
@@ -191,8 +192,8 @@ namespace KodiMediaPlayerNS.Tests
                 }
                 finally
                 {
-                    Video.Rpc("VideoLibrary.SetMovieDetails", new { movieid = blue, playcount = 0 });
-                    Video.Rpc("VideoLibrary.SetEpisodeDetails", new { episodeid = pilot, playcount = 0 });
+                    Rpc("VideoLibrary.SetMovieDetails", new { movieid = blue, playcount = 0 });
+                    Rpc("VideoLibrary.SetEpisodeDetails", new { episodeid = pilot, playcount = 0 });
                 }
             }
         }
