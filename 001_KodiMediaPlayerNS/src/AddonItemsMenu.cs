@@ -100,9 +100,8 @@ class AddonItemsMenu : AddonMenu
 
                 var position = new PlaylistObject((int) kpt);
 
-                // The start position is the item's index in the menu, while only one file was
-                // added to the cleared playlist, so any index above 0 points past that entry.
-                position.position = item;
+                // Only this one file is in the cleared playlist, so it starts at position 0.
+                position.position = 0;
 
                 GetClient().Player.Open(position, options);
             }

@@ -54,7 +54,8 @@ class AddonMenu : KodiFilesMenu
     private string ExtractAddonId(string file)
     {
         int index = file.IndexOf("//");
-        return file.Substring(index + 2);
+        // Paths inside an add-on carry "/?..." after its id.
+        return file.Substring(index + 2).Split('/', '?')[0];
     }
 
     public override bool Load()

@@ -529,7 +529,7 @@ namespace KodiMediaPlayerNS
             if (currentMenu != null)
             {
                 // A label is pushed only when both menus are labeled. Back pops one only for menus
-                // 22, 24, 27 and 40, so the two lists must stay matched.
+                // 22, 23, 24, 27, 40 and 41, so the two lists must stay matched.
                 if (nextMenu is KodiLabeledMenu && currentMenu is KodiLabeledMenu)
 				{
 
@@ -661,9 +661,9 @@ namespace KodiMediaPlayerNS
                 Level--;
 				// Only these menus restore the label and title saved when they were entered. The
 				// SetCurrentMenu call reloads them with the restored label.
-				if (menu == 22 ||
+				if (menu == 22 || menu == 23 ||
 					menu == 24 ||
-					menu == 27 || menu == 40)
+					menu == 27 || menu == 40 || menu == 41)
 				{
 					KodiMediaPlayerNS.Menus.Data.Tuple<string, string> iconLabelCTid = labelStack.Pop();
 					currentMenu.GetContext().Label = iconLabelCTid.Item1;
