@@ -55,8 +55,11 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
         {
             /* Estuary */
             var searchButtonId = get_ListItem_ButtonId();
-            clickButtonCommand.ButtonName = "firstpage";
-            commandCollection.AddWithDelay(clickButtonCommand, 200);
+            // "firstpage" is an action name, not a remote button, so it goes as a button action.
+            var firstPageCommand = new ActionCommand();
+            firstPageCommand.SetActionType(ActionType.ACTION_BUTTON);
+            firstPageCommand.SetParameter("firstpage");
+            commandCollection.AddWithDelay(firstPageCommand, 200);
 
             /* Just move the focus over Spotify search button */
             eventServerCommand.SetParameter(string.Format("Control.Move(55,{0})", searchButtonId));
@@ -367,7 +370,7 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
         {
             /* Estuary */
             eventServerCommand = new ActionCommand();
-            eventServerCommand.SetActionType(ActionType.ACTION_BUTTON);
+            eventServerCommand.SetActionType(ActionType.ACTION_EXECBUILTIN);
             // Positions here are one-based, so item number 0 moves to position 1.
             eventServerCommand.SetParameter(string.Format("Control.Move(55,{0})", itemNumber + 1));
             commandCollection.Add2(eventServerCommand);
@@ -381,24 +384,24 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
 
             /* These work on Confluence */
             eventServerCommand = new ActionCommand();
-            eventServerCommand.SetActionType(ActionType.ACTION_BUTTON);
+            eventServerCommand.SetActionType(ActionType.ACTION_EXECBUILTIN);
             // The same position, itemNumber + 1, is applied to every Confluence container, since
             // which one holds the list depends on the view.
             eventServerCommand.SetParameter("SetFocus(50," + (itemNumber + 1).ToString() + ")");
             commandCollection.Add2(eventServerCommand);
 
             eventServerCommand = new ActionCommand();
-            eventServerCommand.SetActionType(ActionType.ACTION_BUTTON);
+            eventServerCommand.SetActionType(ActionType.ACTION_EXECBUILTIN);
             eventServerCommand.SetParameter("SetFocus(51," + (itemNumber + 1).ToString() + ")");
             commandCollection.Add2(eventServerCommand);
 
             eventServerCommand = new ActionCommand();
-            eventServerCommand.SetActionType(ActionType.ACTION_BUTTON);
+            eventServerCommand.SetActionType(ActionType.ACTION_EXECBUILTIN);
             eventServerCommand.SetParameter("SetFocus(500," + (itemNumber + 1).ToString() + ")");
             commandCollection.AddWithDelay(eventServerCommand, 50);
 
             eventServerCommand = new ActionCommand();
-            eventServerCommand.SetActionType(ActionType.ACTION_BUTTON);
+            eventServerCommand.SetActionType(ActionType.ACTION_EXECBUILTIN);
             eventServerCommand.SetParameter("SetFocus(506," + (itemNumber + 1).ToString() + ")");
             commandCollection.AddWithDelay(eventServerCommand, 200);
         }
