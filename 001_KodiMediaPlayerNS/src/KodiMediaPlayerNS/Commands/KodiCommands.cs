@@ -75,6 +75,11 @@ namespace KodiMediaPlayerNS.Commands
 		private string[] ParametersField;
 		private bool WaitField;
 
+		public KodiJsonAddonCommand(KodiSimplSharp.KodiClient client)
+		{
+			this.client = client;
+		}
+
 		public string AddonID
 		{
 			get
