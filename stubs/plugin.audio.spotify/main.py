@@ -67,10 +67,12 @@ if action == 'browse_main':
 elif action == 'search':
     text = xbmcgui.Dialog().input('Search')
     xbmcgui.Window(10000).setProperty(LAST_SEARCH, text)
-    folder('Artists', action='search_artists', artistid='', query=text)
-    folder('Playlists', action='search_playlists', playlistid='', query=text)
-    folder('Albums', action='search_albums', albumid='', query=text)
-    folder('Songs', action='search_tracks', trackid='', query=text)
+    # Each row tells how many results it holds (so Kodi's screen differs from the menu's fixed labels).
+    found = lambda names: len(matches(names, text))
+    folder('Artists (%d)' % found(ARTISTS), action='search_artists', artistid='', query=text)
+    folder('Playlists (%d)' % found({k: v[0] for k, v in PLAYLISTS.items()}), action='search_playlists', playlistid='', query=text)
+    folder('Albums (%d)' % found({k: v[0] for k, v in ALBUMS.items()}), action='search_albums', albumid='', query=text)
+    folder('Songs (%d)' % found({k: v[0] for k, v in TRACKS.items()}), action='search_tracks', trackid='', query=text)
     cache = False
 elif action == 'search_artists':
     for rid in matches(ARTISTS, search_text()):
