@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using KodiMediaPlayerNS.Commands;
+using KodiMediaPlayerNS.Menus.Data;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace KodiMediaPlayerNS.Tests
+{
+    /// <summary>
+    /// The add-on jobs: video add-ons (menus 23, 24), the Spotify search on Kodi's screen (40) with the
+    /// stand-in add-on, the add-on search list (41) with the Exodus stand-in, and KodiJsonAddonCommand.
+    /// </summary>
+    public class AddonTests
+    {
+        private const string Spotify = "plugin://plugin.audio.spotify/?action=browse_main";
+
+        [Fact]
+        public void VideoAddonFolderOpensItsItemsPlayAloneOrAllHoldAddsFavouritesAndBackRestoresEachLevel()
+        {
+            Run(kodi =>
+            {
+                Go(kodi, "Video add-ons");
+                Assert.Equal(new[] { "Exodus", "Test Clips" }, kodi.Labels());
+                Hold(kodi, "Test Clips");
+                Go(kodi, "Test Clips");
+                Assert.Equal(new[] { "Nature", "City" }, kodi.Labels());
+                Hold(kodi, "City");
+                Assert.Equal(new[] { "plugin://plugin.video.testclips", "plugin://plugin.video.testclips/?folder=City" },
+                    Favourites().Where(f => (string)f["window"] == "videos" && ((string)f["windowparameter"]).Contains("testclips")).Select(f => (string)f["windowparameter"]).OrderBy(p => p));
+                Go(kodi, "Nature");
+                Assert.Equal(new[] { "River", "Meadow" }, kodi.Labels());
+                Go(kodi, "Meadow");
+                Until(() => PlayingFile(1).Contains("meadow"));
+                Assert.Equal(new[] { "clip=meadow" }, Playlist(1));
+                kodi.Menu.PlayAll();
+                Until(() => PlayingFile(1).Contains("river"));
+                Assert.Equal(new[] { "clip=river", "clip=meadow" }, Playlist(1));
+                kodi.Menu.Back();
+                Assert.Equal("Test Clips", kodi.Menu.Title);
+                Assert.Equal(new[] { "Nature", "City" }, kodi.Labels());
+                kodi.Menu.Back();
+                Assert.Equal("Video add-ons", kodi.Menu.Title);
+                Assert.Equal(new[] { "Exodus", "Test Clips" }, kodi.Labels());
+                Assert.Equal(0, LabelDepth(kodi));
+            });
+        }
+
+        [Fact]
+        public void SpotifySearchRunsOnKodisScreenRelabelsFromItAndAFolderOpensAndASongPlays()
+        {
+            // Addons.ExecuteAddon opens Kodi's Music window "returning" to its last place: put it on the main page.
+            // (Kodi refuses a window while a dialog, e.g. its busy one, is up: ask again each second.)
+            Until(() => Info("Container.FolderPath") == Spotify || Rpc("GUI.ActivateWindow", new { window = "music", parameters = new[] { Spotify } }) == null, 1000);
+            Until(() => Info("Container.NumItems") == "3");
+            Home();
+            Run(kodi =>
+            {
+                Go(kodi, "Music", "Add-ons", "Spotify");
+                Assert.Equal(new[] { "Playlists", "Saved tracks", "Search" }, kodi.Labels());
+                int changes = 0;
+                kodi.Menu.ListChanged += (s, e) => Interlocked.Increment(ref changes);
+                // While Kodi shows its "connected" toast it renders slowly and can miss a 50 ms button press.
+                Until(() => !(bool)Rpc("XBMC.GetInfoBooleans", new { booleans = new[] { "Window.IsVisible(notification)" } })["Window.IsVisible(notification)"]);
+                Go(kodi, "Search");
+                Assert.Equal(new[] { "Artists", "Playlists", "Albums", "Songs" }, kodi.Labels());
+                Until(() => Window() == 10103); // the keyboard that Kodi's Search entry opens
+                int before = changes;
+                Rpc("Input.SendText", new { text = "light", done = true });
+                kodi.WaitForList(items => items[0].L1 != "Artists");
+                Assert.Equal(new[] { "Artists (0)", "Playlists (0)", "Albums (1)", "Songs (0)" }, kodi.Labels());
+                Assert.True(changes > before);
+                Go(kodi, "Albums (1)");
+                Assert.Equal(new[] { "First Light" }, kodi.Labels());
+                Go(kodi, "First Light");
+                Assert.Equal(new[] { "Morning Road", "Open Sky" }, kodi.Labels());
+                Until(() => Info("Container.FolderPath").EndsWith("albumid=al1") && Info("Container.NumItems") == "2");
+                Go(kodi, "Open Sky");
+                Until(() => PlayingFile(0).EndsWith("02 Open Sky.mp3"));
+            });
+        }
+
+        [Fact]
+        public void AddonSearchListLeavesOutSearchAndItsFoldersOpenMenu40()
+        {
+            Run(kodi =>
+            {
+                var menus = new List<int>();
+                kodi.Menu.MenuChanged += (s, e) => menus.Add(e.CurrentMenuID);
+                Go(kodi, "Video add-ons", "Exodus");
+                Assert.Equal(new[] { "Movies" }, kodi.Labels());
+                Go(kodi, "Movies");
+                Assert.Equal(new[] { "Bridge", "Meadow", "River", "Street" }, kodi.Labels());
+                Assert.Equal(new[] { 23, 41, 40 }, menus);
+                Go(kodi, "River");
+                Until(() => PlayingFile(1).Contains("river"));
+                kodi.Menu.Back();
+                Assert.Equal("Exodus", kodi.Menu.Title);
+                Assert.Equal(new[] { "Movies" }, kodi.Labels());
+                kodi.Menu.Back();
+                Assert.Equal(0, LabelDepth(kodi));
+            });
+        }
+
+        [Fact]
+        public void JsonAddonCommandRunsTheAddonWithItsParametersInKodi()
+        {
+            Run(kodi =>
+            {
+                // A new path each run: ExecuteAddon would "return" a window to its last place on a path it opened before.
+                string path = "plugin://plugin.video.testclips/?folder=City&run=" + Guid.NewGuid().ToString("N");
+                new KodiJsonAddonCommand(kodi.Player.Client) { AddonID = "plugin.video.testclips", Parameters = new[] { "folder=City", path.Substring(path.LastIndexOf('&') + 1) }, Wait = true }.Execute();
+                Until(() => Info("Container.FolderPath") == path && Info("Container.NumItems") == "2");
+            });
+        }
+
+        // Runs a job on a started player, then leaves Kodi as found: players stopped, playlists cleared,
+        // favourites the job added toggled off again, and the screen on Home.
+        private static void Run(Action<KodiPlayerFixture> job)
+        {
+            var before = Favourites().Select(f => (string)f["title"]).ToList();
+            try
+            {
+                using (var kodi = new KodiPlayerFixture())
+                {
+                    job(kodi);
+                    Assert.Empty(kodi.Errors);
+                }
+            }
+            finally
+            {
+                foreach (var p in Rpc("Player.GetActivePlayers", new { }))
+                    Rpc("Player.Stop", new { playerid = (int)p["playerid"] });
+                Until(() => !Rpc("Player.GetActivePlayers", new { }).Any());
+                foreach (int id in new[] { 0, 1, 2 }) Rpc("Playlist.Clear", new { playlistid = id });
+                foreach (var f in Favourites().Where(f => !before.Contains((string)f["title"])))
+                    Rpc("Favourites.AddFavourite", f);
+                Home();
+            }
+        }
+
+        // Puts Kodi's screen on Home: Back closes the keyboard; Home is refused while a dialog is open.
+        private static void Home()
+        {
+            for (int i = 0; i < 50 && Window() != 10000; i++, Thread.Sleep(300))
+                if (Window() == 10103 || Window() / 100 != 101) Rpc(Window() == 10103 ? "Input.Back" : "Input.Home", new { });
+            Assert.Equal(10000, Window());
+        }
+
+        private static void Go(KodiPlayerFixture kodi, params string[] labels)
+        {
+            foreach (string label in labels)
+            {
+                int item = kodi.IndexOf(label);
+                Assert.True(item > 0, label + " not in " + string.Join(", ", kodi.Labels()));
+                kodi.Menu.Select(item);
+            }
+        }
+
+        // Press and hold on a row and answer "Add to favourites".
+        private static void Hold(KodiPlayerFixture kodi, string label)
+        {
+            Assert.True(kodi.Menu.PressAndHold(kodi.IndexOf(label)));
+            kodi.Menu.StatusMsgResponseMenu(1, "", 0, false);
+        }
+
+        // Labels pushed on the way down and not yet popped on the way back.
+        private static int LabelDepth(KodiPlayerFixture kodi)
+        {
+            return ((KodiLabelStack)typeof(KodiMenuManager).GetField("labelStack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(kodi.Menu)).Count;
+        }
+
+        private static string PlayingFile(int player)
+        {
+            var item = Rpc("Player.GetItem", new { playerid = player, properties = new[] { "file" } });
+            return item == null ? "" : (string)item["item"]["file"] ?? "";
+        }
+
+        private static string[] Playlist(int id)
+        {
+            var items = Rpc("Playlist.GetItems", new { playlistid = id, properties = new[] { "file" } })["items"];
+            return items == null ? new string[0] : items.Select(i => ((string)i["file"]).Split('&').Last()).ToArray();
+        }
+
+        private static JToken[] Favourites()
+        {
+            var favs = Rpc("Favourites.GetFavourites", new { properties = new[] { "window", "windowparameter", "path", "thumbnail" } })["favourites"];
+            return favs == null ? new JToken[0] : favs.ToArray();
+        }
+
+        private static string Info(string label)
+        {
+            return (string)Rpc("XBMC.GetInfoLabels", new { labels = new[] { label } })[label];
+        }
+
+        private static int Window()
+        {
+            return (int)Rpc("GUI.GetProperties", new { properties = new[] { "currentwindow" } })["currentwindow"]["id"];
+        }
+
+        private static void Until(Func<bool> done, int pollMs = 100)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done())
+            {
+                if (watch.ElapsedMilliseconds > 15000) throw new TimeoutException("Kodi did not get there in 15 s");
+                Thread.Sleep(pollMs);
+            }
+        }
+
+        private static readonly HttpClient http = new HttpClient();
+
+        private static JToken Rpc(string method, object parameters)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, "http://" + KodiPlayerFixture.Host + ":" + KodiPlayerFixture.HttpPort + "/jsonrpc");
+            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(
+                (Environment.GetEnvironmentVariable("KODI_USER") ?? "kodi") + ":" + (Environment.GetEnvironmentVariable("KODI_PASS") ?? "kodi"))));
+            request.Content = new StringContent(JsonConvert.SerializeObject(new { jsonrpc = "2.0", id = 1, method, @params = parameters }), Encoding.UTF8, "application/json");
+            return JObject.Parse(http.SendAsync(request).Result.Content.ReadAsStringAsync().Result)["result"];
+        }
+    }
+}
