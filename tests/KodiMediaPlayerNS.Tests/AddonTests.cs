@@ -73,17 +73,16 @@ namespace KodiMediaPlayerNS.Tests
                 Assert.Equal(new[] { "Artists", "Playlists", "Albums", "Songs" }, kodi.Labels());
                 Until(() => Window() == 10103); // the keyboard that Kodi's Search entry opens
                 int before = changes;
-                Rpc("Input.SendText", new { text = "light", done = true });
+                Rpc("Input.SendText", new { text = "road", done = true });
                 kodi.WaitForList(items => items[0].L1 != "Artists");
-                Assert.Equal(new[] { "Artists (0)", "Playlists (0)", "Albums (1)", "Songs (0)" }, kodi.Labels());
+                Assert.Equal(new[] { "Artists (0)", "Playlists (0)", "Albums (0)", "Songs (1)" }, kodi.Labels());
                 Assert.True(changes > before);
-                Go(kodi, "Albums (1)");
-                Assert.Equal(new[] { "First Light" }, kodi.Labels());
-                Go(kodi, "First Light");
-                Assert.Equal(new[] { "Morning Road", "Open Sky" }, kodi.Labels());
-                Until(() => Info("Container.FolderPath").EndsWith("albumid=al1") && Info("Container.NumItems") == "2");
-                Go(kodi, "Open Sky");
-                Until(() => PlayingFile(0).EndsWith("02 Open Sky.mp3"));
+                // Kodi 20.1 can deadlock when Home comes back after music played under another window: Home first.
+                Home();
+                Go(kodi, "Songs (1)");
+                Assert.Equal(new[] { "Morning Road" }, kodi.Labels());
+                Go(kodi, "Morning Road");
+                Until(() => PlayingFile(0).EndsWith("01 Morning Road.mp3"));
             });
         }
 
