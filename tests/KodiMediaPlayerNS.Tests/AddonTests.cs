@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using KodiMediaPlayerNS.Commands;
 using KodiMediaPlayerNS.Menus.Data;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static KodiMediaPlayerNS.Tests.KodiPlayerFixture;
 
 namespace KodiMediaPlayerNS.Tests
 {
@@ -38,10 +35,10 @@ namespace KodiMediaPlayerNS.Tests
                 Go(kodi, "Nature");
                 Assert.Equal(new[] { "River", "Meadow" }, kodi.Labels());
                 Go(kodi, "Meadow");
-                Until(() => PlayingFile(1).Contains("meadow"));
+                Assert.True(Until(() => PlayingFile(1).Contains("meadow"), 15000));
                 Assert.Equal(new[] { "clip=meadow" }, Playlist(1));
                 kodi.Menu.PlayAll();
-                Until(() => PlayingFile(1).Contains("river"));
+                Assert.True(Until(() => PlayingFile(1).Contains("river"), 15000));
                 Assert.Equal(new[] { "clip=river", "clip=meadow" }, Playlist(1));
                 kodi.Menu.Back();
                 Assert.Equal("Test Clips", kodi.Menu.Title);
@@ -58,8 +55,8 @@ namespace KodiMediaPlayerNS.Tests
         {
             // Addons.ExecuteAddon opens Kodi's Music window "returning" to its last place: put it on the main page.
             // (Kodi refuses a window while a dialog, e.g. its busy one, is up: ask again each second.)
-            Until(() => Info("Container.FolderPath") == Spotify || Rpc("GUI.ActivateWindow", new { window = "music", parameters = new[] { Spotify } }) == null, 1000);
-            Until(() => Info("Container.NumItems") == "3");
+            Assert.True(Until(() => Info("Container.FolderPath") == Spotify || Rpc("GUI.ActivateWindow", new { window = "music", parameters = new[] { Spotify } }) == null, 15000, 1000));
+            Assert.True(Until(() => Info("Container.NumItems") == "3", 15000));
             Home();
             Run(kodi =>
             {
@@ -68,10 +65,10 @@ namespace KodiMediaPlayerNS.Tests
                 int changes = 0;
                 kodi.Menu.ListChanged += (s, e) => Interlocked.Increment(ref changes);
                 // While Kodi shows its "connected" toast it renders slowly and can miss a 50 ms button press.
-                Until(() => !(bool)Rpc("XBMC.GetInfoBooleans", new { booleans = new[] { "Window.IsVisible(notification)" } })["Window.IsVisible(notification)"]);
+                Assert.True(Until(() => !(bool)Rpc("XBMC.GetInfoBooleans", new { booleans = new[] { "Window.IsVisible(notification)" } })["Window.IsVisible(notification)"], 15000));
                 Go(kodi, "Search");
                 Assert.Equal(new[] { "Artists", "Playlists", "Albums", "Songs" }, kodi.Labels());
-                Until(() => Window() == 10103); // the keyboard that Kodi's Search entry opens
+                Assert.True(Until(() => Window() == 10103, 15000)); // the keyboard that Kodi's Search entry opens
                 int before = changes;
                 Rpc("Input.SendText", new { text = "road", done = true });
                 kodi.WaitForList(items => items[0].L1 != "Artists");
@@ -82,7 +79,7 @@ namespace KodiMediaPlayerNS.Tests
                 Go(kodi, "Songs (1)");
                 Assert.Equal(new[] { "Morning Road" }, kodi.Labels());
                 Go(kodi, "Morning Road");
-                Until(() => PlayingFile(0).EndsWith("01 Morning Road.mp3"));
+                Assert.True(Until(() => PlayingFile(0).EndsWith("01 Morning Road.mp3"), 15000));
             });
         }
 
@@ -99,7 +96,7 @@ namespace KodiMediaPlayerNS.Tests
                 Assert.Equal(new[] { "Bridge", "Meadow", "River", "Street" }, kodi.Labels());
                 Assert.Equal(new[] { 23, 41, 40 }, menus);
                 Go(kodi, "River");
-                Until(() => PlayingFile(1).Contains("river"));
+                Assert.True(Until(() => PlayingFile(1).Contains("river"), 15000));
                 kodi.Menu.Back();
                 Assert.Equal("Exodus", kodi.Menu.Title);
                 Assert.Equal(new[] { "Movies" }, kodi.Labels());
@@ -116,7 +113,7 @@ namespace KodiMediaPlayerNS.Tests
                 // A new path each run: ExecuteAddon would "return" a window to its last place on a path it opened before.
                 string path = "plugin://plugin.video.testclips/?folder=City&run=" + Guid.NewGuid().ToString("N");
                 new KodiJsonAddonCommand(kodi.Player.Client) { AddonID = "plugin.video.testclips", Parameters = new[] { "folder=City", path.Substring(path.LastIndexOf('&') + 1) }, Wait = true }.Execute();
-                Until(() => Info("Container.FolderPath") == path && Info("Container.NumItems") == "2");
+                Assert.True(Until(() => Info("Container.FolderPath") == path && Info("Container.NumItems") == "2", 15000));
             });
         }
 
@@ -137,7 +134,7 @@ namespace KodiMediaPlayerNS.Tests
             {
                 foreach (var p in Rpc("Player.GetActivePlayers", new { }))
                     Rpc("Player.Stop", new { playerid = (int)p["playerid"] });
-                Until(() => !Rpc("Player.GetActivePlayers", new { }).Any());
+                Until(() => !Rpc("Player.GetActivePlayers", new { }).Any(), 15000);
                 foreach (int id in new[] { 0, 1, 2 }) Rpc("Playlist.Clear", new { playlistid = id });
                 foreach (var f in Favourites().Where(f => !before.Contains((string)f["title"])))
                     Rpc("Favourites.AddFavourite", f);
@@ -202,27 +199,6 @@ namespace KodiMediaPlayerNS.Tests
         private static int Window()
         {
             return (int)Rpc("GUI.GetProperties", new { properties = new[] { "currentwindow" } })["currentwindow"]["id"];
-        }
-
-        private static void Until(Func<bool> done, int pollMs = 100)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!done())
-            {
-                if (watch.ElapsedMilliseconds > 15000) throw new TimeoutException("Kodi did not get there in 15 s");
-                Thread.Sleep(pollMs);
-            }
-        }
-
-        private static readonly HttpClient http = new HttpClient();
-
-        private static JToken Rpc(string method, object parameters)
-        {
-            var request = new HttpRequestMessage(HttpMethod.Post, "http://" + KodiPlayerFixture.Host + ":" + KodiPlayerFixture.HttpPort + "/jsonrpc");
-            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                (Environment.GetEnvironmentVariable("KODI_USER") ?? "kodi") + ":" + (Environment.GetEnvironmentVariable("KODI_PASS") ?? "kodi"))));
-            request.Content = new StringContent(JsonConvert.SerializeObject(new { jsonrpc = "2.0", id = 1, method, @params = parameters }), Encoding.UTF8, "application/json");
-            return JObject.Parse(http.SendAsync(request).Result.Content.ReadAsStringAsync().Result)["result"];
         }
     }
 }

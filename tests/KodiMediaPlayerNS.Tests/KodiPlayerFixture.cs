@@ -101,11 +101,11 @@ namespace KodiMediaPlayerNS.Tests
         }
 
         /// <summary>Polls until done holds or the time is up; returns done's last answer.</summary>
-        public static bool Until(Func<bool> done, int timeoutMs = 5000)
+        public static bool Until(Func<bool> done, int timeoutMs = 5000, int pollMs = 100)
         {
             var watch = Stopwatch.StartNew();
             while (!done() && watch.ElapsedMilliseconds < timeoutMs)
-                Thread.Sleep(100);
+                Thread.Sleep(pollMs);
             return done();
         }
 

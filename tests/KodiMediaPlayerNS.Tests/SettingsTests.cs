@@ -76,7 +76,8 @@ namespace KodiMediaPlayerNS.Tests
             Console.SetOut(output);
             try
             {
-                player.Start(file, host, tcpPort, httpPort, 3, "", 0, KodiPlayerFixture.AllHomeItems, 0, "en", 4096);
+                // The event-server port is the real one: a start registers its event client for the whole process.
+                player.Start(file, host, tcpPort, httpPort, KodiPlayerFixture.EsPort, "", 0, KodiPlayerFixture.AllHomeItems, 0, "en", 4096);
             }
             finally
             {

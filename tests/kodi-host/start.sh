@@ -42,7 +42,7 @@ cat > "$U/guisettings.xml" <<EOF
 EOF
 echo "<advancedsettings><jsonrpc><tcpport>$KODI_TCP_PORT</tcpport></jsonrpc></advancedsettings>" > "$U/advancedsettings.xml"
 
-for a in "$HERE/plugin.video.testclips" "$REPO/stubs/plugin.audio.spotify" "$REPO/stubs/plugin.video.exodus"; do cp -r "$a" "$H/.kodi/addons/"; done
+for a in "$HERE/plugin.video.testclips" "$REPO/stubs/plugin.audio.spotify" "$HERE/plugin.video.exodus"; do cp -r "$a" "$H/.kodi/addons/"; done
 # Kodi 20's add-on database, made before the first start so that these add-ons start enabled (else Kodi
 # asks "enable?" in a dialog that takes the GUI's input; the PVR client asks for its inputstream too).
 sqlite3 "$U/Database/Addons33.db" <<EOF

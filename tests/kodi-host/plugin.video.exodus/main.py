@@ -1,5 +1,5 @@
-# Stand-in for the Exodus video add-on, for the Kodi test host only: the project's add-on menu opens an
-# add-on labelled "Exodus" in its search list. The root lists "Search" and "Movies"; Movies lists the
+# Test data of the Kodi test host: a video add-on labelled "Exodus", because the project's add-on menu opens an
+# add-on of that label in its search list (menu 41). The root lists "Search" and "Movies"; Movies lists the
 # test host's generated clips in ~/media/clips.
 import os
 import sys
