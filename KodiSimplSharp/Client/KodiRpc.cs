@@ -44,12 +44,7 @@ namespace KodiSimplSharp.Client
         /// <summary>Calls one Kodi method; parameters is an object whose members are Kodi's parameter names, or null.</summary>
         public T Call<T>(string method, object parameters)
         {
-            JsonRpcResponse<T> response = http.QueryKodiRpc<T>(Serializer, Request(method, parameters, Interlocked.Increment(ref lastId)));
-            if (response == null)
-                throw new KodiRpcException(method, 0, "no answer");
-            if (response.Error != null)
-                throw new KodiRpcException(method, response.Error.Code, response.Error.Message);
-            return response.Result;
+            return Result(method, http.QueryKodiRpc<T>(Serializer, Request(method, parameters, Interlocked.Increment(ref lastId))), "no answer");
         }
 
         /// <summary>Calls one Kodi method once per parameter object in a single batch; the results keep the order of the parameters.</summary>
@@ -71,15 +66,18 @@ namespace KodiSimplSharp.Client
                 throw new KodiRpcException(method, 0, "no answer");
             var result = new T[ids.Count];
             for (int i = 0; i < ids.Count; i++)
-            {
-                JsonRpcResponse<T> response = responses.FirstOrDefault(r => r != null && r.id == ids[i]);
-                if (response == null)
-                    throw new KodiRpcException(method, 0, "no answer for request " + ids[i]);
-                if (response.Error != null)
-                    throw new KodiRpcException(method, response.Error.Code, response.Error.Message);
-                result[i] = response.Result;
-            }
+                result[i] = Result(method, responses.FirstOrDefault(r => r != null && r.id == ids[i]), "no answer for request " + ids[i]);
             return result;
+        }
+
+        /// <summary>Kodi's result, or its JSON-RPC error (or the missing answer) thrown.</summary>
+        private static T Result<T>(string method, JsonRpcResponse<T> response, string missing)
+        {
+            if (response == null)
+                throw new KodiRpcException(method, 0, missing);
+            if (response.Error != null)
+                throw new KodiRpcException(method, response.Error.Code, response.Error.Message);
+            return response.Result;
         }
     }
 
