@@ -26,10 +26,10 @@ namespace KodiMediaPlayerNS.Tests
             {
                 Go(kodi, "Video add-ons");
                 Assert.Equal(new[] { "Exodus", "Test Clips" }, kodi.Labels());
-                Hold(kodi, "Test Clips");
+                Hold(kodi, "Test Clips", 1);
                 Go(kodi, "Test Clips");
                 Assert.Equal(new[] { "Nature", "City" }, kodi.Labels());
-                Hold(kodi, "City");
+                Hold(kodi, "City", 1);
                 Assert.Equal(new[] { "plugin://plugin.video.testclips", "plugin://plugin.video.testclips/?folder=City" },
                     Favourites().Where(f => (string)f["window"] == "videos" && ((string)f["windowparameter"]).Contains("testclips")).Select(f => (string)f["windowparameter"]).OrderBy(p => p));
                 Go(kodi, "Nature");
@@ -117,27 +117,15 @@ namespace KodiMediaPlayerNS.Tests
             });
         }
 
-        // Runs a job on a started player, then leaves Kodi as found: players stopped, playlists cleared,
-        // favourites the job added toggled off again, and the screen on Home.
+        // Runs a job as the fixture's Run does, then puts the screen on Home.
         private static void Run(Action<KodiPlayerFixture> job)
         {
-            var before = Favourites().Select(f => (string)f["title"]).ToList();
             try
             {
-                using (var kodi = new KodiPlayerFixture())
-                {
-                    job(kodi);
-                    Assert.Empty(kodi.Errors);
-                }
+                KodiPlayerFixture.Run(job);
             }
             finally
             {
-                foreach (var p in Rpc("Player.GetActivePlayers", new { }))
-                    Rpc("Player.Stop", new { playerid = (int)p["playerid"] });
-                Until(() => !Rpc("Player.GetActivePlayers", new { }).Any(), 15000);
-                foreach (int id in new[] { 0, 1, 2 }) Rpc("Playlist.Clear", new { playlistid = id });
-                foreach (var f in Favourites().Where(f => !before.Contains((string)f["title"])))
-                    Rpc("Favourites.AddFavourite", f);
                 Home();
             }
         }
@@ -148,23 +136,6 @@ namespace KodiMediaPlayerNS.Tests
             for (int i = 0; i < 50 && Window() != 10000; i++, Thread.Sleep(300))
                 if (Window() == 10103 || Window() / 100 != 101) Rpc(Window() == 10103 ? "Input.Back" : "Input.Home", new { });
             Assert.Equal(10000, Window());
-        }
-
-        private static void Go(KodiPlayerFixture kodi, params string[] labels)
-        {
-            foreach (string label in labels)
-            {
-                int item = kodi.IndexOf(label);
-                Assert.True(item > 0, label + " not in " + string.Join(", ", kodi.Labels()));
-                kodi.Menu.Select(item);
-            }
-        }
-
-        // Press and hold on a row and answer "Add to favourites".
-        private static void Hold(KodiPlayerFixture kodi, string label)
-        {
-            Assert.True(kodi.Menu.PressAndHold(kodi.IndexOf(label)));
-            kodi.Menu.StatusMsgResponseMenu(1, "", 0, false);
         }
 
         // Labels pushed on the way down and not yet popped on the way back.
@@ -183,12 +154,6 @@ namespace KodiMediaPlayerNS.Tests
         {
             var items = Rpc("Playlist.GetItems", new { playlistid = id, properties = new[] { "file" } })["items"];
             return items == null ? new string[0] : items.Select(i => ((string)i["file"]).Split('&').Last()).ToArray();
-        }
-
-        private static JToken[] Favourites()
-        {
-            var favs = Rpc("Favourites.GetFavourites", new { properties = new[] { "window", "windowparameter", "path", "thumbnail" } })["favourites"];
-            return favs == null ? new JToken[0] : favs.ToArray();
         }
 
         private static string Info(string label)

@@ -9,6 +9,7 @@ using KodiMediaPlayerNS;
 using MideZo.NetworkTools;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Xunit;
 
 namespace KodiMediaPlayerNS.Tests
 {
@@ -107,6 +108,64 @@ namespace KodiMediaPlayerNS.Tests
             while (!done() && watch.ElapsedMilliseconds < timeoutMs)
                 Thread.Sleep(pollMs);
             return done();
+        }
+
+        /// <summary>
+        /// Runs a job on a started player, then leaves Kodi as found: players stopped (repeat off), playlists
+        /// cleared, and favourites the job added toggled off again (AddFavourite on one removes it).
+        /// </summary>
+        public static void Run(Action<KodiPlayerFixture> job, ushort homeMenu = 0, string settings = "")
+        {
+            var before = Favourites().Select(f => (string)f["title"]).ToList();
+            try
+            {
+                using (var kodi = new KodiPlayerFixture(AllHomeItems, homeMenu, settings))
+                {
+                    job(kodi);
+                    Assert.Empty(kodi.Errors);
+                }
+            }
+            finally
+            {
+                foreach (int id in Players())
+                {
+                    if (id == 0) Rpc("Player.SetRepeat", new { playerid = 0, repeat = "off" });
+                    Rpc("Player.Stop", new { playerid = id });
+                }
+                Until(() => Players().Length == 0, 15000);
+                foreach (int id in new[] { 0, 1, 2 }) Rpc("Playlist.Clear", new { playlistid = id });
+                foreach (var f in Favourites().Where(f => !before.Contains((string)f["title"])))
+                    Rpc("Favourites.AddFavourite", f);
+            }
+        }
+
+        /// <summary>Selects the rows with these labels one after the other, as a panel does.</summary>
+        public static void Go(KodiPlayerFixture kodi, params string[] labels)
+        {
+            foreach (string label in labels)
+            {
+                int item = kodi.IndexOf(label);
+                Assert.True(item > 0, label + " not in " + string.Join(", ", kodi.Labels()));
+                kodi.Menu.Select(item);
+            }
+        }
+
+        /// <summary>Press and hold on a row, then pick the popup's option (1-based).</summary>
+        public static void Hold(KodiPlayerFixture kodi, string label, int option)
+        {
+            Assert.True(kodi.Menu.PressAndHold(kodi.IndexOf(label)));
+            kodi.Menu.StatusMsgResponseMenu(option, "", 0, false);
+        }
+
+        public static int[] Players()
+        {
+            return Rpc("Player.GetActivePlayers").Select(p => (int)p["playerid"]).ToArray();
+        }
+
+        public static JToken[] Favourites()
+        {
+            var favs = Rpc("Favourites.GetFavourites", new { properties = new[] { "window", "windowparameter", "path", "thumbnail" } })["favourites"];
+            return favs == null ? new JToken[0] : favs.ToArray();
         }
 
         internal static string Env(string name, string fallback)

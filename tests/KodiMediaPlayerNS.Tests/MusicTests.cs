@@ -126,50 +126,6 @@ namespace KodiMediaPlayerNS.Tests
             });
         }
 
-        // Runs a job on a started player, then leaves Kodi as found: players stopped, playlists
-        // cleared, and favourites the job added toggled off again (AddFavourite on one removes it).
-        private static void Run(Action<KodiPlayerFixture> job, ushort homeMenu = 0, string settings = "")
-        {
-            var before = Favourites().Select(f => (string)f["title"]).ToList();
-            try
-            {
-                using (var kodi = new KodiPlayerFixture(KodiPlayerFixture.AllHomeItems, homeMenu, settings))
-                {
-                    job(kodi);
-                    Assert.Empty(kodi.Errors);
-                }
-            }
-            finally
-            {
-                foreach (int id in Players())
-                {
-                    if (id == 0) Rpc("Player.SetRepeat", new { playerid = 0, repeat = "off" });
-                    Rpc("Player.Stop", new { playerid = id });
-                }
-                Until(() => Players().Length == 0);
-                foreach (int id in new[] { 0, 1, 2 }) Rpc("Playlist.Clear", new { playlistid = id });
-                foreach (var f in Favourites().Where(f => !before.Contains((string)f["title"])))
-                    Rpc("Favourites.AddFavourite", f);
-            }
-        }
-
-        private static void Go(KodiPlayerFixture kodi, params string[] labels)
-        {
-            foreach (string label in labels)
-            {
-                int item = kodi.IndexOf(label);
-                Assert.True(item > 0, label + " not in " + string.Join(", ", kodi.Labels()));
-                kodi.Menu.Select(item);
-            }
-        }
-
-        // Press and hold on a row, then pick the popup's option (1-based).
-        private static void Hold(KodiPlayerFixture kodi, string label, int option)
-        {
-            Assert.True(kodi.Menu.PressAndHold(kodi.IndexOf(label)));
-            kodi.Menu.StatusMsgResponseMenu(option, "", 0, false);
-        }
-
         private static void Playing(string song)
         {
             Assert.True(Until(() => Players().Contains(0) && (string)Rpc("Player.GetItem", new { playerid = 0 })["item"]["label"] == song));
@@ -179,17 +135,6 @@ namespace KodiMediaPlayerNS.Tests
         {
             var items = Rpc("Playlist.GetItems", new { playlistid = 0, properties = new[] { "title" } })["items"];
             return items == null ? new string[0] : items.Select(i => (string)i["title"]).ToArray();
-        }
-
-        private static int[] Players()
-        {
-            return Rpc("Player.GetActivePlayers", new { }).Select(p => (int)p["playerid"]).ToArray();
-        }
-
-        private static JToken[] Favourites()
-        {
-            var favs = Rpc("Favourites.GetFavourites", new { properties = new[] { "window", "windowparameter", "path", "thumbnail" } })["favourites"];
-            return favs == null ? new JToken[0] : favs.ToArray();
         }
 
         private static int AlbumId(string title)
