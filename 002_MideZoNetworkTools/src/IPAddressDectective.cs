@@ -6,9 +6,8 @@ namespace MideZo.NetworkTools
     {
         public static IPAddress GetIpAddress(EthernetAdapterType paramAdapter)
         {
-            // The adapter enum value is cast to short because the lookup takes the adapter as a
-            // number.
-            string ipaddr = CrestronEthernetHelper.GetEthernetParameter(CrestronEthernetHelper.ETHERNET_PARAMETER_TO_GET.GET_CURRENT_IP_ADDRESS, (short)paramAdapter);
+            // The lookup takes the id of the adapter of that type.
+            string ipaddr = CrestronEthernetHelper.GetEthernetParameter(CrestronEthernetHelper.ETHERNET_PARAMETER_TO_GET.GET_CURRENT_IP_ADDRESS, CrestronEthernetHelper.GetAdapterdIdForSpecifiedAdapterType(paramAdapter));
 
             // An empty result yields IPAddress.None instead of a parse error.
             return string.IsNullOrEmpty(ipaddr) ? IPAddress.None : IPAddress.Parse(ipaddr);

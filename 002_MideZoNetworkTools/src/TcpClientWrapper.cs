@@ -258,8 +258,10 @@ namespace MideZo.NetworkTools
                 {
                     string data = UTF8Encoding.UTF8.GetString(myTCPClient.IncomingDataBuffer, 0, numberOfBytesReceived);
 
-                    //Fire off event that new data was received
-                    OnDataReceived(new NotificationEventArgs(data));
+                    //Fire off event that new data was received; a subscriber's exception is
+                    //printed here, so the receive below is still re-armed.
+                    try { OnDataReceived(new NotificationEventArgs(data)); }
+                    catch (Exception ex) { CrestronConsole.PrintLine(ex.ToString() + "\n" + ex.StackTrace); }
                 }
                 
                 //Call Receive data again, if our connection is still open.
@@ -272,8 +274,7 @@ namespace MideZo.NetworkTools
             }
             catch (Exception ex)
             {
-                // Exceptions from DataReceived handlers are caught here; when one is thrown the
-                // receive is not re-armed.
+                // Exceptions from decoding or re-arming the receive are caught here.
                 CrestronConsole.PrintLine(ex.ToString() + "\n" + ex.StackTrace);
             }
         }

@@ -146,11 +146,12 @@ namespace Crestron.SimplSharp
         public override string ToString() { return value; }
     }
 
-    /// <summary>Adapter ids (numbering here: this machine's up, non-loopback interfaces in order).</summary>
+    /// <summary>Adapter types; GetAdapterdIdForSpecifiedAdapterType gives the id of an adapter of a type.</summary>
     public enum EthernetAdapterType
     {
-        EthernetLANAdapter = 0,
-        EthernetCSAdapter = 1
+        EthernetUnknownAdapter = 0,
+        EthernetLANAdapter = 1,
+        EthernetCSAdapter = 2
     }
 
     public static class CrestronEthernetHelper
@@ -158,6 +159,12 @@ namespace Crestron.SimplSharp
         public enum ETHERNET_PARAMETER_TO_GET
         {
             GET_CURRENT_IP_ADDRESS
+        }
+
+        /// <summary>Adapter ids here: this machine's up, non-loopback interfaces in order, the LAN adapter first.</summary>
+        public static short GetAdapterdIdForSpecifiedAdapterType(EthernetAdapterType adapterType)
+        {
+            return (short)(adapterType - EthernetAdapterType.EthernetLANAdapter);
         }
 
         /// <summary>The first IPv4 address of adapter #adapterId of this machine; "" if there is none.</summary>
