@@ -50,6 +50,9 @@ namespace KodiMediaPlayerNS.Tests
                 {
                     client.Playlist.Add(0, new SongItem(song));
                     client.Playlist.Add(1, new MovieItem(movie));
+                    // The episode with the movie's id gets its own details, not the movie's.
+                    Assert.Equal("New Neighbours", (string)Rpc("VideoLibrary.GetEpisodeDetails", new { episodeid = movie, properties = new[] { "title" } })["episodedetails"]["title"]);
+                    Rpc("Playlist.Add", new { playlistid = 1, item = new { episodeid = movie } });
                     client.Playlist.Add(2, new FileItem(garden));
                     // Kept up by OnAdd, then filled at start by a second player.
                     CheckRows(kodi.Player.Playlist);
@@ -61,7 +64,7 @@ namespace KodiMediaPlayerNS.Tests
                     Rpc("Playlist.Remove", "{\"playlistid\":0,\"position\":0}");
                     client.Playlist.Clear(2);
                     Assert.True(Until(() => kodi.Player.Playlist.Playlist(KodiPlayerType.Audio).Count == 0 && kodi.Player.Playlist.Playlist(KodiPlayerType.Picture).Count == 0, 10000));
-                    Assert.Single(kodi.Player.Playlist.Playlist(KodiPlayerType.Video));
+                    Assert.Equal(2, kodi.Player.Playlist.Playlist(KodiPlayerType.Video).Count);
                 }
                 finally
                 {
@@ -71,17 +74,19 @@ namespace KodiMediaPlayerNS.Tests
             }
         }
 
-        /// <summary>Waits for one row in each playlist and checks the song's and movie's details and art.</summary>
+        /// <summary>Waits for the rows of each playlist and checks the song's, movie's and episode's details and art.</summary>
         static void CheckRows(KodiPlaylist mirror)
         {
-            Assert.True(Until(() => mirror.Playlist(KodiPlayerType.Video).Count == 1 && mirror.Playlist(KodiPlayerType.Audio).Count == 1
-                && mirror.Playlist(KodiPlayerType.Picture).Count == 1 && mirror.GetItem(KodiPlayerType.Video, 0).Title != "" && mirror.GetItem(KodiPlayerType.Audio, 0).Title != "", 10000));
+            Assert.True(Until(() => mirror.Playlist(KodiPlayerType.Video).Count == 2 && mirror.Playlist(KodiPlayerType.Audio).Count == 1
+                && mirror.Playlist(KodiPlayerType.Picture).Count == 1 && mirror.GetItem(KodiPlayerType.Video, 0).Title != "" && mirror.GetItem(KodiPlayerType.Video, 1).Title != "" && mirror.GetItem(KodiPlayerType.Audio, 0).Title != "", 10000));
             KodiListItem row = mirror.GetItem(KodiPlayerType.Audio, 0);
             Assert.Equal(new[] { "Morning Road", "Aurora Lane", "First Light", "1" }, new[] { row.Title, row.Label1, row.Label2, row.Label3 });
             Assert.NotEmpty(row.Thumbnail);
             row = mirror.GetItem(KodiPlayerType.Video, 0);
             Assert.Equal(new[] { "Night Train", "Thriller", "2001" }, new[] { row.Title, row.Label1, row.Label2 });
             Assert.NotEmpty(row.Thumbnail);
+            row = mirror.GetItem(KodiPlayerType.Video, 1);
+            Assert.Equal(new[] { "New Neighbours", "Maple Street", "2" }, new[] { row.Title, row.Label1, row.Label2 });
         }
 
         [Fact]

@@ -27,8 +27,10 @@ namespace KodiMediaPlayerNS
         /// </summary>
         SortedList<int, IList<KodiListItem>> playlists = new SortedList<int, IList<KodiListItem>>();
         /// <summary>
-        /// Library ids waiting for a details lookup; each batch lookup sends the whole list, then
-        /// replaces it with an empty one after a pass that does not throw.
+        /// Library ids waiting for a details lookup; each batch lookup sends a copy of the list, then
+        /// removes the ids it sent after a pass that does not throw. The lists and the playlists are
+        /// changed and read under a lock on playlists, since notifications and timers run on other
+        /// threads.
         /// </summary>
         IList<int> songIds = new List<int>();
         IList<int> episodeIds = new List<int>();
@@ -91,7 +93,7 @@ namespace KodiMediaPlayerNS
             try
             {
                 iList = playlists[data.playlistid];
-                iList.Clear();
+                lock (playlists) iList.Clear();
             }
             catch (Exception ex)
             {
@@ -150,49 +152,52 @@ namespace KodiMediaPlayerNS
         /// </summary>
         internal void QueueItem(KodiListItem li, IList<KodiListItem> pl)
         {
-            pl.Add(li);
+            lock (playlists)
+            {
+                pl.Add(li);
 
-            switch (li.ItemType) {
-                case MediaType.Song:
-                    // Id 0 cannot be looked up, so no id is queued and no timer is started.
-                    if (li.ID == 0)
-                        return;
-                    else
-                    {
-                        songIds.Add(li.ID);
-                        if (audioTimer == null)
-                            audioTimer = new CTimer(new CTimerCallbackFunction(UpdateAudioPlaylist), 500);
+                switch (li.ItemType) {
+                    case MediaType.Song:
+                        // Id 0 cannot be looked up, so no id is queued and no timer is started.
+                        if (li.ID == 0)
+                            return;
                         else
-                            audioTimer.Reset(500);
-                        break;
-                    }
-                case MediaType.Movie:
-                    if (li.ID == 0)
-                        return;
-                    else
-                    {
-                        movieIds.Add(li.ID);
-                        if (videoTimer == null)
-                            videoTimer = new CTimer(new CTimerCallbackFunction(UpdateVideoPlaylistWithMovieInfo), 500);
+                        {
+                            songIds.Add(li.ID);
+                            if (audioTimer == null)
+                                audioTimer = new CTimer(new CTimerCallbackFunction(UpdateAudioPlaylist), 500);
+                            else
+                                audioTimer.Reset(500);
+                            break;
+                        }
+                    case MediaType.Movie:
+                        if (li.ID == 0)
+                            return;
                         else
-                            videoTimer.Reset(500);
-                        break;
-                    }
-                case MediaType.Episode:
-                    if (li.ID == 0)
-                        return;
-                    else
-                    {
-                        episodeIds.Add(li.ID);
-                        if (episodeTimer == null)
-                            episodeTimer = new CTimer(new CTimerCallbackFunction(UpdateVideoPlaylistWithEpisodeInfo), 500);
+                        {
+                            movieIds.Add(li.ID);
+                            if (videoTimer == null)
+                                videoTimer = new CTimer(new CTimerCallbackFunction(UpdateVideoPlaylistWithMovieInfo), 500);
+                            else
+                                videoTimer.Reset(500);
+                            break;
+                        }
+                    case MediaType.Episode:
+                        if (li.ID == 0)
+                            return;
                         else
-                            episodeTimer.Reset(500);
-                        break;
-                    }
-                // Other item types, including pictures, are stored without a details lookup.
-                default:
-                    return;
+                        {
+                            episodeIds.Add(li.ID);
+                            if (episodeTimer == null)
+                                episodeTimer = new CTimer(new CTimerCallbackFunction(UpdateVideoPlaylistWithEpisodeInfo), 500);
+                            else
+                                episodeTimer.Reset(500);
+                            break;
+                        }
+                    // Other item types, including pictures, are stored without a details lookup.
+                    default:
+                        return;
+                }
             }
         }
 
@@ -206,35 +211,40 @@ namespace KodiMediaPlayerNS
 
             try
             {
-                arr = MP.Client.VideoLibrary.GetMovieDetailsArray(movieIds, GetMovieFields());
+                List<int> ids;
+                lock (playlists) ids = new List<int>(movieIds);
+                arr = MP.Client.VideoLibrary.GetMovieDetailsArray(ids, GetMovieFields());
 
-                // A null result returns before the id list is reset, so those ids are sent again
+                // A null result returns before the sent ids are removed, so they are sent again
                 // with the next batch.
                 if (arr == null)
                     return;
 
-                foreach (var li in videoPlaylist)
+                lock (playlists)
                 {
-                    // Items that already have a title are skipped, so entries named from the
-                    // notification or the player's label are not overwritten.
-                    if (!string.IsNullOrEmpty(li.Title))
-                        continue;
-                    for (int j = 0; j < arr.Length; j++)
+                    foreach (var li in videoPlaylist)
                     {
-                        if (arr[j].moviedetails.movieid == li.ID)
+                        // Items that already have a title are skipped, so entries named from the
+                        // notification or the player's label are not overwritten.
+                        if (!string.IsNullOrEmpty(li.Title))
+                            continue;
+                        for (int j = 0; j < arr.Length; j++)
                         {
-                            KodiSimplSharp.Video.Details.Movie m = arr[j].moviedetails;
-                            li.Thumbnail = MP.ThumbnailGenerator.DecodeThumbnailUri(m.thumbnail);
-                            li.Title = m.title;
-                            li.Label1 = KodiUtils.Convert1DStringArray(m.genre);
-                            li.Label2 = m.year.ToString();
-                            break;
+                            if (li.ItemType == MediaType.Movie && arr[j].moviedetails.movieid == li.ID)
+                            {
+                                KodiSimplSharp.Video.Details.Movie m = arr[j].moviedetails;
+                                li.Thumbnail = MP.ThumbnailGenerator.DecodeThumbnailUri(m.thumbnail);
+                                li.Title = m.title;
+                                li.Label1 = KodiUtils.Convert1DStringArray(m.genre);
+                                li.Label2 = m.year.ToString();
+                                break;
+                            }
                         }
                     }
+                    // Runs only when no exception occurred; after a failure the ids stay queued and
+                    // are resent with the next batch. Ids queued during the request stay queued.
+                    foreach (int id in ids) movieIds.Remove(id);
                 }
-                // Runs only when no exception occurred; after a failure the ids stay queued and
-                // are resent with the next batch.
-                movieIds = new List<int>();
             }
             catch (Exception ex)
             {
@@ -252,30 +262,35 @@ namespace KodiMediaPlayerNS
 
             try
             {
-                arr = MP.Client.VideoLibrary.GetEpisodeDetailsArray(episodeIds, GetEpisodeFields());
+                List<int> ids;
+                lock (playlists) ids = new List<int>(episodeIds);
+                arr = MP.Client.VideoLibrary.GetEpisodeDetailsArray(ids, GetEpisodeFields());
 
                 if (arr == null)
                     return;
 
-                foreach (var li in videoPlaylist)
+                lock (playlists)
                 {
-                    if (!string.IsNullOrEmpty(li.Title))
-                        continue;
-                    for (int j = 0; j < arr.Length; j++)
+                    foreach (var li in videoPlaylist)
                     {
-                        if (arr[j].episodedetails.episodeid == li.ID)
+                        if (!string.IsNullOrEmpty(li.Title))
+                            continue;
+                        for (int j = 0; j < arr.Length; j++)
                         {
-                            KodiSimplSharp.Video.Details.Episode m = arr[j].episodedetails;
-                            li.Title = m.title;
-                            li.Thumbnail = MP.ThumbnailGenerator.DecodeThumbnailUri(m.thumbnail);
-                            li.Title = m.title;
-                            li.Label1 = m.showtitle;
-                            li.Label2 = m.episode.ToString();
-                            break;
+                            if (li.ItemType == MediaType.Episode && arr[j].episodedetails.episodeid == li.ID)
+                            {
+                                KodiSimplSharp.Video.Details.Episode m = arr[j].episodedetails;
+                                li.Title = m.title;
+                                li.Thumbnail = MP.ThumbnailGenerator.DecodeThumbnailUri(m.thumbnail);
+                                li.Title = m.title;
+                                li.Label1 = m.showtitle;
+                                li.Label2 = m.episode.ToString();
+                                break;
+                            }
                         }
                     }
+                    foreach (int id in ids) episodeIds.Remove(id);
                 }
-                episodeIds = new List<int>();
             }
             catch (Exception ex)
             {
@@ -293,30 +308,35 @@ namespace KodiMediaPlayerNS
 
             try
             {
-                arr = MP.Client.AudioLibrary.GetSongDetailsArrray(songIds, GetSongFields());
+                List<int> ids;
+                lock (playlists) ids = new List<int>(songIds);
+                arr = MP.Client.AudioLibrary.GetSongDetailsArrray(ids, GetSongFields());
 
                 if (arr == null)
                     return;
 
-                foreach (var li in audioPlaylist)
+                lock (playlists)
                 {
-                    if (!string.IsNullOrEmpty(li.Title))
-                        continue;
-                    for (int j = 0; j < arr.Length; j++)
+                    foreach (var li in audioPlaylist)
                     {
-                        if (arr[j].songdetails.songid == li.ID)
+                        if (!string.IsNullOrEmpty(li.Title))
+                            continue;
+                        for (int j = 0; j < arr.Length; j++)
                         {
-                            KodiSimplSharp.Audio.Details.Song s = arr[j].songdetails;
-                            li.Title = s.title;
-                            li.Thumbnail = MP.ThumbnailGenerator.DecodeThumbnailUri(s.thumbnail);
-                            li.Label1 = KodiUtils.Convert1DStringArray(s.artist);
-                            li.Label2 = s.album;
-                            li.Label3 = s.track.ToString();
-                            break;
+                            if (arr[j].songdetails.songid == li.ID)
+                            {
+                                KodiSimplSharp.Audio.Details.Song s = arr[j].songdetails;
+                                li.Title = s.title;
+                                li.Thumbnail = MP.ThumbnailGenerator.DecodeThumbnailUri(s.thumbnail);
+                                li.Label1 = KodiUtils.Convert1DStringArray(s.artist);
+                                li.Label2 = s.album;
+                                li.Label3 = s.track.ToString();
+                                break;
+                            }
                         }
                     }
+                    foreach (int id in ids) songIds.Remove(id);
                 }
-                songIds = new List<int>();
             }
             catch (Exception ex)
             {
@@ -337,7 +357,7 @@ namespace KodiMediaPlayerNS
                 iList = playlists[data.playlistid];
                 if (iList.Count > data.position)
                 {
-                    iList.RemoveAt(data.position);
+                    lock (playlists) iList.RemoveAt(data.position);
                 }
             }
             catch (Exception ex) 
@@ -394,7 +414,7 @@ namespace KodiMediaPlayerNS
             try
             {
                 var arr = MP.Client.Playlist.GetItems(0).items;
-                audioPlaylist.Clear();
+                lock (playlists) audioPlaylist.Clear();
                 if (arr != null)
                 {
                     foreach (KodiSimplSharp.List.Item.All li in arr)
@@ -411,7 +431,7 @@ namespace KodiMediaPlayerNS
                 }
 
                 var arr2 = MP.Client.Playlist.GetItems(1).items;
-                videoPlaylist.Clear();
+                lock (playlists) videoPlaylist.Clear();
                 if (arr2 != null)
                 {
                     foreach (KodiSimplSharp.List.Item.All li in arr2)
@@ -426,7 +446,7 @@ namespace KodiMediaPlayerNS
                 }
 
                 var arr3 = MP.Client.Playlist.GetItems(2).items;
-                picturePlaylist.Clear();
+                lock (playlists) picturePlaylist.Clear();
                 if (arr3 != null)
                 {
                     foreach (KodiSimplSharp.List.Item.All li in arr3)
