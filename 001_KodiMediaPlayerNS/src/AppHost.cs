@@ -27,7 +27,8 @@ internal sealed class AppHost
 
     public ActionExecutor GetClient(string func, int port)
     {
-        var address = IPAddress.Parse(func);
+        // A machine name is looked up; its first IPv4 address is used.
+        var address = IPAddress.Parse(Array.Find(System.Net.Dns.GetHostAddresses(func), a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork).ToString());
 
         return this.GetClient(address, port);
     }

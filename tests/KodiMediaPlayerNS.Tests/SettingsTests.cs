@@ -40,7 +40,7 @@ namespace KodiMediaPlayerNS.Tests
         }
 
         [Fact]
-        public void DefaultNvramFileIsReadAndAMissingNamedFileIsLogged()
+        public void DefaultNvramFileIsReadWithAMachineNameAndAMissingNamedFileIsLogged()
         {
             string root = Path.Combine(Path.GetTempPath(), "kmp-crestron-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(root, "NVRAM"));
@@ -49,7 +49,8 @@ namespace KodiMediaPlayerNS.Tests
             Environment.SetEnvironmentVariable("CRESTRON_ROOT", root);
             try
             {
-                KodiMediaPlayer player = Start("", KodiPlayerFixture.Host, KodiPlayerFixture.HttpPort, KodiPlayerFixture.TcpPort, out log);
+                // The address may be a machine name: the Kodi test host runs on this machine.
+                KodiMediaPlayer player = Start("", "localhost", KodiPlayerFixture.HttpPort, KodiPlayerFixture.TcpPort, out log);
                 player.Client.Disconnect();
                 Assert.Equal(Env("KODI_PASS", "kodi"), player.Settings.HttpPassword);
                 Assert.True(player.MenuManager.Select(1));

@@ -209,11 +209,12 @@ namespace KodiMediaPlayerNS.Settings
         /// <returns>A long value representing the convertedIP Address string</returns>
         private static long IPAddressToLong(string address)
         {
-            IPAddress ip = IPAddress.Parse(address);
+            IPAddress ip;
+            // A machine name (or no address) has no address bytes, so its text gives the key.
+            try { ip = IPAddress.Parse(address); }
+            catch { return (address ?? string.Empty).GetHashCode(); }
             // Packs the address bytes into an int in platform byte order, then shifts left 16
             // inside a long, so the key keeps the full 32 bits and never collides from overflow.
-            // Parse throws on a host name or malformed address, so CreateSettings only accepts
-            // dotted addresses here even though IPAddress may hold a name.
             long result = (long)BitConverter.ToInt32(ip.GetAddressBytes(), 0) << 16;
             return result;
         }
