@@ -83,7 +83,7 @@ internal sealed partial class ActionExecutor
 
 	public bool ConnectTo(string func, int port, uint ms)
 	{
-		return this.OpenConnection(IPAddress.Parse(func), port, (uint)DateTime.Now.TimeOfDay.Milliseconds);
+		return this.OpenConnection(IPAddress.Parse(func), port, ms);
 	}
 
     public bool OpenConnection(IPAddress ip, int port, uint ms)
@@ -444,7 +444,7 @@ internal sealed partial class ActionExecutor
 	{
 		var buf = new byte[0];
 		
-		return this.SendPacket(PacketType.PT_BYE, buf);
+		return this.SendPacket(PacketType.PT_HELO, buf);
 	}
 	
 	public bool SendMouseEvent(ushort x, ushort y, MouseFlagsType flags)
