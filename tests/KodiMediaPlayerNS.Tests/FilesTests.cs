@@ -135,6 +135,12 @@ namespace KodiMediaPlayerNS.Tests
             }
         }
 
+        [Fact]
+        public void AFileWithoutArtGetsAThumbnailAddressEscapedInUtf8()
+        {
+            Assert.Equal("image://Music@%2Fmusic%2FCaf%C3%A9%20Noir.mp3", KodiUtils.ThumbnailFromFilenameAndType("/music/Café Noir.mp3", KodiSimplSharp.Files.Media.Music));
+        }
+
         /// <summary>Selects the item with this label and returns the labels of the list it opens.</summary>
         internal static string[] Open(KodiPlayerFixture kodi, string label)
         {

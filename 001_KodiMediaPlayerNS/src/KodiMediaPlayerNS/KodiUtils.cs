@@ -143,14 +143,15 @@ namespace KodiMediaPlayerNS
         {
 
             // A null input throws here.
-            char[] rawInput = input.ToCharArray();
+            // Escaped byte by byte in UTF-8, as Kodi's web server decodes it.
+            byte[] rawInput = Encoding.UTF8.GetBytes(input);
 
             StringBuilder safe =
              new StringBuilder();
 
             //the decimal value of the char is accepted for comparison in the http/1.1
             //specification. (http://www.ietf.org/rfc/rfc2616.txt page 20)
-            //It is encoded as unicode. Currently only the ASCII values are supported.
+            //Other characters are escaped as their UTF-8 bytes.
             foreach (char currentRawChar in rawInput)
             {
                 // Unescaped are '-', '.', digits, letters, '_' and '~'. '/' and ':' stay as they
@@ -177,8 +178,10 @@ namespace KodiMediaPlayerNS
                     //The answer is first build up in the escaped string and returned, if the
                     //char should be escaped. So the hex number is calculated and added to the
                     //answer. 
-                    safe.Append((char)(48 +
-                     (currentRawChar - (currentRawChar % 16)) / 16));
+                    if ((currentRawChar / 16) >= 10)
+                        safe.Append((char)(55 + currentRawChar / 16)); //char values A - F
+                    else
+                        safe.Append((char)(48 + currentRawChar / 16)); //char values 0 - 9
                     if ((currentRawChar % 16) >= 10)
                         safe.Append((char)(55 + (currentRawChar % 16))); //char values A - F
                     else
