@@ -196,15 +196,23 @@ internal class KodiFilesMenu : KodiLabeledMenu
 
             if (this.GetContext().FilesType == KodiSimplSharp.Files.Media.Music || this.GetContext().FilesType == KodiSimplSharp.Files.Media.Video)
             {
-                // Outside single-item mode, music and video queue every item in the folder and
-                // start at index i; for example, with 5 items and i = 2, playback starts at the
-                // third item and continues through the rest.
+                // Outside single-item mode, music and video queue every file in the folder and
+                // start at row i; for example, with 5 files and i = 2, playback starts at the
+                // third file and continues through the rest.
                 if (!this.SingleItemMode)
                 {
                     List<Item> playItems = new List<Item>();
+                    // Directory rows are not queued, so each one above row i moves the start back.
+                    int position = i;
 
                     foreach (var item in this.GetItems())
                     {
+                        if (item.GoToMenuID == FilesMenuId)
+                        {
+                            if (this.GetItems().IndexOf(item) < i)
+                                position--;
+                            continue;
+                        }
                         var fileItem = new FileItem(item.File);
                         playItems.Add(fileItem);
                     }
@@ -229,12 +237,12 @@ internal class KodiFilesMenu : KodiLabeledMenu
 
                     if (this.GetContext().FilesType == KodiSimplSharp.Files.Media.Music)
                     {
-                        var parameterObjects = new PlaylistPosition<int, int>(0, i);
+                        var parameterObjects = new PlaylistPosition<int, int>(0, position);
                         this.GetClient().Player.Open(parameterObjects, okParameterObjects);
                     }
                     else
                     {
-                        var parameterObjects = new PlaylistPosition<int, int>(1, i);
+                        var parameterObjects = new PlaylistPosition<int, int>(1, position);
                         this.GetClient().Player.Open(parameterObjects, okParameterObjects);
                     }
 

@@ -48,8 +48,10 @@ namespace KodiMediaPlayerNS.Tests
                 {
                     Open(kodi, "Files - Videos");
                     Open(kodi, "Movies");
-                    Assert.StartsWith("Night Train - ", kodi.Labels()[1]);
-                    Assert.True(kodi.Menu.Select(2));
+                    // The folder row is not queued: Night Train is the second movie queued.
+                    Assert.Equal("Extras", kodi.Labels()[0]);
+                    Assert.StartsWith("Night Train - ", kodi.Labels()[2]);
+                    Assert.True(kodi.Menu.Select(3));
                     Assert.Equal(new[] { "Blue Harbour", "Night Train", "Silent Forest" }, PlaylistLabels(kodi, 1));
                     WaitFor(() => kodi.Player.Client.Player.GetActivePlayers().Any(p => p.playerid == 1));
                     JToken video = Rpc("Player.GetProperties", new { playerid = 1, properties = new[] { "position", "repeat" } });
@@ -62,7 +64,7 @@ namespace KodiMediaPlayerNS.Tests
                 {
                     Open(kodi, "Files - Videos");
                     Open(kodi, "Movies");
-                    Assert.True(kodi.Menu.Select(3));
+                    Assert.True(kodi.Menu.Select(4));
                     Assert.Equal(new[] { "Silent Forest" }, PlaylistLabels(kodi, 1));
                     WaitFor(() => kodi.Player.Client.Player.GetActivePlayers().Any(p => p.playerid == 1));
                     Assert.Empty(kodi.Errors);

@@ -19,7 +19,7 @@ KODI_HOST_HOME="$H" "$HERE/stop.sh"
 if curl -s -o /dev/null "http://$KODI_HOST:$KODI_HTTP_PORT/"; then echo "start.sh: port $KODI_HTTP_PORT is in use" >&2; exit 1; fi
 find "$H" -mindepth 1 -delete
 touch "$H/.kodi-host-home"
-mkdir -p "$M"/{movies,tv/"Maple Street/Season 1",music/Empty,pictures/Holiday,live,clips} "$U"/{Database,playlists/music,addon_data/pvr.iptvsimple} "$H/.kodi/addons"
+mkdir -p "$M"/{movies/Extras,tv/"Maple Street/Season 1",music/Empty,pictures/Holiday,live,clips} "$U"/{Database,playlists/music,addon_data/pvr.iptvsimple} "$H/.kodi/addons"
 
 # ---- Settings, add-ons, sources, favourites, playlist, live TV ----
 cat > "$U/guisettings.xml" <<EOF
