@@ -62,12 +62,13 @@ internal class MovieMenu : KodiMenuBase
         SetExtraData(BuildFilter());
 
         var response = GetClient().VideoLibrary.GetMovies(GetMovieFields(), GetLimits(), GetSort(), GetExtraData());
-        if (response == null || response.movies == null)
+        // Kodi leaves the movie list out when nothing matches: only without a filter is that an error.
+        if (response == null || (response.movies == null && GetExtraData() == null))
         {
             throw new NullReferenceException("Movie list is empty. Is Kodi's movie library empty?");
         }
 
-        AddMovies(response.movies);
+        AddMovies(response.movies ?? new Movie[0]);
 
         // A list filtered by search text stays ready, so the next Load queries again; an
         // unfiltered list is cached.
