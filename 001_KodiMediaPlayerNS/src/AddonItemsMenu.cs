@@ -111,9 +111,8 @@ class AddonItemsMenu : AddonMenu
         {
             KodiUtils.SendErrorMessageToConsole(ex.Message);
             CrestronConsole.PrintLine("KodiAddonItemsMenu.Play error. " + ex.Message + "\n" + ex.StackTrace);
+            return false;
         }
-        // Errors are logged but true is still returned, so callers cannot tell a failure from a
-        // success.
         return true;
     }
 

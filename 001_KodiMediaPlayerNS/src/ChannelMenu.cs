@@ -101,6 +101,7 @@ internal sealed class ChannelMenu : KodiMenuBase
 		catch (Exception ex)
 		{
 			CrestronConsole.PrintLine("KodiChannelMenu.Play error. " + ex.Message + "\n" + ex.StackTrace);
+			return false;
 		}
 
 		return true;

@@ -108,7 +108,7 @@ internal class AlbumMenu : MusicMenu
 
 	/// <summary>
 	/// menuId is an index into the current item list, not a library id; an index out of range is
-	/// caught and logged, and the method still returns true.
+	/// caught and logged, and the method returns false.
 	/// </summary>
 	public override bool Play(int menuId)
 	{
@@ -132,6 +132,7 @@ internal class AlbumMenu : MusicMenu
 		catch (Exception ex)
 		{
 			CrestronConsole.PrintLine("KodiAlbumMenu.Play error. " + ex.Message + "\n" + ex.StackTrace);
+			return false;
 		}
 		return true;
 	}
@@ -171,6 +172,7 @@ internal class AlbumMenu : MusicMenu
 		catch (Exception ex)
 		{
 			CrestronConsole.PrintLine("KodiAlbumMenu.PlayAll error. " + ex.Message + "\n" + ex.StackTrace);
+			return false;
 		}
 		return true;
 	}

@@ -278,10 +278,8 @@ internal class KodiFilesMenu : KodiLabeledMenu
         {
             KodiMediaPlayerNS.KodiUtils.SendErrorMessageToConsole(e.Message);
             CrestronConsole.PrintLine("KodiFilesMenu.Play error. " + e.Message + "\n" + e.StackTrace);
+            return false;
         }
-        // Errors are logged and still return true, so callers cannot tell success from failure by
-        // the result.
-        return true;
     }
 
     public override bool SelectItem(int i)

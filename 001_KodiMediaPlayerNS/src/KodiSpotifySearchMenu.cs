@@ -347,9 +347,8 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
         {
             KodiUtils.SendErrorMessageToConsole("KodiSpotifyAddonItemsMenu.Play error. {0}", ex.Message);
             CrestronConsole.PrintLine(ex.StackTrace);
+            return false;
         }
-        // Returns true even after an exception in the screen-driven path; only base.Play can
-        // report false.
         return true;
     }
     private CommandSequence get_ListItemCommandCollection(int itemNumber)

@@ -126,7 +126,7 @@ internal sealed class PictureMenu : KodiLabeledMenu
 
     /// <summary>
     /// Every item, directories included, is added to picture playlist 2, and the slideshow opens at
-    /// the chosen index with repeat-all so it loops. Errors are logged and true is still returned.
+    /// the chosen index with repeat-all so it loops. Errors are logged and false is returned.
     /// </summary>
     public override bool Play(int item)
     {
@@ -158,6 +158,7 @@ internal sealed class PictureMenu : KodiLabeledMenu
         {
             KodiUtils.SendErrorMessageToConsole(e.Message);
             CrestronConsole.PrintLine("KodiPictureMenu.Play error. " + e.Message + "\n" + e.StackTrace);
+            return false;
         }
         return true;
     }

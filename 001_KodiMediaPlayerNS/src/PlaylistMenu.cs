@@ -66,6 +66,7 @@ internal sealed class PlaylistMenu : KodiFilesMenu
         catch (Exception e)
         {
             CrestronConsole.PrintLine("KodiPlaylistMenu.Play error. " + e.Message + "\n" + e.StackTrace);
+            return false;
         }
 
         return true;
