@@ -123,12 +123,12 @@ internal sealed class SongMenu : MusicMenu {
     }
 
     public override bool PlayFirst() {
-        // If the selected item is found, play starts at the entry after it; a zero ID or a missing
-        // item starts at 0. If the selection is the last item, i + 1 equals Count.
+        // If the selected item is found, play starts at it; a zero ID or a missing item starts
+        // at 0.
         if (this.GetSelectedItem() != null && this.GetSelectedItem().ID != 0) {
             for (int i = 0; i < this.GetItems().Count; i++) {
                 if (this.GetItems()[i] == this.GetSelectedItem()) {
-                    return Play(i + 1);
+                    return Play(i);
                 }
             }
             return Play(0);
@@ -138,7 +138,7 @@ internal sealed class SongMenu : MusicMenu {
     }
 
     /// <summary>
-    /// Returns true even when an exception was caught and logged.
+    /// Returns false when an exception was caught and logged.
     /// </summary>
     public override bool Play(int index) {
         int position = index;
@@ -195,6 +195,7 @@ internal sealed class SongMenu : MusicMenu {
             }
         } catch (Exception e) {
             CrestronConsole.PrintLine("KodiSongMenu.Play error. " + e.Message + "\n" + e.StackTrace);
+            return false;
         }
         return true;
     }

@@ -34,6 +34,12 @@ namespace KodiMediaPlayerNS.Tests
                 Playing("Slow Current");
                 var p = Rpc("Player.GetProperties", new { playerid = 0, properties = new[] { "playlistid", "position", "repeat" } });
                 Assert.Equal(new object[] { 0, 1, "all" }, new object[] { (int)p["playlistid"], (int)p["position"], (string)p["repeat"] });
+                // Play all starts at the song selected last.
+                Go(kodi, "1 - Blue Hour");
+                Rpc("Player.Stop", new { playerid = 0 });
+                Assert.True(Until(() => Players().Length == 0));
+                kodi.Menu.PlayAll();
+                Playing("Blue Hour");
             }, 0, "<repeatplaylist>all</repeatplaylist>");
         }
 
