@@ -114,12 +114,12 @@ internal class AlbumMenu : MusicMenu
 	{
 		try
 		{
-			KodiSimplSharp.Playlist.AlbumItem playlist;
+			KodiSimplSharp.Playlist.Item playlist;
 			// Both playlists are cleared before the album goes into playlist 0, so playback starts
-			// at position 0 of this album only.
+			// at position 0 of this album only. The "All Songs" row (ID 0) queues the artist's songs.
 			this.ClearPlaylist(KodiPlayerType.Video);
 			this.ClearPlaylist(KodiPlayerType.Audio);
-			playlist = new KodiSimplSharp.Playlist.AlbumItem(GetItems()[menuId].ID);
+			playlist = GetItems()[menuId].ID == 0 ? (KodiSimplSharp.Playlist.Item)new KodiSimplSharp.Playlist.ArtistItem(GetContext().ArtistID) : new KodiSimplSharp.Playlist.AlbumItem(GetItems()[menuId].ID);
 			GetClient().Playlist.Add(0, playlist);
 
 			KodiSimplSharp.Methods.Player.OptionsType opt = new KodiSimplSharp.Methods.Player.OptionsType();
@@ -185,7 +185,7 @@ internal class AlbumMenu : MusicMenu
 	{
 		if (IsPlayerActive(KodiPlayerType.Audio))
 		{
-			var playlist = new KodiSimplSharp.Playlist.AlbumItem(GetItems()[menuId].ID);
+			var playlist = GetItems()[menuId].ID == 0 ? (KodiSimplSharp.Playlist.Item)new KodiSimplSharp.Playlist.ArtistItem(GetContext().ArtistID) : new KodiSimplSharp.Playlist.AlbumItem(GetItems()[menuId].ID);
 			GetClient().Playlist.Add(0, playlist);
 		}
 		else

@@ -30,6 +30,9 @@ namespace KodiMediaPlayerNS.Tests
             {
                 Go(kodi, "Music", "Artists", "Aurora Lane");
                 Assert.Equal(new[] { "All Songs", "Evening Tide", "First Light" }, kodi.Labels());
+                // Play on the "All Songs" row plays all the artist's songs.
+                Hold(kodi, "All Songs", 1);
+                Assert.True(Until(() => Playlist().Length == 4));
                 Go(kodi, "Evening Tide", "2 - Slow Current");
                 Playing("Slow Current");
                 var p = Rpc("Player.GetProperties", new { playerid = 0, properties = new[] { "playlistid", "position", "repeat" } });
