@@ -42,19 +42,25 @@ internal sealed class CommandSequence : ICommand
     public void Execute()
     {
         lock_.Enter();
-        // Running before any Add throws, since Elements is still null; an exception also leaves
-        // the lock held.
-        for (int i = 0; i < Elements.Count; i++)
+        // Running before any Add throws, since Elements is still null; the lock is released
+        // whether or not a command throws.
+        try
         {
-            Elements[i].Execute();
-            var delay = Delay[i];
-            if (delay > 0)
+            for (int i = 0; i < Elements.Count; i++)
             {
-                // Sleeping while holding the lock blocks Add calls for the whole run.
-                CrestronEnvironment.Sleep(delay);
+                Elements[i].Execute();
+                var delay = Delay[i];
+                if (delay > 0)
+                {
+                    // Sleeping while holding the lock blocks Add calls for the whole run.
+                    CrestronEnvironment.Sleep(delay);
+                }
             }
         }
-        lock_.Leave();
+        finally
+        {
+            lock_.Leave();
+        }
     }
     #endregion
 }
