@@ -72,7 +72,7 @@ class AddonItemsMenu : AddonMenu
             {
                 int indx = playItem.File.IndexOf("://");
 
-                String addonUri = playItem.File.Substring(indx + 2);
+                String addonUri = playItem.File.Substring(indx + 3);
                 KodiSimplSharp.Methods.Addons addons = GetClient().Addons;
                   
                 addons.ExecuteAddon(addonUri);
