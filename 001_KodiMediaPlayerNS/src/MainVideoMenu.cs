@@ -113,9 +113,8 @@ internal sealed class MainVideoMenu : KodiMenuBase
     public override KodiMenuContext CloneContext()
     {
         var ctx = base.CloneContext();
-        // Compared with the translated text, so it only matches when a label equals the current
-        // translation of "Add-ons".
-        if (GetSelectedItem().Label == ResourceManager.Translate("Add-ons"))
+        // Compared with the translated text of the "Video add-ons" row.
+        if (GetSelectedItem().Label == ResourceManager.Translate("Video add-ons"))
         {
             ctx.FilesType = Media.Video;
         }
