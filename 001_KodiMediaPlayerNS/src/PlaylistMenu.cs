@@ -30,7 +30,7 @@ internal sealed class PlaylistMenu : KodiFilesMenu
             // Removes the extension only when the label ends with it; e.g. "Party.m3u" shows as
             // "Party".
             string extension = Path.GetExtension(file.file);
-            if(file.label.EndsWith(extension))
+            if(extension.Length > 0 && file.label.EndsWith(extension))
             {
                 item.Label = file.label.Substring(0, file.label.LastIndexOf(extension));
             }

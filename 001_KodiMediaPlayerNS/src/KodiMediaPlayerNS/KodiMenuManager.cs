@@ -22,7 +22,7 @@ namespace KodiMediaPlayerNS
 		private KodiMediaPlayer ParentClass;
 		private static int BaseObjectCounter=1;
 		private Dictionary<string, object> envHash = new Dictionary<string, object>();
-		readonly private XLockObject reqBodyLock = new XLockObject();
+		readonly private static XLockObject reqBodyLock = new XLockObject();
 		readonly private XLockObject stateHashLock = new XLockObject();
 		readonly private XLockObject actionHashLock = new XLockObject();
 		private string _Title;
@@ -262,7 +262,7 @@ namespace KodiMediaPlayerNS
             using (XLock aXlock = new XLock(reqBodyLock))
             {
                 // Names start at 01. The counter is static and shared by all instances, hence the
-                // lock.
+                // static lock.
                 if(BaseObjectCounter==0)
                     BaseObjectCounter++;
                 // The format pads to two digits, for example KodiMediaMenu-03.
