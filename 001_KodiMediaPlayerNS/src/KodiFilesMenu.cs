@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using Crestron.CRPC.MediaPlayer;
 using Crestron.SimplSharp;
@@ -203,16 +204,12 @@ internal class KodiFilesMenu : KodiLabeledMenu
                 {
                     List<Item> playItems = new List<Item>();
                     // Directory rows are not queued, so each one above row i moves the start back.
-                    int position = i;
+                    int position = i - this.GetItems().Take(i).Count(row => row.GoToMenuID == FilesMenuId);
 
                     foreach (var item in this.GetItems())
                     {
                         if (item.GoToMenuID == FilesMenuId)
-                        {
-                            if (this.GetItems().IndexOf(item) < i)
-                                position--;
                             continue;
-                        }
                         var fileItem = new FileItem(item.File);
                         playItems.Add(fileItem);
                     }
