@@ -116,10 +116,10 @@ internal class AlbumMenu : MusicMenu
 		{
 			KodiSimplSharp.Playlist.Item playlist;
 			// Both playlists are cleared before the album goes into playlist 0, so playback starts
-			// at position 0 of this album only. The "All Songs" row (ID 0) queues the artist's songs.
+			// at position 0 of this album only.
 			this.ClearPlaylist(KodiPlayerType.Video);
 			this.ClearPlaylist(KodiPlayerType.Audio);
-			playlist = GetItems()[menuId].ID == 0 ? (KodiSimplSharp.Playlist.Item)new KodiSimplSharp.Playlist.ArtistItem(GetContext().ArtistID) : new KodiSimplSharp.Playlist.AlbumItem(GetItems()[menuId].ID);
+			playlist = GetPlaylistItem(menuId);
 			GetClient().Playlist.Add(0, playlist);
 
 			KodiSimplSharp.Methods.Player.OptionsType opt = new KodiSimplSharp.Methods.Player.OptionsType();
@@ -135,6 +135,16 @@ internal class AlbumMenu : MusicMenu
 			return false;
 		}
 		return true;
+	}
+
+	/// <summary>
+	/// The album of the row; the "All Songs" row (ID 0) stands for all the artist's songs.
+	/// </summary>
+	private KodiSimplSharp.Playlist.Item GetPlaylistItem(int menuId)
+	{
+		if (GetItems()[menuId].ID == 0)
+			return new KodiSimplSharp.Playlist.ArtistItem(GetContext().ArtistID);
+		return new KodiSimplSharp.Playlist.AlbumItem(GetItems()[menuId].ID);
 	}
 
 	public override bool PlayFirst()
@@ -185,7 +195,7 @@ internal class AlbumMenu : MusicMenu
 	{
 		if (IsPlayerActive(KodiPlayerType.Audio))
 		{
-			var playlist = GetItems()[menuId].ID == 0 ? (KodiSimplSharp.Playlist.Item)new KodiSimplSharp.Playlist.ArtistItem(GetContext().ArtistID) : new KodiSimplSharp.Playlist.AlbumItem(GetItems()[menuId].ID);
+			var playlist = GetPlaylistItem(menuId);
 			GetClient().Playlist.Add(0, playlist);
 		}
 		else
