@@ -26,7 +26,7 @@ namespace MideZo.NetworkTools.Tests
                 .SelectMany(n => n.GetIPProperties().UnicastAddresses)
                 .Select(a => a.Address.ToString()).ToArray();
 
-            IPAddress address = IPAddressDectective.GetIpAddress(EthernetAdapterType.EthernetLANAdapter);
+            IPAddress address = IPAddressDetective.GetIpAddress(EthernetAdapterType.EthernetLANAdapter);
 
             Assert.NotEqual(IPAddress.None, address);
             Assert.Contains(address.ToString(), own);

@@ -287,7 +287,7 @@ namespace KodiMediaPlayerNS
             // Keys are the menu IDs used by GoToMenuID, menu_stack and the ID checks in Back,
             // GetData and ActionSelectItem. Duplicate keys would throw here.
             menu_holder = new Dictionary<int, KodiMenuBase>();
-			menu_holder.Add(20, new HomeMenu2(enabledHomeItems));
+			menu_holder.Add(20, new HomeMenu(enabledHomeItems));
             menu_holder.Add(21,new MusicMenu());
             menu_holder.Add(1, new MovieMenu());
 			menu_holder.Add(5, new ArtistMenu());
@@ -316,7 +316,7 @@ namespace KodiMediaPlayerNS
             menu_holder.Add(30, new FavouritesMenu());
             menu_holder.Add(31, new SearchMenu());
             menu_holder.Add(32, new KodiMusicVideoGenreSearchMenu());
-            menu_holder.Add(41, new SearchMenu2());
+            menu_holder.Add(41, new ExodusAddonMenu());
             foreach (KeyValuePair<int, KodiMenuBase> pair in menu_holder)
             {
                 pair.Value.SetClient(ParentClass.Client);

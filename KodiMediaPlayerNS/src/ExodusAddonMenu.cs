@@ -3,9 +3,10 @@ using Crestron.CRPC.MediaPlayer;
 using KodiMediaPlayerNS;
 
 /// <summary>
-/// Lists search results, leaving out the entry labelled with the translated word "Search".
+/// Lists the entries of the Exodus add-on (menu 41), leaving out the one labelled with the translated word
+/// "Search".
 /// </summary>
-internal sealed class SearchMenu2 : AddonItemsMenu
+internal sealed class ExodusAddonMenu : AddonItemsMenu
 {
 	protected override void PopulateItems(KodiSimplSharp.List.Item.FileBaseFile[] itemList)
 	{

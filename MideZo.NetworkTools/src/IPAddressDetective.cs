@@ -2,7 +2,7 @@ using Crestron.SimplSharp;
 
 namespace MideZo.NetworkTools
 {
-    public class IPAddressDectective
+    public class IPAddressDetective
     {
         public static IPAddress GetIpAddress(EthernetAdapterType paramAdapter)
         {

@@ -9,9 +9,9 @@ using KodiSimplSharp.Files;
 /// Home menu whose entries are chosen by a bit mask; each HomeMenuTypes value enables one entry
 /// when all its bits are set.
 /// </summary>
-internal sealed class HomeMenu2 : KodiMenuBase
+internal sealed class HomeMenu : KodiMenuBase
 {
-	public HomeMenu2(ushort menuOptions)
+	public HomeMenu(ushort menuOptions)
 	{
 		this.SetContext(new KodiMediaPlayerNS.Menus.Data.KodiMenuContext());
 		// Zero means no options were configured, so a default mask is used instead of an empty
