@@ -25,7 +25,7 @@ class AddonMenu : KodiFilesMenu
     public AddonMenu()
     {
         SetTitleProvider(() => ResourceManager.Translate("Add-ons"));
-        SetSelectedIndex((int) KodiMenuIDs.Menu.Addons);
+        SetSelectedIndex(KodiMenuIDs.ADDON_MENU);
     }
 
     /// <summary>
@@ -124,15 +124,15 @@ class AddonMenu : KodiFilesMenu
                 // music add-on menu.
                 if (item.label.ToLower() == "spotify")
                 {
-                    menuItem.GoToMenuID = (int)KodiMenuIDs.Menu.AddonsMusic;
+                    menuItem.GoToMenuID = KodiMenuIDs.ADDON_SPOTIFY_MENU;
                 }
                 else if (item.label.ToLower() == "exodus")
                 {
-                    menuItem.GoToMenuID = (int)KodiMenuIDs.Menu.AddonsVideos;
+                    menuItem.GoToMenuID = KodiMenuIDs.ADDON_EXODUS_MENU;
                 }
                 else
                 {
-                    menuItem.GoToMenuID = (int)KodiMenuIDs.Menu.AddonItems;
+                    menuItem.GoToMenuID = KodiMenuIDs.ADDON_ITEMS_MENU;
                 }
             }
 
@@ -188,7 +188,7 @@ class AddonMenu : KodiFilesMenu
     {
         switch (id)
         {
-            case (int)KodiMenuIDs.Confirmation.AddToFavourites:
+            case KodiMenuIDs.Confirmation.AddToFavourites:
 
                 KodiSimplSharp.Methods.Addons addons = GetClient().Addons;
 

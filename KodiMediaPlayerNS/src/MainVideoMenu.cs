@@ -13,18 +13,18 @@ internal sealed class MainVideoMenu : KodiMenuBase
     public MainVideoMenu()
     {
         SetContext(new KodiMenuContext());
-        SetSelectedIndex((int) KodiMenuIDs.MenuType.ManagerLibraryAddOns);
+        SetSelectedIndex(KodiMenuIDs.VIDEOS_MENU);
         SetTitleProvider(() => ResourceManager.Translate("Videos"));
         SetSubtitle("");
         SetAdvancedEnabled(true);
 
         SetItems(new List<KodiMenuItem>()
         {
-            new KodiLanguageMenuItem {GoToMenuID = (int) KodiMenuIDs.MenuType.MyKodiMovies, Label = "Movies", SecondaryLabel = ""},
-            new KodiLanguageMenuItem {GoToMenuID = (int) KodiMenuIDs.MenuType.RecentlyAddedMovies, Label = "Recently added movies", SecondaryLabel = ""},
-            new KodiLanguageMenuItem {GoToMenuID = (int) KodiMenuIDs.MenuType.MyKodiTVShows, Label = "TV Shows", SecondaryLabel = ""},
-            new KodiLanguageMenuItem {GoToMenuID = (int) KodiMenuIDs.MenuType.RecentlyAddedEpisodes, Label = "Recently added episodes", SecondaryLabel = ""},
-            new KodiLanguageMenuItem {GoToMenuID = (int) KodiMenuIDs.MenuType.AddOnVideos, Label = "Video add-ons", SecondaryLabel = ""}
+            new KodiLanguageMenuItem {GoToMenuID = KodiMenuIDs.MOVIE_TITLE_MENU, Label = "Movies", SecondaryLabel = ""},
+            new KodiLanguageMenuItem {GoToMenuID = KodiMenuIDs.MOVIE_RECENT_MENU, Label = "Recently added movies", SecondaryLabel = ""},
+            new KodiLanguageMenuItem {GoToMenuID = KodiMenuIDs.TV_SHOW_MENU, Label = "TV Shows", SecondaryLabel = ""},
+            new KodiLanguageMenuItem {GoToMenuID = KodiMenuIDs.TV_EPISODES_RECENT_MENU, Label = "Recently added episodes", SecondaryLabel = ""},
+            new KodiLanguageMenuItem {GoToMenuID = KodiMenuIDs.ADDON_MENU, Label = "Video add-ons", SecondaryLabel = ""}
         });
     }
 

@@ -31,7 +31,7 @@ class MusicMenu : KodiMenuBase
     {
         SetTitleProvider(() => ResourceManager.Translate("Music"));
         SetSubtitle("");
-        SetSelectedIndex((int) KodiMenuIDs.Menu.Music);
+        SetSelectedIndex(KodiMenuIDs.MUSIC_MENU);
         SetItems(new System.Collections.Generic.List<KodiMenuItem>());
         SetContext(new md.KodiMenuContext());
         // The labels are stored untranslated. CloneContext and InheritFrom compare the selected
@@ -40,31 +40,31 @@ class MusicMenu : KodiMenuBase
         {
             new KodiLanguageMenuItem
             {
-                GoToMenuID = (int) KodiMenuIDs.Menu.Artists,
+                GoToMenuID = KodiMenuIDs.MUSIC_ARTIST_MENU,
                 Label = "Artists",
                 SecondaryLabel = ""
             },
             new KodiLanguageMenuItem
             {
-                GoToMenuID = (int) KodiMenuIDs.Menu.Albums,
+                GoToMenuID = KodiMenuIDs.MUSIC_ALBUM_MENU,
                 Label = "Albums",
                 SecondaryLabel = ""
             },
             new KodiLanguageMenuItem
             {
-                GoToMenuID = (int) KodiMenuIDs.Menu.Genres,
+                GoToMenuID = KodiMenuIDs.MUSIC_GENRE_MENU,
                 Label = "Genres",
                 SecondaryLabel = ""
             },
             new KodiLanguageMenuItem
             {
-                GoToMenuID = (int) KodiMenuIDs.Menu.Addons,
+                GoToMenuID = KodiMenuIDs.ADDON_MENU,
                 Label = "Add-ons",
                 SecondaryLabel = ""
             }, 
             new KodiLanguageMenuItem 
             {
-                GoToMenuID = (int) KodiMenuIDs.Menu.Playlists,
+                GoToMenuID = KodiMenuIDs.PLAYLISTS_MENU,
                 Label = "Playlists",
                 SecondaryLabel = ""
             }, 

@@ -47,14 +47,14 @@ internal sealed class SearchMenu : KodiMenuBase {
             if (movies.limits.total > 0) {
                 // A media type appears only when it has at least one match; a null response or a
                 // zero total adds nothing.
-                GetItems().Add(new KodiMenuItem { GoToMenuID = KodiMenuIDs.MenuIDs.Movies, Label = string.Format("{0} ({1})", this.ResourceManager.Translate("Movies"), movies.limits.total), SecondaryLabel = "" });
+                GetItems().Add(new KodiMenuItem { GoToMenuID = KodiMenuIDs.MOVIE_TITLE_MENU, Label = string.Format("{0} ({1})", this.ResourceManager.Translate("Movies"), movies.limits.total), SecondaryLabel = "" });
             }
         }
 
         KodiSimplSharp.Methods.VideoLibrary.GetTVShowsResponse tvshows = this.GetClient().VideoLibrary.GetTVShows(filter: filter);
         if (tvshows != null) {
             if (tvshows.limits.total > 0) {
-                GetItems().Add(new KodiMenuItem { GoToMenuID = KodiMenuIDs.MenuIDs.Endtertainment, Label = string.Format("{0} ({1})", this.ResourceManager.Translate("TV Shows"), tvshows.limits.total), SecondaryLabel = "" });
+                GetItems().Add(new KodiMenuItem { GoToMenuID = KodiMenuIDs.TV_SHOW_MENU, Label = string.Format("{0} ({1})", this.ResourceManager.Translate("TV Shows"), tvshows.limits.total), SecondaryLabel = "" });
             }
         }
 
@@ -64,7 +64,7 @@ internal sealed class SearchMenu : KodiMenuBase {
         KodiSimplSharp.Methods.VideoLibrary.GetEpisodesResponse episodes = this.GetClient().VideoLibrary.GetEpisodes(filter: filter);
         if (episodes != null) {
             if (episodes.limits.total > 0) {
-                GetItems().Add( new KodiMenuItem { GoToMenuID = KodiMenuIDs.MenuIDs.Episodes, Label = string.Format("{0} ({1})", this.ResourceManager.Translate("Episodes"), episodes.limits.total), SecondaryLabel = "" });
+                GetItems().Add( new KodiMenuItem { GoToMenuID = KodiMenuIDs.TV_EPISODE_MENU, Label = string.Format("{0} ({1})", this.ResourceManager.Translate("Episodes"), episodes.limits.total), SecondaryLabel = "" });
             }
         }
 
@@ -72,7 +72,7 @@ internal sealed class SearchMenu : KodiMenuBase {
         GetAlbumsResponse albums = this.GetClient().AudioLibrary.GetAlbums(filter: filter);
         if (albums != null) {
             if (albums.limits.total > 0) {
-                GetItems().Add(new KodiMenuItem { GoToMenuID = KodiMenuIDs.MenuIDs.Albums, Label = string.Format("{0} ({1})", this.ResourceManager.Translate("Albums"), albums.limits.total), SecondaryLabel = "" });
+                GetItems().Add(new KodiMenuItem { GoToMenuID = KodiMenuIDs.MUSIC_ALBUM_MENU, Label = string.Format("{0} ({1})", this.ResourceManager.Translate("Albums"), albums.limits.total), SecondaryLabel = "" });
             }
         }
 
@@ -80,7 +80,7 @@ internal sealed class SearchMenu : KodiMenuBase {
         GetArtistsResponse artists = this.GetClient().AudioLibrary.GetArtists(false, false, null, null, null, filter);
         if (artists != null) {
             if (artists.limits.total > 0) {
-                GetItems().Add(new KodiMenuItem { GoToMenuID = KodiMenuIDs.MenuIDs.Artists, Label = string.Format("{0} ({1})", this.ResourceManager.Translate("Artists"), artists.limits.total), SecondaryLabel = "" });
+                GetItems().Add(new KodiMenuItem { GoToMenuID = KodiMenuIDs.MUSIC_ARTIST_MENU, Label = string.Format("{0} ({1})", this.ResourceManager.Translate("Artists"), artists.limits.total), SecondaryLabel = "" });
             }
         }
 
@@ -88,14 +88,14 @@ internal sealed class SearchMenu : KodiMenuBase {
         GetSongsResponse songs = this.GetClient().AudioLibrary.GetSongs(filter: filter);
         if (songs != null) {
             if (songs.limits.total > 0) {
-                GetItems().Add(new KodiMenuItem { GoToMenuID = KodiMenuIDs.MenuIDs.Songs, Label = string.Format("{0} ({1})", this.ResourceManager.Translate("Songs"), songs.limits.total), SecondaryLabel = "" });
+                GetItems().Add(new KodiMenuItem { GoToMenuID = KodiMenuIDs.MUSIC_SONG_MENU, Label = string.Format("{0} ({1})", this.ResourceManager.Translate("Songs"), songs.limits.total), SecondaryLabel = "" });
             }
         }
 
         // The placeholder line is added only when every query returned nothing, so the menu is
         // never left empty.
         if (GetItems().Count == 0) {
-            GetItems().Add(new KodiMenuItem { GoToMenuID = KodiMenuIDs.MenuIDs.Nothing, Label = string.Format(this.ResourceManager.Translate("{0:s} not found"), $"'{GetContext().Contains}'"), SecondaryLabel = "" });
+            GetItems().Add(new KodiMenuItem { GoToMenuID = KodiMenuIDs.NO_MENU, Label = string.Format(this.ResourceManager.Translate("{0:s} not found"), $"'{GetContext().Contains}'"), SecondaryLabel = "" });
         }
 
         return true;

@@ -25,7 +25,7 @@ internal sealed class TvShowMenu : KodiMenuBase
     public TvShowMenu()
     {
         SetContext(new KodiMenuContext());
-        SetSelectedIndex((int)KodiMenuIDs.MenuType.MyKodiTVShows);
+        SetSelectedIndex(KodiMenuIDs.TV_SHOW_MENU);
         SetTitleProvider(() => ResourceManager.Translate("TV Shows"));
         SetSubtitle(String.Empty);
         SetSort(new KodiSimplSharp.List.Sort(true, KodiSimplSharp.List.Sort.methodEnum.SortByTitle,
@@ -69,7 +69,7 @@ internal sealed class TvShowMenu : KodiMenuBase
             }
             else
                 posterUrls.Add(null);
-            item.GoToMenuID = (int)KodiMenuIDs.MenuType.SeasonsOrSongs;
+            item.GoToMenuID = KodiMenuIDs.TV_SEASON_MENU;
             GetItems().Add(item);
         }
         if (String.IsNullOrEmpty(GetContext().Contains))

@@ -2,6 +2,8 @@ namespace KodiMediaPlayerNS
 {
 	public class KodiMenuIDs
     {
+        /// <summary>A row whose GoToMenuID is NO_MENU opens no menu.</summary>
+        public const int NO_MENU = 0;
         public const int MOVIE_TITLE_MENU = 1;
         public const int TV_SHOW_MENU = 2;
         public const int TV_SEASON_MENU = 3;
@@ -59,43 +61,6 @@ namespace KodiMediaPlayerNS
             /// <summary>No list-item popup open: the answer goes to OnItemSelected, as the advanced popup's does.</summary>
             None = AdvancedSettings
 
-        }
-
-        /// <summary>Menu IDs under the names the menus use.</summary>
-        public static class Menu
-        {
-            public const int Music = MUSIC_MENU;
-            public const int Artists = MUSIC_ARTIST_MENU;
-            public const int Albums = MUSIC_ALBUM_MENU;
-            public const int Genres = MUSIC_GENRE_MENU;
-            public const int Addons = ADDON_MENU;
-            public const int Playlists = PLAYLISTS_MENU;
-            public const int AddonItems = ADDON_ITEMS_MENU;
-            public const int AddonsMusic = ADDON_SPOTIFY_MENU;
-            public const int AddonsVideos = ADDON_EXODUS_MENU;
-        }
-
-        public static class MenuType
-        {
-            public const int ManagerLibraryAddOns = VIDEOS_MENU;
-            public const int MyKodiMovies = MOVIE_TITLE_MENU;
-            public const int RecentlyAddedMovies = MOVIE_RECENT_MENU;
-            public const int MyKodiTVShows = TV_SHOW_MENU;
-            public const int RecentlyAddedEpisodes = TV_EPISODES_RECENT_MENU;
-            public const int AddOnVideos = ADDON_MENU;
-            public const int SeasonsOrSongs = TV_SEASON_MENU;
-        }
-
-        /// <summary>Targets of the search result rows; Nothing (0) opens no menu.</summary>
-        public static class MenuIDs
-        {
-            public const int Movies = MOVIE_TITLE_MENU;
-            public const int Endtertainment = TV_SHOW_MENU;
-            public const int Episodes = TV_EPISODE_MENU;
-            public const int Albums = MUSIC_ALBUM_MENU;
-            public const int Artists = MUSIC_ARTIST_MENU;
-            public const int Songs = MUSIC_SONG_MENU;
-            public const int Nothing = 0;
         }
 
         /// <summary>Rows of the list-item popups, counted from 1.</summary>
