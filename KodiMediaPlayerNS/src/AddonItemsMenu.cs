@@ -26,7 +26,7 @@ class AddonItemsMenu : AddonMenu
     public AddonItemsMenu() : base()
     {
         SetTitle("ADDON ITEMS");
-        SetSelectedIndex(KodiMenuIDs.ADDON_ITEMS_MENU);
+        SetMenuID(KodiMenuIDs.ADDON_ITEMS_MENU);
     }
 
     public override bool Load()

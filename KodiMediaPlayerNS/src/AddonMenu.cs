@@ -25,7 +25,7 @@ class AddonMenu : KodiFilesMenu
     public AddonMenu()
     {
         SetTitleProvider(() => ResourceManager.Translate("Add-ons"));
-        SetSelectedIndex(KodiMenuIDs.ADDON_MENU);
+        SetMenuID(KodiMenuIDs.ADDON_MENU);
     }
 
     /// <summary>

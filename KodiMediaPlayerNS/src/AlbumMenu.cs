@@ -21,7 +21,7 @@ internal class AlbumMenu : MusicMenu
 	public AlbumMenu(KodiSimplSharp.Player.Repeat repeat)
 	{
 		RepeatMode = repeat;
-		SetSelectedIndex(6);
+		SetMenuID(KodiMenuIDs.MUSIC_ALBUM_MENU);
 
 		this.SetTitleProvider(() => ResourceManager.Translate("Albums"));
 
@@ -30,7 +30,7 @@ internal class AlbumMenu : MusicMenu
 
 	public AlbumMenu()
 	{
-		SetSelectedIndex(6);
+		SetMenuID(KodiMenuIDs.MUSIC_ALBUM_MENU);
 
 		this.SetTitleProvider(() => ResourceManager.Translate("Albums"));
 
@@ -300,7 +300,7 @@ internal sealed class ArtistAlbumMenu : AlbumMenu
 		RepeatMode = repeat;
 		this.SetTitle("");
 
-		this.SetSelectedIndex(9);
+		this.SetMenuID(KodiMenuIDs.MUSIC_ARTIST_ALBUM_MENU);
 		base.GetTitle();
 	}
 
@@ -309,7 +309,7 @@ internal sealed class ArtistAlbumMenu : AlbumMenu
 	{
 		this.SetTitle("");
 
-		this.SetSelectedIndex(9);
+		this.SetMenuID(KodiMenuIDs.MUSIC_ARTIST_ALBUM_MENU);
 		base.GetTitle();
 	}
 

@@ -13,14 +13,14 @@ internal sealed class AlbumsMenu : AlbumMenu
 	{
 		base.RepeatMode = repeat;
 		this.SetTitleProvider(() => this.GetTitleText());
-		base.SetSelectedIndex(11);
+		base.SetMenuID(KodiMenuIDs.MUSIC_GENRE_ALBUM_MENU);
 		base.GetTitle();
 	}
 
 	public AlbumsMenu()
 	{
 		this.SetTitleProvider(() => this.GetDefaultTitleText());
-		base.SetSelectedIndex(11);
+		base.SetMenuID(KodiMenuIDs.MUSIC_GENRE_ALBUM_MENU);
 		base.GetTitle();
 	}
 

@@ -24,7 +24,7 @@ internal sealed class ArtistMenu : MusicMenu
 		this.SetTitleProvider(() => ResourceManager.Translate("Artists"));
 
 		this.SetSubtitle("");
-		SetSelectedIndex(5);
+		SetMenuID(KodiMenuIDs.MUSIC_ARTIST_MENU);
 		SetItems(new System.Collections.Generic.List<KodiMenuItem>());
 		SetPlayAllEnabled(true);
 

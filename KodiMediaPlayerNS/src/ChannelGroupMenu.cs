@@ -21,7 +21,7 @@ internal sealed class ChannelGroupMenu : KodiMenuBase
 		this.SetTitle(string.Format("{0} - GROUPS", ResourceManager.Translate("TV")));
 
 		this.SetSubtitle("");
-		SetSelectedIndex(26);
+		SetMenuID(KodiMenuIDs.CHANNEL_GROUPS_MENU);
 
 		this.SetSort(new Sort(true, Sort.methodEnum.LABEL, Sort.orderEnum.ASCENDING));
 	}

@@ -29,7 +29,7 @@ internal sealed class ChannelMenu : KodiMenuBase
 		this.SetTitleProvider(() => ResourceManager.Translate("TV"));
 
 		this.SetSubtitle("");
-		this.SetSelectedIndex(25);
+		this.SetMenuID(KodiMenuIDs.CHANNEL_MENU);
 
 		this.SetSort(new Sort(true, Sort.methodEnum.LABEL, Sort.orderEnum.ASCENDING));
 	}

@@ -17,7 +17,7 @@ internal sealed class FavouritesMenu : KodiMenuBase
 		this.SetContext(new KodiMediaPlayerNS.Menus.Data.KodiMenuContext());
 		this.SetTitleProvider(() => this.GetMenuTitle());
 		base.SetSubtitle("");
-		base.SetSelectedIndex(30);
+		base.SetMenuID(KodiMenuIDs.FAVORITES_MENU);
 		this.SetSort(new KodiSimplSharp.List.Sort(true, KodiSimplSharp.List.Sort.methodEnum.title, KodiSimplSharp.List.Sort.orderEnum.ascending));
 	}
 

@@ -18,7 +18,7 @@ internal class GenreMenu : MusicMenu
     {
         SetTitleProvider(() => ResourceManager.Translate("Genres"));
         SetSubtitle("");
-        SetSelectedIndex(8);
+        SetMenuID(KodiMenuIDs.MUSIC_GENRE_MENU);
         SetPlayAllEnabled(true);
         SetSort(new Sort(true, Sort.methodEnum.genre, Sort.orderEnum.ascending));
     }

@@ -21,7 +21,7 @@ internal sealed class HomeMenu : KodiMenuBase
 		{
 			menuOptions = 2014;
 		}
-		base.SetSelectedIndex(20);
+		base.SetMenuID(KodiMenuIDs.HOME_MENU);
 		this.SetTitleProvider(() => this.GetMenuTitle());
 		this.SetSubtitle("");
 		this.SetLoaded(true);

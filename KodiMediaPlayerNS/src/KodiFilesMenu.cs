@@ -61,8 +61,7 @@ internal class KodiFilesMenu : KodiLabeledMenu
         this.SetContext(new KodiMenuContext());
         this.SetTitleProvider(this.FilesTitle);
         this.SetSubtitle(string.Empty);
-        // The files menu id is stored as the selected index here.
-        this.SetSelectedIndex(FilesMenuId);
+        this.SetMenuID(FilesMenuId);
         this.SetSort(new Sort(true, Sort.methodEnum.label, Sort.orderEnum.ascending));
     }
 

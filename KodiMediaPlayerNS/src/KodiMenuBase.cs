@@ -37,7 +37,7 @@ internal abstract class KodiMenuBase
 
     private KodiMenuItem selectedItem;
 
-    private int selectedIndex;
+    private int menuID;
 
     private int pageNumber;
 
@@ -175,14 +175,14 @@ internal abstract class KodiMenuBase
         this.selectedItem = value;
     }
 
-    public int GetSelectedIndex()
+    public int GetMenuID()
     {
-        return this.selectedIndex;
+        return this.menuID;
     }
 
-    public void SetSelectedIndex(int value)
+    public void SetMenuID(int value)
     {
-        this.selectedIndex = value;
+        this.menuID = value;
     }
 
     public int GetPageNumber()

@@ -7,6 +7,6 @@ internal sealed class KodiMusicVideoGenreSearchMenu : GenreMenu
 {
     public KodiMusicVideoGenreSearchMenu()
     {
-        SetSelectedIndex(KodiMenuIDs.SEARCH_MOVIE_RESULTS_MENU);
+        SetMenuID(KodiMenuIDs.SEARCH_MOVIE_RESULTS_MENU);
     }
 }

@@ -26,8 +26,7 @@ internal sealed class KodiTvShowSeasonsMenu : KodiMenuBase
         string title = "";
         SetTitle(title);
         SetSubtitle("");
-        // Starts with the fourth entry selected; list indices are zero-based.
-        SetSelectedIndex(3);
+        SetMenuID(KodiMenuIDs.TV_SEASON_MENU);
         SetSort(new Sort(true, KodiSimplSharp.List.Sort.methodEnum.label, KodiSimplSharp.List.Sort.orderEnum.ascending));
     }
     public override bool Load()

@@ -13,7 +13,7 @@ internal sealed class MainVideoMenu : KodiMenuBase
     public MainVideoMenu()
     {
         SetContext(new KodiMenuContext());
-        SetSelectedIndex(KodiMenuIDs.VIDEOS_MENU);
+        SetMenuID(KodiMenuIDs.VIDEOS_MENU);
         SetTitleProvider(() => ResourceManager.Translate("Videos"));
         SetSubtitle("");
         SetAdvancedEnabled(true);

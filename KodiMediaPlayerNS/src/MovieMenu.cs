@@ -35,7 +35,7 @@ internal class MovieMenu : KodiMenuBase
 
         SetSubtitle("");
 
-        SetSelectedIndex(1);
+        SetMenuID(KodiMenuIDs.MOVIE_TITLE_MENU);
         SetAdvancedEnabled(true);
         
         SetSort(new Sort(true, Sort.methodEnum.title, Sort.orderEnum.ascending));

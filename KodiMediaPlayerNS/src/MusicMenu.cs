@@ -31,7 +31,7 @@ class MusicMenu : KodiMenuBase
     {
         SetTitleProvider(() => ResourceManager.Translate("Music"));
         SetSubtitle("");
-        SetSelectedIndex(KodiMenuIDs.MUSIC_MENU);
+        SetMenuID(KodiMenuIDs.MUSIC_MENU);
         SetItems(new System.Collections.Generic.List<KodiMenuItem>());
         SetContext(new md.KodiMenuContext());
         // The labels are stored untranslated. CloneContext and InheritFrom compare the selected

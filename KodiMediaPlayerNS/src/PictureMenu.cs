@@ -24,7 +24,7 @@ internal sealed class PictureMenu : KodiLabeledMenu
         SetContext(new KodiMenuContext());
         SetTitleProvider(() => ResourceManager.Translate("Pictures"));
         SetSubtitle("");
-        SetSelectedIndex(22);
+        SetMenuID(KodiMenuIDs.PICTURE_MENU);
         SetPlayAllEnabled(true);
         SetSort(new Sort(true, Sort.methodEnum.label, Sort.orderEnum.ascending));
     }

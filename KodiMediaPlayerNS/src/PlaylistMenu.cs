@@ -18,7 +18,7 @@ internal sealed class PlaylistMenu : KodiFilesMenu
     {
         SetTitleProvider(() => ResourceManager.Translate("Playlists"));
         SetSubtitle("");
-        SetSelectedIndex(29);
+        SetMenuID(KodiMenuIDs.PLAYLISTS_MENU);
     }
 
     protected override void BuildMenuItems()

@@ -22,7 +22,7 @@ internal sealed class RecentEpisodesMenu : SeasonEpisodesMenu
 		this.SetContext(new KodiMenuContext());
 		this.SetTitleProvider(() => this.ResourceManager.Translate("Recently added episodes"));
 		this.SetSubtitle("");
-		this.SetSelectedIndex(13);
+		this.SetMenuID(KodiMenuIDs.TV_EPISODES_RECENT_MENU);
 		this.SetPlayAllEnabled(true);
 		this.SetSort(new Sort(true, Sort.methodEnum.dateadded, Sort.orderEnum.descending));
 	}

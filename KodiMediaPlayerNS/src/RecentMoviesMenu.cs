@@ -16,7 +16,7 @@ internal sealed class RecentMoviesMenu : MovieMenu
 		this.SetContext(new KodiMenuContext());
 		this.SetTitleProvider(() => this.ResourceManager.Translate("Recently added movies"));
 		this.SetSubtitle("");
-		this.SetSelectedIndex(12);
+		this.SetMenuID(KodiMenuIDs.MOVIE_RECENT_MENU);
 		this.SetAdvancedEnabled(true);
 		this.SetSort(new Sort(true, Sort.methodEnum.dateadded, Sort.orderEnum.descending));
 	}

@@ -25,7 +25,7 @@ using Crestron.SimplSharp;
 internal sealed class SearchMenu : KodiMenuBase {
     public SearchMenu() {
         SetContext(new KodiMenuContext());
-        SetSelectedIndex(31);
+        SetMenuID(KodiMenuIDs.SEARCH_MENU);
 
         SetTitleProvider(() => this.ResourceManager.Translate("Search"));
         SetSubtitle("");

@@ -18,7 +18,7 @@ internal class SeasonEpisodesMenu : KodiMenuBase
 		this.SetContext(new KodiMenuContext());
 		this.SetTitle("");
 		this.SetSubtitle("");
-		this.SetSelectedIndex(4);
+		this.SetMenuID(KodiMenuIDs.TV_EPISODE_MENU);
 		this.SetPlayAllEnabled(true);
 		this.SetSort(new Sort(true, Sort.methodEnum.episode, Sort.orderEnum.ascending));
 	}

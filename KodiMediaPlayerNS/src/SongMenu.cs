@@ -47,7 +47,7 @@ internal sealed class SongMenu : MusicMenu {
     private void Init() {
         SetTitle("");
         SetSubtitle("");
-        base.SetSelectedIndex(7);
+        base.SetMenuID(KodiMenuIDs.MUSIC_SONG_MENU);
         SetPlayAllEnabled(true);
         SetSort(new Sort(true, Sort.methodEnum.track, Sort.orderEnum.ascending));
     }

@@ -25,7 +25,7 @@ internal sealed class TvShowMenu : KodiMenuBase
     public TvShowMenu()
     {
         SetContext(new KodiMenuContext());
-        SetSelectedIndex(KodiMenuIDs.TV_SHOW_MENU);
+        SetMenuID(KodiMenuIDs.TV_SHOW_MENU);
         SetTitleProvider(() => ResourceManager.Translate("TV Shows"));
         SetSubtitle(String.Empty);
         SetSort(new KodiSimplSharp.List.Sort(true, KodiSimplSharp.List.Sort.methodEnum.SortByTitle,

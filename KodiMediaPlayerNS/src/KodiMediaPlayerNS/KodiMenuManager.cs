@@ -608,7 +608,7 @@ namespace KodiMediaPlayerNS
 
             // In these menus an item with a resume point opens the resume options instead of
             // playing straight away.
-            switch (currentMenu.GetSelectedIndex())
+            switch (currentMenu.GetMenuID())
             {
                 case 4:
                 case 12:
