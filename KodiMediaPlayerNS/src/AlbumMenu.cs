@@ -86,7 +86,7 @@ internal class AlbumMenu : MusicMenu
 			menuItemToAdd.SecondaryLabel = "(" + album.year.ToString() + ")";
 			menuItemToAdd.icon = ThumbnailGenerator.DecodeThumbnailUri(album.thumbnail);
 
-			menuItemToAdd.GoToMenuID = 7;
+			menuItemToAdd.GoToMenuID = KodiMenuIDs.MUSIC_SONG_MENU;
 
 			var item = menuItemToAdd;
 			GetItems().Add(item);
@@ -337,7 +337,7 @@ internal sealed class ArtistAlbumMenu : AlbumMenu
 				// filter.
 				artistMenuItem.ID = 0;
 				artistMenuItem.Label = String.Format("{0} {1}", ResourceManager.Translate("All"), ResourceManager.Translate("Songs"));
-				artistMenuItem.GoToMenuID = 7;
+				artistMenuItem.GoToMenuID = KodiMenuIDs.MUSIC_SONG_MENU;
 
 				GetItems().Add(artistMenuItem);
 			}
@@ -350,7 +350,7 @@ internal sealed class ArtistAlbumMenu : AlbumMenu
 				menuItemToAdd.SecondaryLabel = "(" + album.year.ToString() + ")";
 				menuItemToAdd.icon = ThumbnailGenerator.DecodeThumbnailUri(album.thumbnail);
 
-				menuItemToAdd.GoToMenuID = 7;
+				menuItemToAdd.GoToMenuID = KodiMenuIDs.MUSIC_SONG_MENU;
 
 				var item = menuItemToAdd;
 				GetItems().Add(item);

@@ -62,7 +62,7 @@ internal sealed class ArtistMenu : MusicMenu
 			menuItemToAdd.Label = artist.label;
 			menuItemToAdd.icon = ThumbnailGenerator.DecodeThumbnailUri(artist.thumbnail);
 
-			menuItemToAdd.GoToMenuID = 9;
+			menuItemToAdd.GoToMenuID = KodiMenuIDs.MUSIC_ARTIST_ALBUM_MENU;
 
 			var item = menuItemToAdd;
 			GetItems().Add(item);

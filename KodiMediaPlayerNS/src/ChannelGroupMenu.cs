@@ -53,7 +53,7 @@ internal sealed class ChannelGroupMenu : KodiMenuBase
 				menuItemToAdd = new KodiMenuItem();
 				menuItemToAdd.ID = directory.channelgroupid;
 				menuItemToAdd.Label = directory.label;
-				menuItemToAdd.GoToMenuID = 25;
+				menuItemToAdd.GoToMenuID = KodiMenuIDs.CHANNEL_MENU;
 
 				GetItems().Add(menuItemToAdd);
 			}

@@ -44,7 +44,7 @@ internal class GenreMenu : MusicMenu
             {
                 ID = g.genreid,
                 Label = g.label,
-                GoToMenuID = 11,
+                GoToMenuID = KodiMenuIDs.MUSIC_GENRE_ALBUM_MENU,
             });
         }
 

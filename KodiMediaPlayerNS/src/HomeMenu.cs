@@ -33,7 +33,7 @@ internal sealed class HomeMenu : KodiMenuBase
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
-				GoToMenuID = 1,
+				GoToMenuID = KodiMenuIDs.MOVIE_TITLE_MENU,
 				Label = "Movies",
 				SecondaryLabel = ""
 			});
@@ -42,7 +42,7 @@ internal sealed class HomeMenu : KodiMenuBase
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
-				GoToMenuID = 12,
+				GoToMenuID = KodiMenuIDs.MOVIE_RECENT_MENU,
 				Label = "Recently added movies",
 				SecondaryLabel = ""
 			});
@@ -51,7 +51,7 @@ internal sealed class HomeMenu : KodiMenuBase
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
-				GoToMenuID = 2,
+				GoToMenuID = KodiMenuIDs.TV_SHOW_MENU,
 				Label = "TV shows",
 				SecondaryLabel = ""
 			});
@@ -60,7 +60,7 @@ internal sealed class HomeMenu : KodiMenuBase
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
-				GoToMenuID = 13,
+				GoToMenuID = KodiMenuIDs.TV_EPISODES_RECENT_MENU,
 				Label = "Recently added episodes",
 				SecondaryLabel = ""
 			});
@@ -69,7 +69,7 @@ internal sealed class HomeMenu : KodiMenuBase
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
-				GoToMenuID = 21,
+				GoToMenuID = KodiMenuIDs.MUSIC_MENU,
 				Label = "Music",
 				SecondaryLabel = ""
 			});
@@ -78,7 +78,7 @@ internal sealed class HomeMenu : KodiMenuBase
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
-				GoToMenuID = 25,
+				GoToMenuID = KodiMenuIDs.CHANNEL_MENU,
 				Label = "TV",
 				SecondaryLabel = ""
 			});
@@ -88,7 +88,7 @@ internal sealed class HomeMenu : KodiMenuBase
 		{
 			this.GetItems().Add(new KodiMenuItem
 			{
-				GoToMenuID = 26,
+				GoToMenuID = KodiMenuIDs.CHANNEL_GROUPS_MENU,
 				Label = "TV - Groups",
 				SecondaryLabel = ""
 			});
@@ -97,7 +97,7 @@ internal sealed class HomeMenu : KodiMenuBase
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
-				GoToMenuID = 22,
+				GoToMenuID = KodiMenuIDs.PICTURE_MENU,
 				Label = "Pictures",
 				SecondaryLabel = ""
 			});
@@ -106,7 +106,7 @@ internal sealed class HomeMenu : KodiMenuBase
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
-				GoToMenuID = 23,
+				GoToMenuID = KodiMenuIDs.ADDON_MENU,
 				Label = "Video add-ons",
 				SecondaryLabel = ""
 			});
@@ -116,7 +116,7 @@ internal sealed class HomeMenu : KodiMenuBase
 			// All three file entries go to the same menu; CloneContext tells them apart by their
 			// translated labels.
 			kodiMenuItem = new KodiMenuItem();
-			kodiMenuItem.GoToMenuID = 27;
+			kodiMenuItem.GoToMenuID = KodiMenuIDs.FILES_MENU;
 			// The label is built by joining translations; string.Format with no arguments only
 			// checks the braces, so a translation containing a brace would throw.
 			kodiMenuItem.Label = string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Videos"), new object[0]);
@@ -126,7 +126,7 @@ internal sealed class HomeMenu : KodiMenuBase
 		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Files_Audio))
 		{
 			kodiMenuItem = new KodiMenuItem();
-			kodiMenuItem.GoToMenuID = 27;
+			kodiMenuItem.GoToMenuID = KodiMenuIDs.FILES_MENU;
 			kodiMenuItem.Label = string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Music"), new object[0]);
 			kodiMenuItem.SecondaryLabel = "";
 			this.GetItems().Add(kodiMenuItem);
@@ -134,7 +134,7 @@ internal sealed class HomeMenu : KodiMenuBase
 		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Files_Pictures))
 		{
 			kodiMenuItem = new KodiMenuItem();
-			kodiMenuItem.GoToMenuID = 27;
+			kodiMenuItem.GoToMenuID = KodiMenuIDs.FILES_MENU;
 			kodiMenuItem.Label = string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Pictures"), new object[0]);
 			kodiMenuItem.SecondaryLabel = "";
 			this.GetItems().Add(kodiMenuItem);

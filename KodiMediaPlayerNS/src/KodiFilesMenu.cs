@@ -20,11 +20,8 @@ internal class KodiFilesMenu : KodiLabeledMenu
 {
     #region Fields
 
-    private const int FilesMenuId = 27;
 
-    private const int ControlsMenuId = 20;
 
-    private const int NoMenuId = 0;
 
     /// <summary>
     /// true if only the selected item is played
@@ -61,7 +58,7 @@ internal class KodiFilesMenu : KodiLabeledMenu
         this.SetContext(new KodiMenuContext());
         this.SetTitleProvider(this.FilesTitle);
         this.SetSubtitle(string.Empty);
-        this.SetMenuID(FilesMenuId);
+        this.SetMenuID(KodiMenuIDs.FILES_MENU);
         this.SetSort(new Sort(true, Sort.methodEnum.label, Sort.orderEnum.ascending));
     }
 
@@ -98,7 +95,7 @@ internal class KodiFilesMenu : KodiLabeledMenu
                 newMenuItem.File = source.file;
                 newMenuItem.icon = @"\images\source.png";
                 // Each source opens another files menu when selected.
-                newMenuItem.GoToMenuID = FilesMenuId;
+                newMenuItem.GoToMenuID = KodiMenuIDs.FILES_MENU;
 
                 this.GetItems().Add(newMenuItem);
                 this.Thumbnails.Add(null);
@@ -120,7 +117,7 @@ internal class KodiFilesMenu : KodiLabeledMenu
                 var emptyFileItem = new KodiMenuItem();
                 emptyFileItem.Label = "<Empty Directory>";
                 emptyFileItem.File = this.GetContext().Label;
-                emptyFileItem.GoToMenuID = FilesMenuId;
+                emptyFileItem.GoToMenuID = KodiMenuIDs.FILES_MENU;
 
                 // Reset Current Entries
                 this.SetItems(new List<KodiMenuItem>());
@@ -156,7 +153,7 @@ internal class KodiFilesMenu : KodiLabeledMenu
             if (fileitem.filetype == filetypeEnum.directory)
             {
                 newMenuItem.Label = fileitem.label;
-                newMenuItem.GoToMenuID = FilesMenuId;
+                newMenuItem.GoToMenuID = KodiMenuIDs.FILES_MENU;
                 // A null entry is added for directories to keep Thumbnails aligned with the item
                 // indexes.
                 this.Thumbnails.Add(null);
@@ -203,11 +200,11 @@ internal class KodiFilesMenu : KodiLabeledMenu
                 {
                     List<Item> playItems = new List<Item>();
                     // Directory rows are not queued, so each one above row i moves the start back.
-                    int position = i - this.GetItems().Take(i).Count(row => row.GoToMenuID == FilesMenuId);
+                    int position = i - this.GetItems().Take(i).Count(row => row.GoToMenuID == KodiMenuIDs.FILES_MENU);
 
                     foreach (var item in this.GetItems())
                     {
-                        if (item.GoToMenuID == FilesMenuId)
+                        if (item.GoToMenuID == KodiMenuIDs.FILES_MENU)
                             continue;
                         var fileItem = new FileItem(item.File);
                         playItems.Add(fileItem);
@@ -316,7 +313,7 @@ internal class KodiFilesMenu : KodiLabeledMenu
         // Reset the current menu item list
         this.SetItems(new List<KodiMenuItem>());
 
-        var noMediaItems = new KodiMenuItem { GoToMenuID = ControlsMenuId, Label = this.ResourceManager.Translate("No results found"), SecondaryLabel = string.Empty };
+        var noMediaItems = new KodiMenuItem { GoToMenuID = KodiMenuIDs.HOME_MENU, Label = this.ResourceManager.Translate("No results found"), SecondaryLabel = string.Empty };
         this.GetItems().Add(noMediaItems);
     }
 
@@ -345,7 +342,7 @@ internal class KodiFilesMenu : KodiLabeledMenu
                 var mediaItem = this.GetItems()[intlist];
                 // Items with no target menu are files and become media favourites; items that open
                 // a menu are added as window favourites for the matching window.
-                if (mediaItem.GoToMenuID == NoMenuId)
+                if (mediaItem.GoToMenuID == KodiMenuIDs.NO_MENU)
                 {
                     this.GetClient().Favourites.AddMediaFavourite(mediaItem.Label, mediaItem.File, this.Thumbnails[intlist]);
                 }

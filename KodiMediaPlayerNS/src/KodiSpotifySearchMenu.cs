@@ -320,7 +320,7 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
             {
                 // Folder entries open menu 40, so selecting one browses into it instead of
                 // playing.
-                item.GoToMenuID = 40;
+                item.GoToMenuID = KodiMenuIDs.ADDON_SPOTIFY_MENU;
             }
 
             GetItems().Add(item);

@@ -60,7 +60,7 @@ internal sealed class KodiTvShowSeasonsMenu : KodiMenuBase
                         artworkUrls.Add((string)null);
                     }
 
-                    item.GoToMenuID = 4;
+                    item.GoToMenuID = KodiMenuIDs.TV_EPISODE_MENU;
                     GetItems().Add(item);
                 }
             }

@@ -55,11 +55,11 @@ internal sealed class PictureMenu : KodiLabeledMenu
                     // one level deeper.
                     if(s.file.StartsWith("addons"))
                     {
-                        item.GoToMenuID = 23;
+                        item.GoToMenuID = KodiMenuIDs.ADDON_MENU;
                     }
                     else
                     {
-                        item.GoToMenuID = 22;
+                        item.GoToMenuID = KodiMenuIDs.PICTURE_MENU;
                     }
 
                     GetItems().Add(item);
@@ -76,7 +76,7 @@ internal sealed class PictureMenu : KodiLabeledMenu
                     var item = new KodiMenuItem();
                     item.Label = "<Empty Directory>";
                     item.File = GetContext().Label;
-                    item.GoToMenuID = 22;
+                    item.GoToMenuID = KodiMenuIDs.PICTURE_MENU;
                     SetItems(new List<KodiMenuItem>());
                     GetItems().Add(item);
                 }
@@ -95,7 +95,7 @@ internal sealed class PictureMenu : KodiLabeledMenu
                          * If it's a file set information related to the file. */
                         if (file.filetype == filetypeEnum.directory)
                         {
-                            item.GoToMenuID = 22;
+                            item.GoToMenuID = KodiMenuIDs.PICTURE_MENU;
                         }
                         else
                         {

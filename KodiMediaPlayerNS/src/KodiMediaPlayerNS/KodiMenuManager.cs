@@ -103,7 +103,7 @@ namespace KodiMediaPlayerNS
                 if (_HomeMenuID == 0)
                 {
                     CrestronConsole.PrintLine("HomeMenuID not set");
-                    _HomeMenuID = 20;
+                    _HomeMenuID = KodiMenuIDs.HOME_MENU;
                 }
 
                 return _HomeMenuID;
@@ -115,14 +115,14 @@ namespace KodiMediaPlayerNS
                 switch (value)
                 {
                     case 1:
-                        _HomeMenuID = 1;
+                        _HomeMenuID = KodiMenuIDs.MOVIE_TITLE_MENU;
                         break;
                     case 2: // go to 21 - Music -> Video -> Pictures. Music is default player when 2 is selected.
-                        _HomeMenuID = 21;
+                        _HomeMenuID = KodiMenuIDs.MUSIC_MENU;
                         break;
                     case 0: //fall through to case 20 for default Home Menu (20)
                     default: // go to 20 - Video -> Music -> Pictures
-                        _HomeMenuID = 20;
+                        _HomeMenuID = KodiMenuIDs.HOME_MENU;
                         break;
                 }
             }
@@ -287,36 +287,36 @@ namespace KodiMediaPlayerNS
             // Keys are the menu IDs used by GoToMenuID, menu_stack and the ID checks in Back,
             // GetData and ActionSelectItem. Duplicate keys would throw here.
             menu_holder = new Dictionary<int, KodiMenuBase>();
-			menu_holder.Add(20, new HomeMenu(enabledHomeItems));
-            menu_holder.Add(21,new MusicMenu());
-            menu_holder.Add(1, new MovieMenu());
-			menu_holder.Add(5, new ArtistMenu());
-			menu_holder.Add(6, new AlbumMenu(ParentClass.Settings.RepeatPlaylist));
-            menu_holder.Add(8, new GenreMenu());
-            menu_holder.Add(9, new ArtistAlbumMenu(ParentClass.Settings.RepeatPlaylist));
-            menu_holder.Add(11, new AlbumsMenu(ParentClass.Settings.RepeatPlaylist)); 
-            menu_holder.Add(7, new SongMenu(ParentClass.Settings.RepeatPlaylist));
-			menu_holder.Add(2, new TvShowMenu());
-			menu_holder.Add(3, new KodiTvShowSeasonsMenu());
-			menu_holder.Add(4, new SeasonEpisodesMenu());
-			menu_holder.Add(25, new  ChannelMenu());
-			menu_holder.Add(26, new ChannelGroupMenu());
-            menu_holder.Add(22, new PictureMenu());
-            menu_holder.Add(27, new KodiFilesMenu(ParentClass.Settings.JustPlayOneFile, ParentClass.Settings.RepeatPlaylist));
-			menu_holder.Add(28, new MainVideoMenu());
-            menu_holder.Add(12, new RecentMoviesMenu());
-            menu_holder.Add(13, new RecentEpisodesMenu());
-            menu_holder.Add(23, new AddonMenu());
-            menu_holder.Add(24, new AddonItemsMenu());
-            menu_holder.Add(29, new PlaylistMenu());
-            menu_holder.Add(40, new KodiSpotifySearchMenu());
+			menu_holder.Add(KodiMenuIDs.HOME_MENU, new HomeMenu(enabledHomeItems));
+            menu_holder.Add(KodiMenuIDs.MUSIC_MENU, new MusicMenu());
+            menu_holder.Add(KodiMenuIDs.MOVIE_TITLE_MENU, new MovieMenu());
+			menu_holder.Add(KodiMenuIDs.MUSIC_ARTIST_MENU, new ArtistMenu());
+			menu_holder.Add(KodiMenuIDs.MUSIC_ALBUM_MENU, new AlbumMenu(ParentClass.Settings.RepeatPlaylist));
+            menu_holder.Add(KodiMenuIDs.MUSIC_GENRE_MENU, new GenreMenu());
+            menu_holder.Add(KodiMenuIDs.MUSIC_ARTIST_ALBUM_MENU, new ArtistAlbumMenu(ParentClass.Settings.RepeatPlaylist));
+            menu_holder.Add(KodiMenuIDs.MUSIC_GENRE_ALBUM_MENU, new AlbumsMenu(ParentClass.Settings.RepeatPlaylist)); 
+            menu_holder.Add(KodiMenuIDs.MUSIC_SONG_MENU, new SongMenu(ParentClass.Settings.RepeatPlaylist));
+			menu_holder.Add(KodiMenuIDs.TV_SHOW_MENU, new TvShowMenu());
+			menu_holder.Add(KodiMenuIDs.TV_SEASON_MENU, new KodiTvShowSeasonsMenu());
+			menu_holder.Add(KodiMenuIDs.TV_EPISODE_MENU, new SeasonEpisodesMenu());
+			menu_holder.Add(KodiMenuIDs.CHANNEL_MENU, new  ChannelMenu());
+			menu_holder.Add(KodiMenuIDs.CHANNEL_GROUPS_MENU, new ChannelGroupMenu());
+            menu_holder.Add(KodiMenuIDs.PICTURE_MENU, new PictureMenu());
+            menu_holder.Add(KodiMenuIDs.FILES_MENU, new KodiFilesMenu(ParentClass.Settings.JustPlayOneFile, ParentClass.Settings.RepeatPlaylist));
+			menu_holder.Add(KodiMenuIDs.VIDEOS_MENU, new MainVideoMenu());
+            menu_holder.Add(KodiMenuIDs.MOVIE_RECENT_MENU, new RecentMoviesMenu());
+            menu_holder.Add(KodiMenuIDs.TV_EPISODES_RECENT_MENU, new RecentEpisodesMenu());
+            menu_holder.Add(KodiMenuIDs.ADDON_MENU, new AddonMenu());
+            menu_holder.Add(KodiMenuIDs.ADDON_ITEMS_MENU, new AddonItemsMenu());
+            menu_holder.Add(KodiMenuIDs.PLAYLISTS_MENU, new PlaylistMenu());
+            menu_holder.Add(KodiMenuIDs.ADDON_SPOTIFY_MENU, new KodiSpotifySearchMenu());
             // Only this menu reports its own list changes, and they are forwarded to panels as a
             // full list update.
-            menu_holder[40].AddChangedHandler(new EventHandler<EventArgs>(this.SetupMenu_NotifyUpdate));
-            menu_holder.Add(30, new FavouritesMenu());
-            menu_holder.Add(31, new SearchMenu());
-            menu_holder.Add(32, new KodiMusicVideoGenreSearchMenu());
-            menu_holder.Add(41, new ExodusAddonMenu());
+            menu_holder[KodiMenuIDs.ADDON_SPOTIFY_MENU].AddChangedHandler(new EventHandler<EventArgs>(this.SetupMenu_NotifyUpdate));
+            menu_holder.Add(KodiMenuIDs.FAVORITES_MENU, new FavouritesMenu());
+            menu_holder.Add(KodiMenuIDs.SEARCH_MENU, new SearchMenu());
+            menu_holder.Add(KodiMenuIDs.SEARCH_MOVIE_RESULTS_MENU, new KodiMusicVideoGenreSearchMenu());
+            menu_holder.Add(KodiMenuIDs.ADDON_EXODUS_MENU, new ExodusAddonMenu());
             foreach (KeyValuePair<int, KodiMenuBase> pair in menu_holder)
             {
                 pair.Value.SetClient(ParentClass.Client);
@@ -432,7 +432,7 @@ namespace KodiMediaPlayerNS
         {
             // With home menu 1 the stack is kept and the top menu is only redrawn. Otherwise the
             // stack is unwound to home.
-            if (HomeMenuID == 1)
+            if (HomeMenuID == KodiMenuIDs.MOVIE_TITLE_MENU)
             {
                 TriggerClearEvent();
                 int menu = menu_stack.Peek();
@@ -495,7 +495,7 @@ namespace KodiMediaPlayerNS
 
                     int goToMenuID = menuItem.GoToMenuID;
                     // A GoToMenuID of 0 marks a playable item; any other value names a submenu.
-                    if (goToMenuID == 0)
+                    if (goToMenuID == KodiMenuIDs.NO_MENU)
                     {
 						return ActionSelectItem(realItem, currentMenu);
 					}
@@ -570,8 +570,8 @@ namespace KodiMediaPlayerNS
                 // The && binds tighter than the ||. The first part covers menus 1 and 4 only when
                 // the unwatched setting differs. Channel menus, and leaving a search, always force
                 // a reload.
-                if (((goToMenuID == 1) ||
-                    (goToMenuID == 4)) &&
+                if (((goToMenuID == KodiMenuIDs.MOVIE_TITLE_MENU) ||
+                    (goToMenuID == KodiMenuIDs.TV_EPISODE_MENU)) &&
                     oldContext.UnWatched != currentMenu.GetContext().UnWatched ||
                     (nextMenu is ChannelGroupMenu ||
                     nextMenu is ChannelMenu ||
@@ -610,11 +610,11 @@ namespace KodiMediaPlayerNS
             // playing straight away.
             switch (currentMenu.GetMenuID())
             {
-                case 4:
-                case 12:
-                case 13:
-				case 1:
-				case 30:
+                case KodiMenuIDs.TV_EPISODE_MENU:
+                case KodiMenuIDs.MOVIE_RECENT_MENU:
+                case KodiMenuIDs.TV_EPISODES_RECENT_MENU:
+				case KodiMenuIDs.MOVIE_TITLE_MENU:
+				case KodiMenuIDs.FAVORITES_MENU:
                     switch (currentMenu.GetItems()[realItem].resumePoint > 0)
                     {
                         case true:
@@ -663,9 +663,9 @@ namespace KodiMediaPlayerNS
                 Level--;
 				// Only these menus restore the label and title saved when they were entered. The
 				// SetCurrentMenu call reloads them with the restored label.
-				if (menu == 22 || menu == 23 ||
-					menu == 24 ||
-					menu == 27 || menu == 40 || menu == 41)
+				if (menu == KodiMenuIDs.PICTURE_MENU || menu == KodiMenuIDs.ADDON_MENU ||
+					menu == KodiMenuIDs.ADDON_ITEMS_MENU ||
+					menu == KodiMenuIDs.FILES_MENU || menu == KodiMenuIDs.ADDON_SPOTIFY_MENU || menu == KodiMenuIDs.ADDON_EXODUS_MENU)
 				{
 					KodiMediaPlayerNS.Menus.Data.Tuple<string, string> iconLabelCTid = labelStack.Pop();
 					currentMenu.GetContext().Label = iconLabelCTid.Item1;
@@ -676,7 +676,7 @@ namespace KodiMediaPlayerNS
                 TriggerStateChangedEvent();
                 return true;
             }
-			else if (HomeMenuID == 1)
+			else if (HomeMenuID == KodiMenuIDs.MOVIE_TITLE_MENU)
 			{
 				BackToTop();
 			}
@@ -719,8 +719,8 @@ namespace KodiMediaPlayerNS
 
                 switch (currentMenuID)
                 {
-					case 12:
-					case 13:
+					case KodiMenuIDs.MOVIE_RECENT_MENU:
+					case KodiMenuIDs.TV_EPISODES_RECENT_MENU:
 						menuItem.L2 = KodiUtils.GetPrettyDate(this.menu_holder[currentMenuID].GetItems()[counter].SecondaryLabel);
                         if (menu_holder[currentMenuID].GetItems()[counter].resumePoint > 0)
                         {
@@ -731,8 +731,8 @@ namespace KodiMediaPlayerNS
                             menuItem.L2 += " (Watched)";
                         }
                         break;
-                    case 1:
-                    case 4:
+                    case KodiMenuIDs.MOVIE_TITLE_MENU:
+                    case KodiMenuIDs.TV_EPISODE_MENU:
                         menuItem.L2 = this.menu_holder[currentMenuID].GetItems()[counter].SecondaryLabel;
                         if (menu_holder[currentMenuID].GetItems()[counter].resumePoint > 0)
                         {
@@ -836,7 +836,7 @@ namespace KodiMediaPlayerNS
             filter = query;
             if (!string.IsNullOrEmpty(query))
             {
-                ActionSelectMenu(null, 31);
+                ActionSelectMenu(null, KodiMenuIDs.SEARCH_MENU);
             }
 		}
 
@@ -879,7 +879,7 @@ namespace KodiMediaPlayerNS
 		[CrpcMember("Favorites")]
 		public bool Favorites()
         {
-            return ActionSelectMenu(null, 30);
+            return ActionSelectMenu(null, KodiMenuIDs.FAVORITES_MENU);
             
         }
 
