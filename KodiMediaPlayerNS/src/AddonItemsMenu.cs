@@ -83,7 +83,7 @@ class AddonItemsMenu : AddonMenu
             // For a normal file the player's playlist is cleared, the file is added, and playback
             // opens on that playlist.
             KodiSimplSharp.Playlist.FileItem file = new KodiSimplSharp.Playlist.FileItem(playItem.File);
-            KodiPlayerType kpt = GetTitle();
+            KodiPlayerType kpt = GetPlayerType();
 
             PrepareActivePlayers();
             // Videos, Files and any unmapped type give None, so nothing is queued or played, yet
@@ -117,10 +117,9 @@ class AddonItemsMenu : AddonMenu
     }
 
     /// <summary>
-    /// Hides the base GetTitle and returns the player type for the context's media type instead of
-    /// a title.
+    /// Returns the player type for the context's media type.
     /// </summary>
-    protected new KodiPlayerType GetTitle()
+    protected KodiPlayerType GetPlayerType()
     {
         KodiPlayerType kpt = KodiPlayerType.None;
 
@@ -174,7 +173,7 @@ class AddonItemsMenu : AddonMenu
     {
         List<KodiSimplSharp.Playlist.Item> itemList;
 
-        KodiPlayerType kpt = GetTitle();
+        KodiPlayerType kpt = GetPlayerType();
         PrepareActivePlayers();
 
         // Plugin folders are queued item by item from the loaded list; any other path is queued as

@@ -25,7 +25,7 @@ internal class AlbumMenu : MusicMenu
 
 		this.SetTitleProvider(() => ResourceManager.Translate("Albums"));
 
-		GetTitle();
+		Init();
 	}
 
 	public AlbumMenu()
@@ -34,10 +34,10 @@ internal class AlbumMenu : MusicMenu
 
 		this.SetTitleProvider(() => ResourceManager.Translate("Albums"));
 
-		GetTitle();
+		Init();
 	}
 
-	protected new void GetTitle()
+	protected void Init()
 	{
 		this.SetContext(new KodiMediaPlayerNS.Menus.Data.KodiMenuContext());
 		this.SetSubtitle("");
@@ -62,7 +62,7 @@ internal class AlbumMenu : MusicMenu
 			}
 		}
 
-		this.SetExtraData(base.GetTitle());
+		this.SetExtraData(base.BuildFilter());
 
 		KodiMenuItem menuItemToAdd;
 
@@ -301,7 +301,7 @@ internal sealed class ArtistAlbumMenu : AlbumMenu
 		this.SetTitle("");
 
 		this.SetMenuID(KodiMenuIDs.MUSIC_ARTIST_ALBUM_MENU);
-		base.GetTitle();
+		base.Init();
 	}
 
 	public ArtistAlbumMenu()
@@ -310,7 +310,7 @@ internal sealed class ArtistAlbumMenu : AlbumMenu
 		this.SetTitle("");
 
 		this.SetMenuID(KodiMenuIDs.MUSIC_ARTIST_ALBUM_MENU);
-		base.GetTitle();
+		base.Init();
 	}
 
 	public override bool Load()

@@ -14,14 +14,14 @@ internal sealed class AlbumsMenu : AlbumMenu
 		base.RepeatMode = repeat;
 		this.SetTitleProvider(() => this.GetTitleText());
 		base.SetMenuID(KodiMenuIDs.MUSIC_GENRE_ALBUM_MENU);
-		base.GetTitle();
+		base.Init();
 	}
 
 	public AlbumsMenu()
 	{
 		this.SetTitleProvider(() => this.GetDefaultTitleText());
 		base.SetMenuID(KodiMenuIDs.MUSIC_GENRE_ALBUM_MENU);
-		base.GetTitle();
+		base.Init();
 	}
 
 	/// <summary>

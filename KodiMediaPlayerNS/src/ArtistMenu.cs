@@ -41,7 +41,7 @@ internal sealed class ArtistMenu : MusicMenu
 			}
 		}
 
-		this.SetExtraData(base.GetTitle());
+		this.SetExtraData(base.BuildFilter());
 
 		KodiMenuItem menuItemToAdd;
 

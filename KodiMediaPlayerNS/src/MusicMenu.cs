@@ -93,10 +93,9 @@ class MusicMenu : KodiMenuBase
     }
 
     /// <summary>
-    /// Hides the base GetTitle and builds a library filter from the context. A zero id or an empty
-    /// Contains adds no filter.
+    /// Builds a library filter from the context. A zero id or an empty Contains adds no filter.
     /// </summary>
-    protected new object GetTitle()
+    protected object BuildFilter()
     {
         IList<Object> filters = new List<object>();
 

@@ -32,7 +32,7 @@ internal sealed class RecentEpisodesMenu : SeasonEpisodesMenu
 		try
 		{
 			// No filter is sent, so the unwatched option is applied client-side in the loop below.
-			var result = this.GetClient().VideoLibrary.GetRecentlyAddedEpisodes(SeasonEpisodesMenu.GetTitle(), this.GetSort());	
+			var result = this.GetClient().VideoLibrary.GetRecentlyAddedEpisodes(SeasonEpisodesMenu.GetEpisodeFields(), this.GetSort());	
 			Episode[] episodes = result.episodes;
 			
 			this.SetItems(new List<KodiMenuItem>());

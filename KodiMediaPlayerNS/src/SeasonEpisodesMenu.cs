@@ -30,7 +30,7 @@ internal class SeasonEpisodesMenu : KodiMenuBase
 			this.SetExtraData(this.BuildFilter());
 			// The filter built from the context is stored as extra data first so the same object
 			// is sent with the request.
-			var result = this.GetClient().VideoLibrary.GetEpisodes(this.GetContext().TvShowID, this.GetContext().TvSeasonID, SeasonEpisodesMenu.GetTitle(), this.GetLimits(), this.GetSort(), this.GetExtraData());	
+			var result = this.GetClient().VideoLibrary.GetEpisodes(this.GetContext().TvShowID, this.GetContext().TvSeasonID, SeasonEpisodesMenu.GetEpisodeFields(), this.GetLimits(), this.GetSort(), this.GetExtraData());	
 			Episode[] episodes = result.episodes;
 			
 			this.SetItems(new List<KodiMenuItem>());
@@ -230,7 +230,7 @@ internal class SeasonEpisodesMenu : KodiMenuBase
 	/// Episode fields requested from Kodi; Load reads thumbnail, art, playcount and resume, so
 	/// those must stay in the list.
 	/// </summary>
-	protected static new KodiSimplSharp.Video.Fields.Episode GetTitle()
+	protected static KodiSimplSharp.Video.Fields.Episode GetEpisodeFields()
 	{
 		KodiSimplSharp.Video.Fields.Episode afields = new KodiSimplSharp.Video.Fields.Episode();
 		

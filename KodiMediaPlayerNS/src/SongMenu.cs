@@ -54,9 +54,9 @@ internal sealed class SongMenu : MusicMenu {
 
     public override bool Load() {
         try {
-            // The menu title is passed to GetSongs as extra data, so InheritFrom or SetTitle must
-            // run before Load.
-            SetExtraData(base.GetTitle());
+            // The filter built from the context (album, artist, genre, search text) goes to GetSongs
+            // as extra data.
+            SetExtraData(base.BuildFilter());
             GetSongsResponse response = this.GetClient().AudioLibrary.GetSongs(CreateSongFields(), GetLimits(), GetSort(), GetExtraData());
             KodiSimplSharp.Audio.Details.Song[] array = response.songs;
             // The list is rebuilt only after the query succeeds; if GetSongs throws, the previous
