@@ -6,9 +6,9 @@ using KodiMediaPlayerNS;
 /// </summary>
 internal sealed class ActionCommand : ICommand
 {
-    private ActionExecutor _input;
+    private ActionExecutor _executor;
     private ActionType _actionType;
-    private string _type;
+    private string _parameter;
 
     public ActionType GetActionType()
     {
@@ -22,20 +22,20 @@ internal sealed class ActionCommand : ICommand
 
     public string GetParameter()
     {
-        return _type;
+        return _parameter;
     }
 
     public void SetParameter(string value)
     {
-        _type = value;
+        _parameter = value;
     }
 
     public void Execute()
     {
-        if (_input == null)
+        if (_executor == null)
         {
             // The executor is created lazily on the first Execute and then reused.
-            _input = AppHost.Instance().GetActiveClient();
+            _executor = AppHost.Instance().GetActiveClient();
         }
         if (String.IsNullOrEmpty(GetParameter()))
         {
@@ -46,6 +46,6 @@ internal sealed class ActionCommand : ICommand
         {
             throw new ArgumentOutOfRangeException("ActionType is empty or null");
         }
-        _input.SendAction(GetActionType(), GetParameter());
+        _executor.SendAction(GetActionType(), GetParameter());
     }
 }

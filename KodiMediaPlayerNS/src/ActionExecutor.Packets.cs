@@ -23,6 +23,6 @@ internal sealed partial class ActionExecutor
 	/// </summary>
 	public void Disconnect()
 	{
-		this.PingTimerCallback(null);
+		this.WatchdogTimerCallback(null);
 	}
 }

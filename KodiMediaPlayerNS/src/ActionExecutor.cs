@@ -17,13 +17,13 @@ internal sealed partial class ActionExecutor
     private const int PACKET_HEADER_SIZE = 32;
 
     /// <summary>
-    /// Serializes teardown in PingTimerCallback, which can run from a timer thread.
+    /// Serializes teardown in WatchdogTimerCallback, which can run from a timer thread.
     /// </summary>
     private CMutex mutex = new CMutex();
 	private uint uniqueId;
 	private UDPServer udpServer;
 	private CTimer heartbeatTimer;           // Repeating heartbeat (29 second intervals)
-	private CTimer pingTimer;              // One-shot watchdog that closes the connection after 3 seconds
+	private CTimer watchdogTimer;              // One-shot watchdog that closes the connection after 3 seconds
 	private int port;
 	private IPAddress ip;
 	private IPEndPoint remoteEnd;
@@ -71,19 +71,19 @@ internal sealed partial class ActionExecutor
 		return this.OpenConnection(this.GetAddress(), this.GetPort(), (uint)DateTime.Now.TimeOfDay.Milliseconds);
 	}
 
-    public bool ConnectTo(string func)
+    public bool ConnectTo(string address)
     {
-        return this.ConnectTo(func, DEFAULT_PORT);
+        return this.ConnectTo(address, DEFAULT_PORT);
     }
 
-    public bool ConnectTo(string func, int port)
+    public bool ConnectTo(string address, int port)
     {
-        return this.ConnectTo(func, port, (uint)DateTime.Now.TimeOfDay.Milliseconds);
+        return this.ConnectTo(address, port, (uint)DateTime.Now.TimeOfDay.Milliseconds);
     }
 
-	public bool ConnectTo(string func, int port, uint ms)
+	public bool ConnectTo(string address, int port, uint ms)
 	{
-		return this.OpenConnection(IPAddress.Parse(func), port, ms);
+		return this.OpenConnection(IPAddress.Parse(address), port, ms);
 	}
 
     public bool OpenConnection(IPAddress ip, int port, uint ms)
@@ -91,14 +91,14 @@ internal sealed partial class ActionExecutor
         try
         {
             // A pending watchdog is dropped first so it cannot close the connection opened below.
-            if (this.pingTimer != null)
+            if (this.watchdogTimer != null)
             {
-                this.pingTimer.Stop();
-                this.pingTimer = null;
+                this.watchdogTimer.Stop();
+                this.watchdogTimer = null;
             }
             // Tears down any previous server and stops its heartbeat before a new one replaces it.
             if (this.udpServer != null)
-                this.PingTimerCallback(null);
+                this.WatchdogTimerCallback(null);
 
             this.SetAddress(ip);
             this.SetPort(port);
@@ -111,7 +111,7 @@ internal sealed partial class ActionExecutor
             // heartbeat timer is started.
             if (this.udpServer.EnableUDPServer(ip, port) == SocketErrorCodes.SOCKET_OK)
             {
-                this.SendNotification("Crestron");
+                this.SendHello("Crestron");
                 this.heartbeatTimer = new CTimer(this.HeartbeatTimerCallback, null, 29000, 29000);
                 return true;
             }
@@ -142,10 +142,10 @@ internal sealed partial class ActionExecutor
     public void StartWatchdog()
     {
         // One-shot timer: after 3 s it closes the connection unless OpenConnection stops it first.
-        this.pingTimer = new CTimer(PingTimerCallback, 3000);
+        this.watchdogTimer = new CTimer(WatchdogTimerCallback, 3000);
     }
 
-    private void PingTimerCallback(object o)
+    private void WatchdogTimerCallback(object o)
     {
         try
         {
@@ -153,10 +153,10 @@ internal sealed partial class ActionExecutor
             // so the mutex is always released.
             this.mutex.WaitForMutex();
 
-            if (this.pingTimer != null)
+            if (this.watchdogTimer != null)
             {
-                this.pingTimer.Stop();
-                this.pingTimer = null;
+                this.watchdogTimer.Stop();
+                this.watchdogTimer = null;
             }
 
             if (this.heartbeatTimer != null)
@@ -263,10 +263,10 @@ internal sealed partial class ActionExecutor
 				Array.Copy(p, totalBytesSent, packet, header.Length, pSize);
 				
 				// Send packet
-				SocketErrorCodes nbr_bytes = this.udpServer.SendData(packet, header.Length + pSize, this.GetEndPoint());
+				SocketErrorCodes result = this.udpServer.SendData(packet, header.Length + pSize, this.GetEndPoint());
 				
 				// The first failed send stops the loop, so later chunks are never sent.
-				if (nbr_bytes != SocketErrorCodes.SOCKET_OK)
+				if (result != SocketErrorCodes.SOCKET_OK)
 				{
 					success = false;
 					break;
@@ -291,7 +291,7 @@ internal sealed partial class ActionExecutor
         return this.SendPacket(PacketType.PT_PING, buf);
     }
 
-	public bool SendNotification(string name)
+	public bool SendHello(string name)
 	{
 		var iconType = IconType.ICON_NONE;
 		byte[] iconData = new byte[0];
@@ -354,17 +354,17 @@ internal sealed partial class ActionExecutor
 		return this.SendPacket(PacketType.PT_NOTIFICATION, buf);
 	}
 	
-	private bool SendButton(string branch, ushort code, string map, ButtonFlagsType flags, short amount)
+	private bool SendButton(string button, ushort code, string map, ButtonFlagsType flags, short amount)
 	{
 		// A non-empty name takes precedence: the name flag is forced and the numeric code is
 		// zeroed.
-		if (branch.Length > 0) {
+		if (button.Length > 0) {
 			if ((flags & ButtonFlagsType.BTN_USE_NAME) == 0)
 				flags |= ButtonFlagsType.BTN_USE_NAME;
 			
 			code = 0;
 		} else {
-			branch = "";
+			button = "";
 		}
 		
 		// A positive amount is only honored if the amount flag is set, so it is added here.
@@ -377,7 +377,7 @@ internal sealed partial class ActionExecutor
 		}
 		
 		// Data: ButtonCode(word) + Flags(word) + Amount(word) + DeviceMap + 0x00 + Button Name + 0x00
-		var buf = new byte[branch.Length + map.Length + 8];
+		var buf = new byte[button.Length + map.Length + 8];
 		var bufPos = 0;
 		
 		buf[bufPos++] = (byte)((code & 0xFF00) >> 8);
@@ -396,8 +396,8 @@ internal sealed partial class ActionExecutor
 		
 		buf[bufPos++] = 0x00;
 		
-		for (var i = 0; i < branch.Length; ++i) {
-			buf[bufPos++] = (byte)branch[i];
+		for (var i = 0; i < button.Length; ++i) {
+			buf[bufPos++] = (byte)button[i];
 		}
 		
 		buf[bufPos++] = 0x00;

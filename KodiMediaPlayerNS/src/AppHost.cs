@@ -20,15 +20,15 @@ internal sealed class AppHost
 		return instance;
 	}
 	
-	public ActionExecutor GetClient(string func)
+	public ActionExecutor GetClient(string host)
 	{
-		return this.GetClient(func, 9777);
+		return this.GetClient(host, 9777);
 	}
 
-    public ActionExecutor GetClient(string func, int port)
+    public ActionExecutor GetClient(string host, int port)
     {
         // A machine name is looked up; its first IPv4 address is used.
-        var address = IPAddress.Parse(Array.Find(System.Net.Dns.GetHostAddresses(func), a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork).ToString());
+        var address = IPAddress.Parse(Array.Find(System.Net.Dns.GetHostAddresses(host), a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork).ToString());
 
         return this.GetClient(address, port);
     }

@@ -18,7 +18,7 @@ internal sealed class CommandSequence : ICommand
     {
     }
 
-    public void Add2(ICommand command)
+    public void Add(ICommand command)
     {
         // A delay of 0 means the next command follows straight away.
         this.AddWithDelay(command, 0);

@@ -98,7 +98,7 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
         /* Finally, send the select press on the clicked search button */
         clickButtonCommand = new KodiEventServerButton();
         clickButtonCommand.ButtonName = "select";
-        commandCollection.Add2(clickButtonCommand);
+        commandCollection.Add(clickButtonCommand);
 
         return commandCollection;
     }
@@ -372,7 +372,7 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
             eventServerCommand.SetActionType(ActionType.ACTION_EXECBUILTIN);
             // Positions here are one-based, so item number 0 moves to position 1.
             eventServerCommand.SetParameter(string.Format("Control.Move(55,{0})", itemNumber + 1));
-            commandCollection.Add2(eventServerCommand);
+            commandCollection.Add(eventServerCommand);
         }
         else
         {
@@ -387,12 +387,12 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
             // The same position, itemNumber + 1, is applied to every Confluence container, since
             // which one holds the list depends on the view.
             eventServerCommand.SetParameter("SetFocus(50," + (itemNumber + 1).ToString() + ")");
-            commandCollection.Add2(eventServerCommand);
+            commandCollection.Add(eventServerCommand);
 
             eventServerCommand = new ActionCommand();
             eventServerCommand.SetActionType(ActionType.ACTION_EXECBUILTIN);
             eventServerCommand.SetParameter("SetFocus(51," + (itemNumber + 1).ToString() + ")");
-            commandCollection.Add2(eventServerCommand);
+            commandCollection.Add(eventServerCommand);
 
             eventServerCommand = new ActionCommand();
             eventServerCommand.SetActionType(ActionType.ACTION_EXECBUILTIN);
@@ -408,7 +408,7 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
         /* Finally, send the select press on the clicked search button */
         var clickButtonCommand = new KodiEventServerButton();
         clickButtonCommand.ButtonName = "select";
-        commandCollection.Add2(clickButtonCommand);
+        commandCollection.Add(clickButtonCommand);
 
         return commandCollection;
     }

@@ -130,7 +130,7 @@ internal sealed class KodiTvShowSeasonsMenu : KodiMenuBase
         }
         return true;
     }
-    private bool Add2playlist(int itemNumber)
+    private bool QueueItem(int itemNumber)
     {
         // Queues only while video is playing; otherwise the season replaces the playlist and
         // starts, so "Queue" on an idle player behaves like Play.
@@ -181,7 +181,7 @@ internal sealed class KodiTvShowSeasonsMenu : KodiMenuBase
                 break;
 
             case 2:
-                Add2playlist(selectedItem);
+                QueueItem(selectedItem);
                 break;
 
             case 3:

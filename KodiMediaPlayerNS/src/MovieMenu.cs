@@ -230,7 +230,7 @@ internal class MovieMenu : KodiMenuBase
     /// Queues the movie onto playlist 1 while video is playing; otherwise it starts playback as if
     /// Play were chosen.
     /// </summary>
-    private void PlayMovie(int item)
+    private void QueueItem(int item)
     {
         var menuItem = GetItems()[item];
         if (IsPlayerActive(KodiPlayerType.Video))
@@ -280,7 +280,7 @@ internal class MovieMenu : KodiMenuBase
                 break;
 
             case 2:
-                PlayMovie(focusIndex);
+                QueueItem(focusIndex);
                 break;
 
             case 3:

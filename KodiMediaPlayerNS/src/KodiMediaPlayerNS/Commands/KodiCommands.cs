@@ -37,7 +37,7 @@ namespace KodiMediaPlayerNS.Commands
 	/// </summary>
 	public class KodiEventServerButton : ICommand
 	{
-		private ActionExecutor button;
+		private ActionExecutor executor;
 		private string ButtonNameField;
 
 		public string ButtonName
@@ -55,16 +55,16 @@ namespace KodiMediaPlayerNS.Commands
 		public void Execute()
 		{
 			// The executor is fetched on first use and then cached.
-			if (this.button == null)
-				this.button = AppHost.Instance().GetActiveClient();
+			if (this.executor == null)
+				this.executor = AppHost.Instance().GetActiveClient();
 
 			// Fails before any button is sent when no name is set.
 			if (string.IsNullOrEmpty(ButtonName))
 				throw new ArgumentOutOfRangeException("ButtonName is empty or null");
 			
-			this.button.SendNamedButton(this.ButtonName, "R1", ButtonFlagsType.BTN_DOWN | ButtonFlagsType.BTN_NO_REPEAT, 0);
+			this.executor.SendNamedButton(this.ButtonName, "R1", ButtonFlagsType.BTN_DOWN | ButtonFlagsType.BTN_NO_REPEAT, 0);
 			CrestronEnvironment.Sleep(50);
-			this.button.SendNamedButton(this.ButtonName, "R1", ButtonFlagsType.BTN_UP | ButtonFlagsType.BTN_NO_REPEAT, 0);
+			this.executor.SendNamedButton(this.ButtonName, "R1", ButtonFlagsType.BTN_UP | ButtonFlagsType.BTN_NO_REPEAT, 0);
 		}
 	}
 
