@@ -246,20 +246,20 @@ internal class AlbumMenu : MusicMenu
 	/// itemPos is 1-based and follows the order of textForItems in BuildOptions; the fourth entry,
 	/// Cancel, falls to default and does nothing.
 	/// </summary>
-	protected override void OnListItemAction(int itemPos, int itemID)
+	protected override void OnListItemAction(int itemPos, int itemIndex)
 	{
 		switch (itemPos)
 		{
 			case 1:
-				this.Play(itemID);
+				this.Play(itemIndex);
 				break;
 			case 2:
-				this.QueueItem(itemID);
+				this.QueueItem(itemIndex);
 				break;
 			case 3:
 				string[] opts = new string[1];
 				opts[0] = "thumbnail";
-				var item = GetClient().AudioLibrary.GetAlbumDetails(GetItems()[itemID].ID, opts).albumdetails;
+				var item = GetClient().AudioLibrary.GetAlbumDetails(GetItems()[itemIndex].ID, opts).albumdetails;
 				string path = string.Format("musicdb://albums/{0}/", item.albumid);
 				GetClient().Favourites.AddWindowFavourite(item.label, "music", path, item.thumbnail);
 				break;

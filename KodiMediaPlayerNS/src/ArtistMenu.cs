@@ -103,14 +103,14 @@ internal sealed class ArtistMenu : MusicMenu
 	/// <summary>
 	/// The artist pop-up has a single action, add to favourites, at position 1.
 	/// </summary>
-	protected override void OnListItemAction(int itemPos, int itemID)
+	protected override void OnListItemAction(int itemPos, int itemIndex)
 	{
 		switch (itemPos)
 		{
 			case 1:
 				string[] opts = new string[1];
 				opts[0] = "thumbnail";
-				var item = GetClient().AudioLibrary.GetArtistDetails(GetItems()[itemID].ID, opts).artistdetails;
+				var item = GetClient().AudioLibrary.GetArtistDetails(GetItems()[itemIndex].ID, opts).artistdetails;
 				string path = string.Format("musicdb://artists/{0}/", item.artistid);
 				GetClient().Favourites.AddWindowFavourite(item.label, "music", path, item.thumbnail);
 				break;

@@ -333,22 +333,22 @@ internal class KodiFilesMenu : KodiLabeledMenu
         };
     }
 
-    protected override void OnListItemAction(int index, int intlist)
+    protected override void OnListItemAction(int index, int itemIndex)
     {
         switch (index)
         {
             // Option 1 is handled as Add to Favourites; every other index is ignored.
             case 1:
-                var mediaItem = this.GetItems()[intlist];
+                var mediaItem = this.GetItems()[itemIndex];
                 // Items with no target menu are files and become media favourites; items that open
                 // a menu are added as window favourites for the matching window.
                 if (mediaItem.GoToMenuID == KodiMenuIDs.NO_MENU)
                 {
-                    this.GetClient().Favourites.AddMediaFavourite(mediaItem.Label, mediaItem.File, this.Thumbnails[intlist]);
+                    this.GetClient().Favourites.AddMediaFavourite(mediaItem.Label, mediaItem.File, this.Thumbnails[itemIndex]);
                 }
                 else
                 {
-                    this.GetClient().Favourites.AddWindowFavourite(mediaItem.Label, this.GetContext().FilesType == KodiSimplSharp.Files.Media.Video ? "videos" : "music", mediaItem.File, this.Thumbnails[intlist]);
+                    this.GetClient().Favourites.AddWindowFavourite(mediaItem.Label, this.GetContext().FilesType == KodiSimplSharp.Files.Media.Video ? "videos" : "music", mediaItem.File, this.Thumbnails[itemIndex]);
                 }
 
                 break;

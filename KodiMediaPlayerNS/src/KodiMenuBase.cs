@@ -414,7 +414,7 @@ internal abstract class KodiMenuBase
         return null;
     }
 
-    public void HandleContextAction(int index, string item, int intlist)
+    public void HandleContextAction(int index, string item, int state)
     {
         // The popup type set by the last dialog selects the handler; with no popup open, the index
         // is treated as a plain item selection.
@@ -445,12 +445,12 @@ internal abstract class KodiMenuBase
     /// This will get called if a popup dialog for a list item has been enabled.
     /// </summary>
     /// <param name="index">Index of the chosen popup option.</param>
-    /// <param name="intlist">The index of the list item the popup was opened for.</param>
-    protected virtual void OnListItemAction(int index, int intlist)
+    /// <param name="itemIndex">The index of the list item the popup was opened for.</param>
+    protected virtual void OnListItemAction(int index, int itemIndex)
     {
     }
 
-    protected virtual void OnResumeAction(int index, int intlist)
+    protected virtual void OnResumeAction(int index, int itemIndex)
     {
     }
 

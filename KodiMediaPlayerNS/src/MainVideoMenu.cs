@@ -44,12 +44,12 @@ internal sealed class MainVideoMenu : KodiMenuBase
         return false;
     }
 
-    public override bool Play(int pgSize)
+    public override bool Play(int index)
     {
         return false;
     }
 
-    public override bool SelectItem(int pgSize)
+    public override bool SelectItem(int index)
     {
         return false;
     }

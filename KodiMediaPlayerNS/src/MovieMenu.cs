@@ -286,8 +286,8 @@ internal class MovieMenu : KodiMenuBase
             case 3:
                 // Looks up file and thumbnail because the list query does not request the file
                 // path.
-                var vCtype = GetClient().VideoLibrary.GetMovieDetails(GetItems()[focusIndex].ID, new string[] { "file", "thumbnail" }).moviedetails;
-                GetClient().Favourites.AddMediaFavourite(vCtype.label, vCtype.file, vCtype.thumbnail);
+                var movie = GetClient().VideoLibrary.GetMovieDetails(GetItems()[focusIndex].ID, new string[] { "file", "thumbnail" }).moviedetails;
+                GetClient().Favourites.AddMediaFavourite(movie.label, movie.file, movie.thumbnail);
                 break;				
             case 4: 
                 ToggleWatched(focusIndex);

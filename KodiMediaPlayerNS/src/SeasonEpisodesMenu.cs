@@ -81,11 +81,11 @@ internal class SeasonEpisodesMenu : KodiMenuBase
 	}
 	
 	
-	public override bool SelectItem(int button)
+	public override bool SelectItem(int index)
 	{
 		// Selecting an item queues it and every item after it, so play continues through the rest
 		// of the list.
-		return this.PlayThis( button , this.GetItems().Count );
+		return this.PlayThis( index , this.GetItems().Count );
 	}
 
 	public override MenuStatusMsg BuildOptions()
@@ -126,14 +126,14 @@ internal class SeasonEpisodesMenu : KodiMenuBase
 	/// </summary>
 	private void MarkWatched(int index)
 	{
-		int wtch = 0;
+		int playcount = 0;
 		string lastDate=null;
 		if( this.GetItems()[ index ].watched==false )
 		{
-			wtch=1;
+			playcount=1;
 				lastDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 		}
-		this.GetClient().VideoLibrary.SetEpisodeDetails(this.GetItems()[index].ID , wtch , lastDate);
+		this.GetClient().VideoLibrary.SetEpisodeDetails(this.GetItems()[index].ID , playcount , lastDate);
 
 	}
 	
@@ -232,20 +232,20 @@ internal class SeasonEpisodesMenu : KodiMenuBase
 	/// </summary>
 	protected static KodiSimplSharp.Video.Fields.Episode GetEpisodeFields()
 	{
-		KodiSimplSharp.Video.Fields.Episode afields = new KodiSimplSharp.Video.Fields.Episode();
+		KodiSimplSharp.Video.Fields.Episode fields = new KodiSimplSharp.Video.Fields.Episode();
 		
-		afields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._thumbnail );
-		afields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._showtitle );
-		afields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._runtime);
-		afields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._episode);
-		afields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._playcount);
-		afields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._firstaired);
-		afields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._season);
-		afields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._dateadded);
-		afields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._resume);
-		afields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._art);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._thumbnail );
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._showtitle );
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._runtime);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._episode);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._playcount);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._firstaired);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._season);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._dateadded);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._resume);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._art);
 		
-		return afields;
+		return fields;
 	}
 	
 	/// <summary>

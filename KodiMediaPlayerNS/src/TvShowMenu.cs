@@ -120,15 +120,15 @@ internal sealed class TvShowMenu : KodiMenuBase
         return mu;
     }
 
-    protected override void OnListItemAction(int selectedItem, int radioButtonItem)
+    protected override void OnListItemAction(int option, int itemIndex)
     {
-        switch (selectedItem)
+        switch (option)
         {
             // Option 1 is "Add to Favorites"; "Cancel" does nothing.
             case 1:
                 // Add to favorites
-                var path = String.Format("videodb://tvshows/titles/{0}/", GetItems()[radioButtonItem].ID);
-                GetClient().Favourites.AddWindowFavourite(GetItems()[radioButtonItem].Label, "videos", path, posterUrls[radioButtonItem]);
+                var path = String.Format("videodb://tvshows/titles/{0}/", GetItems()[itemIndex].ID);
+                GetClient().Favourites.AddWindowFavourite(GetItems()[itemIndex].Label, "videos", path, posterUrls[itemIndex]);
                 break;
         }
     }

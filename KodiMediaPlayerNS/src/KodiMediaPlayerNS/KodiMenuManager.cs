@@ -790,11 +790,11 @@ namespace KodiMediaPlayerNS
             // instead of jumping, and null goes back to the caller.
             if (KodiMediaPlayerSettingsFactory.Instance.Settings.JumpSearch == false)
             {
-                CTimerCallbackFunction cdtC = delegate
+                CTimerCallbackFunction filterCallback = delegate
                 {
                     FilterMenu(query);
                 };
-                new CTimer(cdtC, time_constraint);
+                new CTimer(filterCallback, time_constraint);
                 return null;
             }
             string newQuery = query;
