@@ -22,7 +22,7 @@ namespace KodiMediaPlayerNS
 		private KodiMediaPlayer ParentClass;
 		private static int BaseObjectCounter=1;
 		private Dictionary<string, object> envHash = new Dictionary<string, object>();
-		readonly private static XLockObject reqBodyLock = new XLockObject();
+		readonly private static XLockObject nameCounterLock = new XLockObject();
 		readonly private XLockObject stateHashLock = new XLockObject();
 		readonly private XLockObject actionHashLock = new XLockObject();
 		private string _Title;
@@ -63,7 +63,7 @@ namespace KodiMediaPlayerNS
                 _Title = value;
                 // Each setter also records the value in envHash, so the next
                 // TriggerStateChangedEvent reports it as a changed property.
-                using (XLock aXlock = new XLock(stateHashLock))
+                using (new XLock(stateHashLock))
                 {
                     envHash["Title"] = _Title;
                 }
@@ -80,7 +80,7 @@ namespace KodiMediaPlayerNS
             set
             {
                 _Subtitle = value;
-                using (XLock aXlock = new XLock(stateHashLock))
+                using (new XLock(stateHashLock))
                 {
                     envHash["Subtitle"] = _Subtitle;
                 }
@@ -135,7 +135,7 @@ namespace KodiMediaPlayerNS
             set
             {
                 _ItemCnt = value;
-                using (XLock aXlock = new XLock(stateHashLock))
+                using (new XLock(stateHashLock))
                 {
                     envHash["ItemCnt"] = _ItemCnt;
                 }
@@ -149,7 +149,7 @@ namespace KodiMediaPlayerNS
             set
             {
                 _Level = value;
-                using (XLock aXlock = new XLock(stateHashLock))
+                using (new XLock(stateHashLock))
                 {
                     envHash["Level"] = _Level;
                 }
@@ -259,7 +259,7 @@ namespace KodiMediaPlayerNS
 
         public KodiMenuManager()
         {
-            using (XLock aXlock = new XLock(reqBodyLock))
+            using (new XLock(nameCounterLock))
             {
                 // Names start at 01. The counter is static and shared by all instances, hence the
                 // static lock.
@@ -277,9 +277,9 @@ namespace KodiMediaPlayerNS
             Busy.timeoutSec = 0;
         }
 
-		public void Initialize(KodiMediaPlayer MP1, ushort enabledHomeItems)
+		public void Initialize(KodiMediaPlayer mediaPlayer, ushort enabledHomeItems)
         {
-            ParentClass = MP1;
+            ParentClass = mediaPlayer;
 			Level = 0;
             // The home ID must be on the stack before any menu is looked up, because Peek on an
             // empty stack throws.
@@ -346,7 +346,7 @@ namespace KodiMediaPlayerNS
 		public void SetListSpecificFunctions(string[] functions)
         {
             ListSpecificFunctions = functions;
-            using (XLock aXlock = new XLock(stateHashLock))
+            using (new XLock(stateHashLock))
             {
                 envHash["ListSpecificFunctions"] = ListSpecificFunctions;
             }
@@ -359,7 +359,7 @@ namespace KodiMediaPlayerNS
 		public void TriggerStateChangedEvent()
         {
 
-            using (XLock aXlock = new XLock(stateHashLock))
+            using (new XLock(stateHashLock))
             {
                 if (StateChangedEvent != null)
                 {
