@@ -88,8 +88,7 @@ internal class AlbumMenu : MusicMenu
 
 			menuItemToAdd.GoToMenuID = KodiMenuIDs.MUSIC_SONG_MENU;
 
-			var item = menuItemToAdd;
-			GetItems().Add(item);
+			GetItems().Add(menuItemToAdd);
 		}
 
 		// Replace is used instead of string.Format so the placeholder is filled even if a
@@ -352,8 +351,7 @@ internal sealed class ArtistAlbumMenu : AlbumMenu
 
 				menuItemToAdd.GoToMenuID = KodiMenuIDs.MUSIC_SONG_MENU;
 
-				var item = menuItemToAdd;
-				GetItems().Add(item);
+				GetItems().Add(menuItemToAdd);
 			}
 
 			this.SetSubtitle(string.Format(ResourceManager.Translate("Found {0:d} items"), GetItems().Count));

@@ -64,8 +64,7 @@ internal sealed class ArtistMenu : MusicMenu
 
 			menuItemToAdd.GoToMenuID = KodiMenuIDs.MUSIC_ARTIST_ALBUM_MENU;
 
-			var item = menuItemToAdd;
-			GetItems().Add(item);
+			GetItems().Add(menuItemToAdd);
 		}
 
 		this.SetSubtitle(string.Format(ResourceManager.Translate("Found {0:d} items"), GetItems().Count));

@@ -40,24 +40,20 @@ internal sealed class FavouritesMenu : KodiMenuBase
 			item.Label = favourite.title;
 			// Thumbnail, path, window and window parameter are copied only when non-empty, so the
 			// item keeps its own defaults otherwise.
-			bool flag = !string.IsNullOrEmpty(favourite.thumbnail);
-			if (flag)
+			if (!string.IsNullOrEmpty(favourite.thumbnail))
 			{
 				item.icon = this.ThumbnailGenerator.DecodeThumbnailUri(favourite.thumbnail);
 			}
-			bool flag2 = !string.IsNullOrEmpty(favourite.path);
-			if (flag2)
+			if (!string.IsNullOrEmpty(favourite.path))
 			{
 				item.File = favourite.path;
 			}
 			item.Type = favourite.type;
-			bool flag3 = !string.IsNullOrEmpty(favourite.window);
-			if (flag3)
+			if (!string.IsNullOrEmpty(favourite.window))
 			{
 				item.Window = favourite.window;
 			}
-			bool flag4 = !string.IsNullOrEmpty(favourite.windowparameter);
-			if (flag4)
+			if (!string.IsNullOrEmpty(favourite.windowparameter))
 			{
 				item.WindowParameter = favourite.windowparameter;
 			}
@@ -66,8 +62,7 @@ internal sealed class FavouritesMenu : KodiMenuBase
 		// With one favourite the subtitle reads "Found 1 item"; the Replace below only works if
 		// the translated text still contains the English word "items".
 		this.SetSubtitle(string.Format(this.ResourceManager.Translate("Found {0:d} items"), this.GetItems().Count));
-		bool flag5 = this.GetItems().Count == 1;
-		if (flag5)
+		if (this.GetItems().Count == 1)
 		{
 			this.SetSubtitle(this.GetSubtitle().Replace("items", "item"));
 		}
@@ -101,8 +96,7 @@ internal sealed class FavouritesMenu : KodiMenuBase
 		{
 			// An index outside the list throws here and is caught below.
 			KodiFavouriteMenuItem selectedFavourite = this.GetItems()[index] as KodiFavouriteMenuItem;
-			bool flag = selectedFavourite == null;
-			if (flag)
+			if (selectedFavourite == null)
 			{
 				KodiUtils.SendErrorMessageToConsole("KodiFavouritesMenu.Play error. Selected line is not a KodiFavouriteMenuItem or item not found.");
 				result = true;
@@ -127,8 +121,7 @@ internal sealed class FavouritesMenu : KodiMenuBase
 						// The window name is parsed case-insensitively; a name that matches no
 						// Window value throws and is logged.
 						KodiSimplSharp.GUI.Window window = (KodiSimplSharp.GUI.Window)Enum.Parse(typeof(KodiSimplSharp.GUI.Window), selectedFavourite.Window, true);
-						bool isNullOrEmpty = string.IsNullOrEmpty(selectedFavourite.WindowParameter);
-						if (isNullOrEmpty)
+						if (string.IsNullOrEmpty(selectedFavourite.WindowParameter))
 						{
 							this.GetClient().GUI.ActivateWindow(window);
 						}
@@ -185,11 +178,9 @@ internal sealed class FavouritesMenu : KodiMenuBase
 	/// </summary>
 	protected override void OnListItemAction(int action, int index)
 	{
-		int num = action;
-		int num2 = num;
-		if (num2 != 1)
+		if (action != 1)
 		{
-			if (num2 == 2)
+			if (action == 2)
 			{
 				// Uses the index into the stored favourites list, which matches the item index
 				// only while the menu still holds the same load.
@@ -210,18 +201,15 @@ internal sealed class FavouritesMenu : KodiMenuBase
 			"BackToTop",
 			"Find"
 		};
-		bool flag = this.IsPlayAllEnabled();
-		if (flag)
+		if (this.IsPlayAllEnabled())
 		{
 			list.Add("PlayAll");
 		}
-		bool flag2 = this.IsQuickListEnabled();
-		if (flag2)
+		if (this.IsQuickListEnabled())
 		{
 			list.Add("QuickList");
 		}
-		bool flag3 = this.IsAdvancedEnabled();
-		if (flag3)
+		if (this.IsAdvancedEnabled())
 		{
 			list.Add("Advanced");
 		}

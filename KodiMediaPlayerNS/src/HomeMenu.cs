@@ -16,8 +16,7 @@ internal sealed class HomeMenu : KodiMenuBase
 		this.SetContext(new KodiMediaPlayerNS.Menus.Data.KodiMenuContext());
 		// Zero means no options were configured, so a default mask is used instead of an empty
 		// menu.
-		bool flag = menuOptions == 0;
-		if (flag)
+		if (menuOptions == 0)
 		{
 			menuOptions = 2014;
 		}
@@ -29,7 +28,7 @@ internal sealed class HomeMenu : KodiMenuBase
 		this.SetItems(new List<KodiMenuItem>());
 		// Entries are added in a fixed order no matter how the bits are arranged in the mask.
 		KodiMenuItem kodiMenuItem;
-		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Movies))
+		if (this.IsOptionEnabled(menuOptions, HomeMenuTypes.Movies))
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
@@ -38,7 +37,7 @@ internal sealed class HomeMenu : KodiMenuBase
 				SecondaryLabel = ""
 			});
 		}
-		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.RecentMovies))
+		if (this.IsOptionEnabled(menuOptions, HomeMenuTypes.RecentMovies))
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
@@ -47,7 +46,7 @@ internal sealed class HomeMenu : KodiMenuBase
 				SecondaryLabel = ""
 			});
 		}
-		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.TVShows))
+		if (this.IsOptionEnabled(menuOptions, HomeMenuTypes.TVShows))
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
@@ -56,7 +55,7 @@ internal sealed class HomeMenu : KodiMenuBase
 				SecondaryLabel = ""
 			});
 		}
-		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.RecentEpisodes))
+		if (this.IsOptionEnabled(menuOptions, HomeMenuTypes.RecentEpisodes))
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
@@ -65,7 +64,7 @@ internal sealed class HomeMenu : KodiMenuBase
 				SecondaryLabel = ""
 			});
 		}
-		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Music))
+		if (this.IsOptionEnabled(menuOptions, HomeMenuTypes.Music))
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
@@ -74,7 +73,7 @@ internal sealed class HomeMenu : KodiMenuBase
 				SecondaryLabel = ""
 			});
 		}
-		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.LiveTV))
+		if (this.IsOptionEnabled(menuOptions, HomeMenuTypes.LiveTV))
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
@@ -84,7 +83,7 @@ internal sealed class HomeMenu : KodiMenuBase
 			});
 		}
 		// This entry is a plain KodiMenuItem, unlike the language items around it.
-		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.LiveTVGroups))
+		if (this.IsOptionEnabled(menuOptions, HomeMenuTypes.LiveTVGroups))
 		{
 			this.GetItems().Add(new KodiMenuItem
 			{
@@ -93,7 +92,7 @@ internal sealed class HomeMenu : KodiMenuBase
 				SecondaryLabel = ""
 			});
 		}
-		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Pictures))
+		if (this.IsOptionEnabled(menuOptions, HomeMenuTypes.Pictures))
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
@@ -102,7 +101,7 @@ internal sealed class HomeMenu : KodiMenuBase
 				SecondaryLabel = ""
 			});
 		}
-		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Video_Addons))
+		if (this.IsOptionEnabled(menuOptions, HomeMenuTypes.Video_Addons))
 		{
 			this.GetItems().Add(new KodiLanguageMenuItem
 			{
@@ -111,7 +110,7 @@ internal sealed class HomeMenu : KodiMenuBase
 				SecondaryLabel = ""
 			});
 		}
-		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Files_Video))
+		if (this.IsOptionEnabled(menuOptions, HomeMenuTypes.Files_Video))
 		{
 			// All three file entries go to the same menu; CloneContext tells them apart by their
 			// translated labels.
@@ -123,7 +122,7 @@ internal sealed class HomeMenu : KodiMenuBase
 			kodiMenuItem.SecondaryLabel = "";
 			this.GetItems().Add(kodiMenuItem);
 		}
-		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Files_Audio))
+		if (this.IsOptionEnabled(menuOptions, HomeMenuTypes.Files_Audio))
 		{
 			kodiMenuItem = new KodiMenuItem();
 			kodiMenuItem.GoToMenuID = KodiMenuIDs.FILES_MENU;
@@ -131,7 +130,7 @@ internal sealed class HomeMenu : KodiMenuBase
 			kodiMenuItem.SecondaryLabel = "";
 			this.GetItems().Add(kodiMenuItem);
 		}
-		if (this.IsOptionEnabled((int)menuOptions, HomeMenuTypes.Files_Pictures))
+		if (this.IsOptionEnabled(menuOptions, HomeMenuTypes.Files_Pictures))
 		{
 			kodiMenuItem = new KodiMenuItem();
 			kodiMenuItem.GoToMenuID = KodiMenuIDs.FILES_MENU;
@@ -194,18 +193,15 @@ internal sealed class HomeMenu : KodiMenuBase
 			},
 			localExit = false
 		};
-		string[] textForItems = menuStatusMsg.textForItems;
-		int num = 4;
 		// The last row names the filter the toggle would switch to: "all" when unwatched-only is
 		// on, otherwise "unwatched only".
-		textForItems[num] += (this.GetContext().UnWatched ? "all" : "unwatched only");
+		menuStatusMsg.textForItems[4] += (this.GetContext().UnWatched ? "all" : "unwatched only");
 		return menuStatusMsg;
 	}
 
 	protected override void OnItemSelected(int option)
 	{
-		int num = option;
-		switch (num)
+		switch (option)
 		{
 		case 1:
 			this.GetClient().VideoLibrary.Scan(true);
@@ -234,29 +230,25 @@ internal sealed class HomeMenu : KodiMenuBase
 	public override KodiMediaPlayerNS.Menus.Data.KodiMenuContext CloneContext()
 	{
 		KodiMediaPlayerNS.Menus.Data.KodiMenuContext context = base.CloneContext();
-		bool flag = this.GetSelectedItem().Label == this.ResourceManager.Translate("Video add-ons");
-		if (flag)
+		if (this.GetSelectedItem().Label == this.ResourceManager.Translate("Video add-ons"))
 		{
 			context.FilesType = Media.Video;
 		}
 		else
 		{
-			bool flag2 = this.GetSelectedItem().Label == string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Videos"), new object[0]);
-			if (flag2)
+			if (this.GetSelectedItem().Label == string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Videos"), new object[0]))
 			{
 				context.FilesType = Media.Video;
 			}
 			else
 			{
-				bool flag3 = this.GetSelectedItem().Label == string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Music"), new object[0]);
-				if (flag3)
+				if (this.GetSelectedItem().Label == string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Music"), new object[0]))
 				{
 					context.FilesType = Media.Music;
 				}
 				else
 				{
-					bool flag4 = this.GetSelectedItem().Label == string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Pictures"), new object[0]);
-					if (flag4)
+					if (this.GetSelectedItem().Label == string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Pictures"), new object[0]))
 					{
 						context.FilesType = Media.Pictures;
 					}
@@ -264,8 +256,7 @@ internal sealed class HomeMenu : KodiMenuBase
 					{
 						// No entry built by the constructor has this label, so the Programs branch
 						// is reached only if such an item is added elsewhere.
-						bool flag5 = this.GetSelectedItem().Label == string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Programs"), new object[0]);
-						if (flag5)
+						if (this.GetSelectedItem().Label == string.Format(this.ResourceManager.Translate("Files") + " - " + this.ResourceManager.Translate("Programs"), new object[0]))
 						{
 							context.FilesType = Media.Programs;
 						}

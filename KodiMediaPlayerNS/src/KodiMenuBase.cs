@@ -376,7 +376,7 @@ internal abstract class KodiMenuBase
     protected void ClearPlaylist(KodiPlayerType mediaType)
     {
         // The result status is discarded, so a failed clear does not stop the caller.
-        string resultStatus = this.GetClient().Playlist.Clear((int)mediaType);
+        this.GetClient().Playlist.Clear((int)mediaType);
     }
 
     /// <summary>

@@ -33,8 +33,7 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
 
     private string get_skin_name()
     {
-        var skin = GetClient().Settings.GetSettingValue("lookandfeel.skin").value;
-        return skin;
+        return GetClient().Settings.GetSettingValue("lookandfeel.skin").value;
     }
     /// <summary>
     /// Builds the key sequence that lands on the Spotify search entry and selects it; the steps

@@ -23,8 +23,7 @@ internal sealed class KodiTvShowSeasonsMenu : KodiMenuBase
     {
         artworkUrls = new List<string>();
         SetContext(new KodiMenuContext());
-        string title = "";
-        SetTitle(title);
+        SetTitle("");
         SetSubtitle("");
         SetMenuID(KodiMenuIDs.TV_SEASON_MENU);
         SetSort(new Sort(true, KodiSimplSharp.List.Sort.methodEnum.label, KodiSimplSharp.List.Sort.orderEnum.ascending));
@@ -57,7 +56,7 @@ internal sealed class KodiTvShowSeasonsMenu : KodiMenuBase
                     }
                     else
                     {
-                        artworkUrls.Add((string)null);
+                        artworkUrls.Add(null);
                     }
 
                     item.GoToMenuID = KodiMenuIDs.TV_EPISODE_MENU;
@@ -107,8 +106,8 @@ internal sealed class KodiTvShowSeasonsMenu : KodiMenuBase
                 KodiSimplSharp.Video.Fields.EpisodeItem.playcount
             };
 
-        var response = GetClient().VideoLibrary.GetEpisodes(new int?(GetContext().TvShowID),
-                                                     new int?(GetItems()[itemNumber].ID),
+        var response = GetClient().VideoLibrary.GetEpisodes(GetContext().TvShowID,
+                                                     GetItems()[itemNumber].ID,
                                                      seasonItemFields,
                                                      GetLimits(),
                                                      GetSort(),
@@ -138,35 +137,31 @@ internal sealed class KodiTvShowSeasonsMenu : KodiMenuBase
     }
     private static KodiSimplSharp.Video.Fields.Season KodiGetTvSeasonsProperties()
     {
-        var seasonFields = new KodiSimplSharp.Video.Fields.Season
+        return new KodiSimplSharp.Video.Fields.Season
             {
                 KodiSimplSharp.Video.Fields.SeasonItem.season,
                 KodiSimplSharp.Video.Fields.SeasonItem.playcount, //used for playcount unwatched users request
                 KodiSimplSharp.Video.Fields.SeasonItem.art
             };
-        return seasonFields;
     }
     public override MenuStatusMsg BuildOptions()
     {
         SetPopUpType(KodiMediaPlayerNS.KodiMenuIDs.PopUPType.ListItem);
-        var menuStatusMsg1 = new MenuStatusMsg();
-        menuStatusMsg1.text = "Play Season " + GetItems()[GetStartOffset()].ID;
-        menuStatusMsg1.timeoutSec = 0;
-        menuStatusMsg1.userInputRequired = "confirmation";
-        menuStatusMsg1.initialUserInput = "";
-        menuStatusMsg1.show = true;
-        var menuStatusMsg = menuStatusMsg1;
-        var strArray = new[]
+        var menuStatusMsg = new MenuStatusMsg();
+        menuStatusMsg.text = "Play Season " + GetItems()[GetStartOffset()].ID;
+        menuStatusMsg.timeoutSec = 0;
+        menuStatusMsg.userInputRequired = "confirmation";
+        menuStatusMsg.initialUserInput = "";
+        menuStatusMsg.show = true;
+        menuStatusMsg.textForItems = new[]
                       {
                           ResourceManager.Translate("Play item"), //"Play item"
                           ResourceManager.Translate("Queue item"), //"Queue item"
                           ResourceManager.Translate("Add to favourites"), //"Add to favourites"
                           "Cancel"
                       };
-        menuStatusMsg.textForItems = strArray;
-        menuStatusMsg1.localExit = false;
-        var statusMsg = menuStatusMsg1;
-        return statusMsg;
+        menuStatusMsg.localExit = false;
+        return menuStatusMsg;
     }
     /// <summary>
     /// The selection is one-based in the order of the BuildOptions texts, so 4, Cancel, falls

@@ -193,9 +193,7 @@ internal class MovieMenu : KodiMenuBase
 
     public override bool Play(int item)
     {
-        bool returnValue = false;
-        returnValue = PlayMedia(item, null);
-        return returnValue;
+        return PlayMedia(item, null);
     }
 		
     /// <summary>

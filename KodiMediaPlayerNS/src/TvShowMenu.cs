@@ -96,8 +96,7 @@ internal sealed class TvShowMenu : KodiMenuBase
     private static KodiSimplSharp.Video.Fields.TVShow GetFieldsForTVShows()
     {
         // Playcount is needed for the unwatched filter and Art for the posters.
-        var si = new KodiSimplSharp.Video.Fields.TVShow { TVShowItem.Art, TVShowItem.Genre, TVShowItem.Year, TVShowItem.Playcount };
-        return si;
+        return new KodiSimplSharp.Video.Fields.TVShow { TVShowItem.Art, TVShowItem.Genre, TVShowItem.Year, TVShowItem.Playcount };
     }
 
     /// <summary>

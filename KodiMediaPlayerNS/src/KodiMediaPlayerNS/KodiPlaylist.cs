@@ -72,34 +72,27 @@ namespace KodiMediaPlayerNS
         /// </summary>
         public KodiListItem GetItem(KodiPlayerType playlistID, int position)
         {
-            Exception ex = null;
             try
             {
                 return playlists[(int)playlistID][position];
             }
             catch (Exception e)
             {
-                ex = e;
-                var message = ex.Message;
-                KodiUtils.SendErrorMessageToConsole(message);
+                KodiUtils.SendErrorMessageToConsole(e.Message);
                 return null;
             }
         }
 
         public void Clear(string sender, OnCleardataType data)
         {
-            IList<KodiListItem> iList = null;
-            Exception e = null;
             try
             {
-                iList = playlists[data.playlistid];
+                IList<KodiListItem> iList = playlists[data.playlistid];
                 lock (playlists) iList.Clear();
             }
-            catch (Exception ex)
+            catch (Exception e)
             {
-                e = ex;
-                var str = "KodiPlaylist.Clear error: " + e.Message + "\n" + e.StackTrace;
-                CrestronConsole.PrintLine(str);
+                CrestronConsole.PrintLine("KodiPlaylist.Clear error: " + e.Message + "\n" + e.StackTrace);
             }
         }
 
@@ -350,21 +343,17 @@ namespace KodiMediaPlayerNS
         /// </summary>
         public void Remove(string sender, OnRemoveFromPlaylistDataType data)
         {
-            IList<KodiListItem> iList = null;
-            Exception e= null;
             try
             {
-                iList = playlists[data.playlistid];
+                IList<KodiListItem> iList = playlists[data.playlistid];
                 if (iList.Count > data.position)
                 {
                     lock (playlists) iList.RemoveAt(data.position);
                 }
             }
-            catch (Exception ex) 
+            catch (Exception e)
             {
-                e = ex;
-                var str = "KodiPlaylist.Remove error: " + e.Message + "\n" + e.StackTrace;
-                CrestronConsole.PrintLine(str);
+                CrestronConsole.PrintLine("KodiPlaylist.Remove error: " + e.Message + "\n" + e.StackTrace);
             }
         }
 
