@@ -45,7 +45,7 @@ internal class AlbumMenu : MusicMenu
 		this.SetItems(new System.Collections.Generic.List<KodiMenuItem>());
 		base.SetPlayAllEnabled(true);
 
-		this.SetSort(new KodiSimplSharp.List.Sort(true, KodiSimplSharp.List.Sort.methodEnum.ALBUM, KodiSimplSharp.List.Sort.orderEnum.ASCENDING));
+		this.SetSort(new KodiSimplSharp.List.Sort(true, KodiSimplSharp.List.Sort.methodEnum.album, KodiSimplSharp.List.Sort.orderEnum.ascending));
 	}
 
 	/// <summary>

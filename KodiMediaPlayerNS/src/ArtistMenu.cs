@@ -28,7 +28,7 @@ internal sealed class ArtistMenu : MusicMenu
 		SetItems(new System.Collections.Generic.List<KodiMenuItem>());
 		SetPlayAllEnabled(true);
 
-		SetSort(new KodiSimplSharp.List.Sort(true, KodiSimplSharp.List.Sort.methodEnum.ARTIST, KodiSimplSharp.List.Sort.orderEnum.ASCENDING));
+		SetSort(new KodiSimplSharp.List.Sort(true, KodiSimplSharp.List.Sort.methodEnum.artist, KodiSimplSharp.List.Sort.orderEnum.ascending));
 	}
 
 	public override bool Load()

@@ -23,7 +23,7 @@ internal sealed class ChannelGroupMenu : KodiMenuBase
 		this.SetSubtitle("");
 		SetMenuID(KodiMenuIDs.CHANNEL_GROUPS_MENU);
 
-		this.SetSort(new Sort(true, Sort.methodEnum.LABEL, Sort.orderEnum.ASCENDING));
+		this.SetSort(new Sort(true, Sort.methodEnum.label, Sort.orderEnum.ascending));
 	}
 
 	/// <summary>

@@ -31,7 +31,7 @@ internal sealed class ChannelMenu : KodiMenuBase
 		this.SetSubtitle("");
 		this.SetMenuID(KodiMenuIDs.CHANNEL_MENU);
 
-		this.SetSort(new Sort(true, Sort.methodEnum.LABEL, Sort.orderEnum.ASCENDING));
+		this.SetSort(new Sort(true, Sort.methodEnum.label, Sort.orderEnum.ascending));
 	}
 
 	public override bool Load()

@@ -30,7 +30,7 @@ internal sealed class ExodusAddonMenu : AddonItemsMenu
 				}
 
 				// Only folders get a target menu (40); files have none and are meant to be played.
-				if (item.filetype == KodiSimplSharp.List.Item.filetypeEnum.DIRECTORY)
+				if (item.filetype == KodiSimplSharp.List.Item.filetypeEnum.directory)
 				{
 					menuItemToAdd.GoToMenuID = KodiMenuIDs.ADDON_SPOTIFY_MENU;
 				}

@@ -40,7 +40,7 @@ internal sealed class PictureMenu : KodiLabeledMenu
             if (string.IsNullOrEmpty(GetContext().Label))
             {
                 // At the root of the tree listing.
-				var response = GetClient().Files.GetSources(Media.pictures);
+				var response = GetClient().Files.GetSources(Media.Pictures);
 				var sources = response.sources;
 				SetItems(new List<KodiMenuItem>());
                 foreach (var s in sources)
@@ -68,7 +68,7 @@ internal sealed class PictureMenu : KodiLabeledMenu
             else
             {
                 // Deeper into the tree.
-                var fileJson = GetClient().Files.GetDirectory(GetContext().Label, Media.pictures, GetSort());
+                var fileJson = GetClient().Files.GetDirectory(GetContext().Label, Media.Pictures, GetSort());
                 // An empty directory shows one placeholder item carrying the same path, so the
                 // list is never empty.
                 if (fileJson.limits.total == 0)
@@ -101,7 +101,7 @@ internal sealed class PictureMenu : KodiLabeledMenu
                         {
                             // The thumbnail is derived from the file name and replaces the one in
                             // the response.
-                            file.thumbnail = KodiUtils.ThumbnailFromFilenameAndType(file.file, Media.pictures);
+                            file.thumbnail = KodiUtils.ThumbnailFromFilenameAndType(file.file, Media.Pictures);
                             item.icon = ThumbnailGenerator.DecodeThumbnailUri(file.thumbnail);
                         }
 
@@ -170,7 +170,7 @@ internal sealed class PictureMenu : KodiLabeledMenu
         // current translation.
         if(GetSelectedItem().Label == ResourceManager.Translate("Add-ons"))
         {
-            kodiMenuContextRecord.FilesType = Media.pictures;
+            kodiMenuContextRecord.FilesType = Media.Pictures;
         }
         return kodiMenuContextRecord;
     }

@@ -234,16 +234,16 @@ internal class SeasonEpisodesMenu : KodiMenuBase
 	{
 		KodiSimplSharp.Video.Fields.Episode fields = new KodiSimplSharp.Video.Fields.Episode();
 		
-		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._thumbnail );
-		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._showtitle );
-		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._runtime);
-		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._episode);
-		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._playcount);
-		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._firstaired);
-		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._season);
-		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._dateadded);
-		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._resume);
-		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem._art);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem.thumbnail );
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem.showtitle );
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem.runtime);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem.episode);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem.playcount);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem.firstaired);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem.season);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem.dateadded);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem.resume);
+		fields.Add( KodiSimplSharp.Video.Fields.EpisodeItem.art);
 		
 		return fields;
 	}

@@ -28,8 +28,8 @@ internal sealed class TvShowMenu : KodiMenuBase
         SetMenuID(KodiMenuIDs.TV_SHOW_MENU);
         SetTitleProvider(() => ResourceManager.Translate("TV Shows"));
         SetSubtitle(String.Empty);
-        SetSort(new KodiSimplSharp.List.Sort(true, KodiSimplSharp.List.Sort.methodEnum.SortByTitle,
-            KodiSimplSharp.List.Sort.orderEnum.Ascending));
+        SetSort(new KodiSimplSharp.List.Sort(true, KodiSimplSharp.List.Sort.methodEnum.title,
+            KodiSimplSharp.List.Sort.orderEnum.ascending));
     }
 
     public override bool Load()

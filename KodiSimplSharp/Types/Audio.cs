@@ -64,7 +64,6 @@ namespace KodiSimplSharp.Audio.Fields
     {
     }
 
-    /// <summary>Upper- and lower-case spellings of one field share a value.</summary>
     [JsonConverter(typeof(KodiEnumConverter))]
     public enum SongItem
     {
@@ -73,10 +72,7 @@ namespace KodiSimplSharp.Audio.Fields
         artist,
         album,
         duration,
-        TITLE,
-        THUMBNAIL,
-        TRACK = track,
-        ARTIST = artist,
-        ALBUM = album
+        title,
+        thumbnail
     }
 }

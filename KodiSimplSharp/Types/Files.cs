@@ -19,8 +19,7 @@ namespace KodiSimplSharp.Files
         Pictures,
         [EnumMember(Value = "video")]
         Videos,
-        Programs,
-        pictures = Pictures
+        Programs
     }
 
     /// <summary>One entry of Files.GetSources.</summary>

@@ -11,15 +11,14 @@ namespace KodiSimplSharp
 {
     /// <summary>
     /// Writes an enum value as Kodi's string: the member's EnumMember value, or else its name in
-    /// lower case without a leading '_'. Members spelled several ways (TRACK, track, _track) share
-    /// one value, so they all give the same string. Reading takes Kodi's string back to the value.
+    /// lower case. Reading takes Kodi's string back to the value.
     /// </summary>
     internal class KodiEnumConverter : JsonConverter
     {
         private static string KodiName(FieldInfo field)
         {
             var member = (EnumMemberAttribute)Attribute.GetCustomAttribute(field, typeof(EnumMemberAttribute));
-            return member != null ? member.Value : field.Name.TrimStart('_').ToLowerInvariant();
+            return member != null ? member.Value : field.Name.ToLowerInvariant();
         }
 
         public override bool CanConvert(Type objectType)

@@ -1,7 +1,6 @@
 // Kodi's List.* types: sort, limits and library filters of a request, the "properties" of
 // Files.GetDirectory, and the items Kodi answers with.
 using System.Collections.Generic;
-using System.Runtime.Serialization;
 using Newtonsoft.Json;
 
 namespace KodiSimplSharp.List
@@ -20,7 +19,6 @@ namespace KodiSimplSharp.List
             this.order = order;
         }
 
-        /// <summary>Spellings of one method share a value; SortByTitle is "title".</summary>
         [JsonConverter(typeof(KodiEnumConverter))]
         public enum methodEnum
         {
@@ -32,20 +30,15 @@ namespace KodiSimplSharp.List
             genre,
             dateadded,
             episode,
-            ALBUM,
-            ARTIST,
-            LABEL = label,
-            [EnumMember(Value = "title")]
-            SortByTitle = title
+            album,
+            artist
         }
 
         [JsonConverter(typeof(KodiEnumConverter))]
         public enum orderEnum
         {
             ascending,
-            descending,
-            ASCENDING = ascending,
-            Ascending = ascending
+            descending
         }
     }
 
@@ -158,8 +151,7 @@ namespace KodiSimplSharp.List.Item
     public enum filetypeEnum
     {
         file,
-        directory,
-        DIRECTORY = directory
+        directory
     }
 
     /// <summary>One entry of Playlist.GetItems.</summary>

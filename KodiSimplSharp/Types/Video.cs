@@ -83,7 +83,6 @@ namespace KodiSimplSharp.Video.Fields
     {
     }
 
-    /// <summary>Upper- and lower-case spellings of one field share a value.</summary>
     [JsonConverter(typeof(KodiEnumConverter))]
     public enum MovieItem
     {
@@ -96,37 +95,27 @@ namespace KodiSimplSharp.Video.Fields
         rating,
         votes,
         resume,
-        TITLE,
-        THUMBNAIL = thumbnail,
-        GENRE = genre,
-        YEAR = year
+        title
     }
 
     public class Episode : List<EpisodeItem>
     {
     }
 
-    /// <summary>The UPPER, lower and _underscored spellings of one field share a value.</summary>
     [JsonConverter(typeof(KodiEnumConverter))]
     public enum EpisodeItem
     {
-        _thumbnail,
-        _showtitle,
-        _runtime,
-        _episode,
-        _playcount,
-        _firstaired,
-        _season,
-        _dateadded,
-        _resume,
-        _art,
-        TITLE,
-        THUMBNAIL = _thumbnail,
-        SHOWTITLE = _showtitle,
-        RUNTIME = _runtime,
-        EPISODE = _episode,
-        episode = _episode,
-        playcount = _playcount
+        thumbnail,
+        showtitle,
+        runtime,
+        episode,
+        playcount,
+        firstaired,
+        season,
+        dateadded,
+        resume,
+        art,
+        title
     }
 
     public class Season : List<SeasonItem>

@@ -45,7 +45,7 @@ namespace KodiMediaPlayerNS.Tests
                 var client = kodi.Player.Client;
                 int song = client.AudioLibrary.GetSongs().songs.First(s => s.label == "Morning Road").songid;
                 int movie = client.VideoLibrary.GetMovies().movies.First(m => m.label == "Night Train").movieid;
-                string garden = client.Files.GetSources(Media.pictures).sources[0].file + "garden.jpg";
+                string garden = client.Files.GetSources(Media.Pictures).sources[0].file + "garden.jpg";
                 try
                 {
                     client.Playlist.Add(0, new SongItem(song));
@@ -127,7 +127,7 @@ namespace KodiMediaPlayerNS.Tests
                 {
                     // Not through the picture menu: Kodi drops its Player.Open at times when a
                     // Playlist.Clear of the pictures comes just before.
-                    kodi.Player.Client.Player.Open(new { path = kodi.Player.Client.Files.GetSources(Media.pictures).sources[0].file + "Holiday/" });
+                    kodi.Player.Client.Player.Open(new { path = kodi.Player.Client.Files.GetSources(Media.Pictures).sources[0].file + "Holiday/" });
                     Assert.True(Until(() => kodi.Player.SlideshowIsPlaying, 10000));
                 }
                 finally

@@ -361,10 +361,10 @@ namespace KodiMediaPlayerNS
         {
             KodiSimplSharp.Video.Fields.Movie Fields = new KodiSimplSharp.Video.Fields.Movie();
 
-            Fields.Add(KodiSimplSharp.Video.Fields.MovieItem.THUMBNAIL);
-            Fields.Add(KodiSimplSharp.Video.Fields.MovieItem.TITLE);
-            Fields.Add(KodiSimplSharp.Video.Fields.MovieItem.GENRE);
-            Fields.Add(KodiSimplSharp.Video.Fields.MovieItem.YEAR);
+            Fields.Add(KodiSimplSharp.Video.Fields.MovieItem.thumbnail);
+            Fields.Add(KodiSimplSharp.Video.Fields.MovieItem.title);
+            Fields.Add(KodiSimplSharp.Video.Fields.MovieItem.genre);
+            Fields.Add(KodiSimplSharp.Video.Fields.MovieItem.year);
 
             return Fields;
         }
@@ -373,11 +373,11 @@ namespace KodiMediaPlayerNS
         {
             KodiSimplSharp.Audio.Fields.Song Fields = new KodiSimplSharp.Audio.Fields.Song();
 
-            Fields.Add(KodiSimplSharp.Audio.Fields.SongItem.TRACK);
-            Fields.Add(KodiSimplSharp.Audio.Fields.SongItem.TITLE);
-            Fields.Add(KodiSimplSharp.Audio.Fields.SongItem.ARTIST);
-            Fields.Add(KodiSimplSharp.Audio.Fields.SongItem.ALBUM);
-            Fields.Add(KodiSimplSharp.Audio.Fields.SongItem.THUMBNAIL);
+            Fields.Add(KodiSimplSharp.Audio.Fields.SongItem.track);
+            Fields.Add(KodiSimplSharp.Audio.Fields.SongItem.title);
+            Fields.Add(KodiSimplSharp.Audio.Fields.SongItem.artist);
+            Fields.Add(KodiSimplSharp.Audio.Fields.SongItem.album);
+            Fields.Add(KodiSimplSharp.Audio.Fields.SongItem.thumbnail);
 
             return Fields;
         }
@@ -386,11 +386,11 @@ namespace KodiMediaPlayerNS
         {
             KodiSimplSharp.Video.Fields.Episode EpisodeDetailsFields = new KodiSimplSharp.Video.Fields.Episode();
 
-            EpisodeDetailsFields.Add(KodiSimplSharp.Video.Fields.EpisodeItem.THUMBNAIL);
-            EpisodeDetailsFields.Add(KodiSimplSharp.Video.Fields.EpisodeItem.SHOWTITLE);
-            EpisodeDetailsFields.Add(KodiSimplSharp.Video.Fields.EpisodeItem.RUNTIME);
-            EpisodeDetailsFields.Add(KodiSimplSharp.Video.Fields.EpisodeItem.EPISODE);
-            EpisodeDetailsFields.Add(KodiSimplSharp.Video.Fields.EpisodeItem.TITLE);
+            EpisodeDetailsFields.Add(KodiSimplSharp.Video.Fields.EpisodeItem.thumbnail);
+            EpisodeDetailsFields.Add(KodiSimplSharp.Video.Fields.EpisodeItem.showtitle);
+            EpisodeDetailsFields.Add(KodiSimplSharp.Video.Fields.EpisodeItem.runtime);
+            EpisodeDetailsFields.Add(KodiSimplSharp.Video.Fields.EpisodeItem.episode);
+            EpisodeDetailsFields.Add(KodiSimplSharp.Video.Fields.EpisodeItem.title);
 
             return EpisodeDetailsFields;
         }
