@@ -51,7 +51,7 @@ namespace KodiSimplSharp.Client
         }
 
         /// <summary>One AudioLibrary.GetSongDetails per id, sent as one batch; the answers keep the order of the ids.</summary>
-        public GetSongDetailsResponse[] GetSongDetailsArrray(IEnumerable<int> songids, global::KodiSimplSharp.Audio.Fields.Song properties)
+        public GetSongDetailsResponse[] GetSongDetailsArray(IEnumerable<int> songids, global::KodiSimplSharp.Audio.Fields.Song properties)
         {
             return rpc.CallBatch<GetSongDetailsResponse>("AudioLibrary.GetSongDetails", songids.Select(id => (object)new { songid = id, properties = properties }));
         }

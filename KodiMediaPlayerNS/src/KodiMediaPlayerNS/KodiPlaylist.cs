@@ -303,7 +303,7 @@ namespace KodiMediaPlayerNS
             {
                 List<int> ids;
                 lock (playlists) ids = new List<int>(songIds);
-                arr = MP.Client.AudioLibrary.GetSongDetailsArrray(ids, GetSongFields());
+                arr = MP.Client.AudioLibrary.GetSongDetailsArray(ids, GetSongFields());
 
                 if (arr == null)
                     return;
