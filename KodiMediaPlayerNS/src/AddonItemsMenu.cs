@@ -11,7 +11,6 @@ using KodiSimplSharp.Files;
 using Newtonsoft.Json;
 using KodiSimplSharp.List.Item;
 using KodiSimplSharp.Playlist;
-using KodiSimplSharp.Item;
 using KodiSimplSharp.Player;
 using Files = KodiSimplSharp.List.Fields.Files;
 using FilesItem = KodiSimplSharp.List.Fields.FilesItem;

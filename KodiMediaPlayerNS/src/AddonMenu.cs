@@ -11,7 +11,6 @@ using KodiSimplSharp.List.Fields;
 using KodiSimplSharp.List.Item;
 using KodiSimplSharp.Playlist;
 using KodiSimplSharp.Player;
-using KodiSimplSharp.Item;
 using Files = KodiSimplSharp.List.Fields.Files;
 using FilesItem = KodiSimplSharp.List.Fields.FilesItem;
 using Fields = KodiSimplSharp.List.Fields;

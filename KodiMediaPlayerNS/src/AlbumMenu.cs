@@ -6,7 +6,6 @@ using KodiSimplSharp.Audio.Details;
 using KodiSimplSharp.Player;
 using KodiSimplSharp.Methods;
 using KodiSimplSharp.Video;
-using KodiSimplSharp.Item;
 using KodiSimplSharp.Playlist;
 using KodiSimplSharp.Files;
 using KodiSimplSharp.Methods.Player;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using KodiSimplSharp.Player;
 using KodiSimplSharp.Methods;
 using KodiSimplSharp.Video;
-using KodiSimplSharp.Item;
 using System;
 using KodiSimplSharp.List;
 using KodiSimplSharp.PVR;

@@ -5,13 +5,11 @@ using System.Collections.Generic;
 using KodiSimplSharp.Player;
 using KodiSimplSharp.Methods;
 using KodiSimplSharp.Video;
-using KodiSimplSharp.Item;
 using System;
 using KodiSimplSharp.PVR.Fields;
 using KodiSimplSharp.PVR.Details;
 using KodiSimplSharp.PVR;
 using KodiSimplSharp.List;
-using KodiSimplSharp.PVR.Enum;
 
 /// <summary>
 /// Menu of TV channels, either for one group or for all of them.

@@ -8,7 +8,6 @@ using KodiSimplSharp.Files;
 using KodiSimplSharp.List;
 using KodiSimplSharp.List.Fields;
 using KodiSimplSharp.List.Item;
-using KodiSimplSharp.Methods.Input;
 
 /// <summary>
 /// Menu that browses the Spotify add-on, and for its search entry drives the player's own screen

@@ -15,7 +15,6 @@ using KodiSimplSharp.Methods;
 using KodiSimplSharp.Playlist;
 using md= KodiMediaPlayerNS.Menus.Data;
 using KodiSimplSharp.Player;
-using KodiSimplSharp.Item;
 using Files = KodiSimplSharp.List.Fields.Files;
 using FilesItem = KodiSimplSharp.List.Fields.FilesItem;
 using Fields = KodiSimplSharp.List.Fields;

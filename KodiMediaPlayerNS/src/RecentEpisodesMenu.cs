@@ -4,7 +4,6 @@ using System.Linq;
 using KodiMediaPlayerNS;
 using KodiMediaPlayerNS.Menus.Data;
 using KodiSimplSharp;
-using KodiSimplSharp.Item.Details;
 using KodiSimplSharp.List;
 using KodiSimplSharp.List.Fields;
 using KodiSimplSharp.Methods;

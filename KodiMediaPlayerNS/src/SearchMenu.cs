@@ -9,7 +9,6 @@ using KodiSimplSharp;
 using KodiSimplSharp.Audio.Details;
 using KodiSimplSharp.Audio.Fields;
 using KodiSimplSharp.List;
-using KodiSimplSharp.Media.Details;
 using KodiSimplSharp.Methods;
 using KodiSimplSharp.Playlist;
 using KodiSimplSharp.Player;

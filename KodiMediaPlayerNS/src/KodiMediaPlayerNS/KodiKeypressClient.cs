@@ -1,4 +1,3 @@
-using KodiSimplSharp.Input;
 
 namespace KodiMediaPlayerNS
 {
