@@ -10,7 +10,7 @@ using static KodiMediaPlayerNS.Tests.KodiPlayerFixture;
 namespace KodiMediaPlayerNS.Tests
 {
     /// <summary>
-    /// The movie jobs (issue 5): list, play, resume, item options, sort, refresh, recently added.
+    /// The movie jobs: list, play, resume, item options, sort, refresh, recently added.
     /// </summary>
     public class MovieTests
     {

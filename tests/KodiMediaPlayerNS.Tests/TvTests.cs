@@ -5,7 +5,7 @@ using static KodiMediaPlayerNS.Tests.KodiPlayerFixture;
 namespace KodiMediaPlayerNS.Tests
 {
     /// <summary>
-    /// The TV jobs (issue 6): show, season, episode; their options; recently added episodes; unwatched only.
+    /// The TV jobs: show, season, episode; their options; recently added episodes; unwatched only.
     /// </summary>
     public class TvTests
     {

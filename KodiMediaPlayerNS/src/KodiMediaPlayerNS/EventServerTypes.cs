@@ -1,5 +1,3 @@
-#define NOM_LOG
-
 using Crestron.SimplSharp;
 using Crestron.CRPC.MediaPlayer;
 using System;
