@@ -81,12 +81,12 @@ internal sealed partial class ActionExecutor
         return this.ConnectTo(address, port, (uint)DateTime.Now.TimeOfDay.Milliseconds);
     }
 
-	public bool ConnectTo(string address, int port, uint ms)
+	public bool ConnectTo(string address, int port, uint uniqueId)
 	{
-		return this.OpenConnection(IPAddress.Parse(address), port, ms);
+		return this.OpenConnection(IPAddress.Parse(address), port, uniqueId);
 	}
 
-    public bool OpenConnection(IPAddress ip, int port, uint ms)
+    public bool OpenConnection(IPAddress ip, int port, uint uniqueId)
     {
         try
         {
@@ -102,7 +102,7 @@ internal sealed partial class ActionExecutor
 
             this.SetAddress(ip);
             this.SetPort(port);
-            this.uniqueId = ms;
+            this.uniqueId = uniqueId;
             this.SetEndPoint(new IPEndPoint(ip, port));
 
             this.udpServer = new UDPServer();

@@ -221,7 +221,7 @@ internal class KodiFilesMenu : KodiLabeledMenu
                         this.GetClient().Playlist.Add(1, playItems);
                     }
 
-                    var okParameterObjects = new KodiSimplSharp.Methods.Player.OptionsType
+                    var options = new KodiSimplSharp.Methods.Player.OptionsType
                     {
                         shuffled = false,
                         resume = false,
@@ -230,13 +230,13 @@ internal class KodiFilesMenu : KodiLabeledMenu
 
                     if (this.GetContext().FilesType == KodiSimplSharp.Files.Media.Music)
                     {
-                        var parameterObjects = new PlaylistPosition<int, int>(0, position);
-                        this.GetClient().Player.Open(parameterObjects, okParameterObjects);
+                        var start = new PlaylistPosition<int, int>(0, position);
+                        this.GetClient().Player.Open(start, options);
                     }
                     else
                     {
-                        var parameterObjects = new PlaylistPosition<int, int>(1, position);
-                        this.GetClient().Player.Open(parameterObjects, okParameterObjects);
+                        var start = new PlaylistPosition<int, int>(1, position);
+                        this.GetClient().Player.Open(start, options);
                     }
 
                     return true;
@@ -252,14 +252,14 @@ internal class KodiFilesMenu : KodiLabeledMenu
             // default options apply.
             if (this.RepeatMode == KodiSimplSharp.Player.Repeat.One)
             {
-                var okParameterObjects = new KodiSimplSharp.Methods.Player.OptionsType
+                var options = new KodiSimplSharp.Methods.Player.OptionsType
                 {
                     shuffled = false,
                     resume = false,
                     repeat = this.RepeatMode,
                 };
 
-                this.GetClient().Player.Open(mediaPath, okParameterObjects);
+                this.GetClient().Player.Open(mediaPath, options);
             }
             else
             {

@@ -402,11 +402,11 @@ namespace KodiMediaPlayerNS
         {
             try
             {
-                var arr = MP.Client.Playlist.GetItems(0).items;
+                var audioItems = MP.Client.Playlist.GetItems(0).items;
                 lock (playlists) audioPlaylist.Clear();
-                if (arr != null)
+                if (audioItems != null)
                 {
-                    foreach (KodiSimplSharp.List.Item.All li in arr)
+                    foreach (KodiSimplSharp.List.Item.All li in audioItems)
                     {
                         var kli = new KodiListItem();
                         kli.ID = li.id;
@@ -419,11 +419,11 @@ namespace KodiMediaPlayerNS
                     }
                 }
 
-                var arr2 = MP.Client.Playlist.GetItems(1).items;
+                var videoItems = MP.Client.Playlist.GetItems(1).items;
                 lock (playlists) videoPlaylist.Clear();
-                if (arr2 != null)
+                if (videoItems != null)
                 {
-                    foreach (KodiSimplSharp.List.Item.All li in arr2)
+                    foreach (KodiSimplSharp.List.Item.All li in videoItems)
                     {
                         var kli = new KodiListItem();
                         kli.ID = li.id;
@@ -434,11 +434,11 @@ namespace KodiMediaPlayerNS
                     }
                 }
 
-                var arr3 = MP.Client.Playlist.GetItems(2).items;
+                var pictureItems = MP.Client.Playlist.GetItems(2).items;
                 lock (playlists) picturePlaylist.Clear();
-                if (arr3 != null)
+                if (pictureItems != null)
                 {
-                    foreach (KodiSimplSharp.List.Item.All li in arr3)
+                    foreach (KodiSimplSharp.List.Item.All li in pictureItems)
                     {
                         var kli = new KodiListItem();
                         kli.ID = li.id;
