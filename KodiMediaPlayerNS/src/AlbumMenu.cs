@@ -118,13 +118,13 @@ internal class AlbumMenu : MusicMenu
 			this.ClearPlaylist(KodiPlayerType.Video);
 			this.ClearPlaylist(KodiPlayerType.Audio);
 			playlist = GetPlaylistItem(menuId);
-			GetClient().Playlist.Add(0, playlist);
+			GetClient().Playlist.Add((int)KodiPlayerType.Audio, playlist);
 
 			KodiSimplSharp.Methods.Player.OptionsType opt = new KodiSimplSharp.Methods.Player.OptionsType();
 			opt.shuffled = false;
 			opt.resume = false;
 			opt.repeat = RepeatMode;
-			var playlistPosition = new { playlistid = 0, position = 0 };
+			var playlistPosition = new { playlistid = (int)KodiPlayerType.Audio, position = 0 };
 			GetClient().Player.Open(playlistPosition, opt);
 		}
 		catch (Exception ex)
@@ -158,12 +158,12 @@ internal class AlbumMenu : MusicMenu
 			{
 				KodiSimplSharp.Playlist.GenrePlaylistItem playlist;
 				playlist = new KodiSimplSharp.Playlist.GenrePlaylistItem(GetContext().GenreID);
-				GetClient().Playlist.Add(0, playlist);
+				GetClient().Playlist.Add((int)KodiPlayerType.Audio, playlist);
 			}
 			else if (GetContext().ArtistID != 0)
 			{
 				var playlist = new KodiSimplSharp.Playlist.ArtistItem(GetContext().ArtistID);
-				GetClient().Playlist.Add(0, playlist);
+				GetClient().Playlist.Add((int)KodiPlayerType.Audio, playlist);
 			}
 			else 
 				return base.PlayFirst();
@@ -172,7 +172,7 @@ internal class AlbumMenu : MusicMenu
 			opt.shuffled = false;
 			opt.resume = false;
 			opt.repeat = RepeatMode;
-			var playlistPosition = new { playlistid = 0, position = 0 };
+			var playlistPosition = new { playlistid = (int)KodiPlayerType.Audio, position = 0 };
 			GetClient().Player.Open(playlistPosition, opt);
 
 
@@ -194,7 +194,7 @@ internal class AlbumMenu : MusicMenu
 		if (IsPlayerActive(KodiPlayerType.Audio))
 		{
 			var playlist = GetPlaylistItem(menuId);
-			GetClient().Playlist.Add(0, playlist);
+			GetClient().Playlist.Add((int)KodiPlayerType.Audio, playlist);
 		}
 		else
 		{

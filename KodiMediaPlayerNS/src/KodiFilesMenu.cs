@@ -214,11 +214,11 @@ internal class KodiFilesMenu : KodiLabeledMenu
                     {
                         // Playlist 0 holds music and playlist 1 holds video; the Open call below
                         // must use the same playlist id.
-                        this.GetClient().Playlist.Add(0, playItems);
+                        this.GetClient().Playlist.Add((int)KodiPlayerType.Audio, playItems);
                     }
                     else
                     {
-                        this.GetClient().Playlist.Add(1, playItems);
+                        this.GetClient().Playlist.Add((int)KodiPlayerType.Video, playItems);
                     }
 
                     var options = new KodiSimplSharp.Methods.Player.OptionsType
@@ -230,12 +230,12 @@ internal class KodiFilesMenu : KodiLabeledMenu
 
                     if (this.GetContext().FilesType == KodiSimplSharp.Files.Media.Music)
                     {
-                        var start = new PlaylistPosition<int, int>(0, position);
+                        var start = new PlaylistPosition<int, int>((int)KodiPlayerType.Audio, position);
                         this.GetClient().Player.Open(start, options);
                     }
                     else
                     {
-                        var start = new PlaylistPosition<int, int>(1, position);
+                        var start = new PlaylistPosition<int, int>((int)KodiPlayerType.Video, position);
                         this.GetClient().Player.Open(start, options);
                     }
 

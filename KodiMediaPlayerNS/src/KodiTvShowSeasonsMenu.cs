@@ -118,13 +118,13 @@ internal sealed class KodiTvShowSeasonsMenu : KodiMenuBase
             if (!(GetContext().UnWatched && episode.playcount > 0))
             {
                 var eps = new KodiSimplSharp.Playlist.EpisodeItem(episode.episodeid);
-                GetClient().Playlist.Add(1, eps);
+                GetClient().Playlist.Add((int)KodiPlayerType.Video, eps);
             }
         }
 
         if (!queueOnly)
         {
-            var playlist = new PlaylistPosition<int, int>(1, 0);
+            var playlist = new PlaylistPosition<int, int>((int)KodiPlayerType.Video, 0);
             GetClient().Player.Open(playlist);
         }
         return true;

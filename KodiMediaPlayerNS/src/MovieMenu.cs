@@ -209,9 +209,9 @@ internal class MovieMenu : KodiMenuBase
         var menuItem = GetItems()[item];
         var movieItem = new MovieItem(menuItem.ID);
 
-        GetClient().Playlist.Add(1, movieItem);
+        GetClient().Playlist.Add((int)KodiPlayerType.Video, movieItem);
 
-        var position = new PlaylistPosition<int, int>(1, 0);
+        var position = new PlaylistPosition<int, int>((int)KodiPlayerType.Video, 0);
         if (optionsType == null)
         {
             GetClient().Player.Open(position);
@@ -235,7 +235,7 @@ internal class MovieMenu : KodiMenuBase
         {
             var movieItem = new MovieItem(menuItem.ID);
 
-            GetClient().Playlist.Add(1, movieItem);
+            GetClient().Playlist.Add((int)KodiPlayerType.Video, movieItem);
         }
         else
         {

@@ -145,13 +145,13 @@ internal sealed class PictureMenu : KodiLabeledMenu
                 var filePlayItem = new FileItem(menuItem.File);
                 files.Add(filePlayItem);
             }
-            GetClient().Playlist.Add(2, files);
+            GetClient().Playlist.Add((int)KodiPlayerType.Picture, files);
             var optionsType = new OptionsType();
             optionsType.shuffled = false;
             optionsType.resume = false;
             optionsType.repeat = Repeat.all;
 
-            var open = new PlaylistPosition<int, int>(2, item);
+            var open = new PlaylistPosition<int, int>((int)KodiPlayerType.Picture, item);
             GetClient().Player.Open(open, optionsType);
         }
         catch (Exception e)

@@ -54,12 +54,12 @@ internal sealed class PlaylistMenu : KodiFilesMenu
             ClearPlaylist(KodiPlayerType.Audio);
             {
                 var playlistJSON = new DirectoryItem(GetItems()[item].File);
-                GetClient().Playlist.Add(0, playlistJSON);
+                GetClient().Playlist.Add((int)KodiPlayerType.Audio, playlistJSON);
                 var opt = new OptionsType();
                 opt.shuffled = false;
                 opt.resume = false;
                 opt.repeat = RepeatMode;
-                var open = new PlaylistPosition<int, int>(0, 0);
+                var open = new PlaylistPosition<int, int>((int)KodiPlayerType.Audio, 0);
                 GetClient().Player.Open(open, opt);
             }
         }

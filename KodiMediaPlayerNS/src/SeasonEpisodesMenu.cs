@@ -189,7 +189,7 @@ internal class SeasonEpisodesMenu : KodiMenuBase
 		if(this.IsPlayerActive(KodiPlayerType.Video))
 		{
 			var o = new KodiSimplSharp.Playlist.EpisodeItem( m.ID );
-			this.GetClient().Playlist.Add(1, o);
+			this.GetClient().Playlist.Add((int)KodiPlayerType.Video, o);
 		}
 		else
 			this.Play(item);
@@ -219,10 +219,10 @@ internal class SeasonEpisodesMenu : KodiMenuBase
 				continue;
 			
 			var o = new KodiSimplSharp.Playlist.EpisodeItem( m.ID );
-			this.GetClient().Playlist.Add(1, o);
+			this.GetClient().Playlist.Add((int)KodiPlayerType.Video, o);
 		}
 		
-		this.GetClient().Player.Open(new { playlistid = 1, position = 0 });
+		this.GetClient().Player.Open(new { playlistid = (int)KodiPlayerType.Video, position = 0 });
 		return true;
 	}
 

@@ -151,17 +151,17 @@ internal sealed class SongMenu : MusicMenu {
             // match Kodi's order.
             if (GetContext().AlbumID != 0) {
                 KodiSimplSharp.Playlist.AlbumItem playlistItem = new KodiSimplSharp.Playlist.AlbumItem(GetContext().AlbumID);
-                this.GetClient().Playlist.Add(0, playlistItem);
+                this.GetClient().Playlist.Add((int)KodiPlayerType.Audio, playlistItem);
             } else if (GetContext().ArtistID != 0) {
                 KodiSimplSharp.Playlist.ArtistItem playlistItem = new KodiSimplSharp.Playlist.ArtistItem(GetContext().ArtistID);
-                this.GetClient().Playlist.Add(0, playlistItem);
+                this.GetClient().Playlist.Add((int)KodiPlayerType.Audio, playlistItem);
             } else {
                 if (GetContext().GenreID != 0) {
                     KodiSimplSharp.Playlist.GenrePlaylistItem playlistItem = new KodiSimplSharp.Playlist.GenrePlaylistItem(GetContext().GenreID);
-                    this.GetClient().Playlist.Add(0, playlistItem);
+                    this.GetClient().Playlist.Add((int)KodiPlayerType.Audio, playlistItem);
                 } else {
                     KodiSimplSharp.Playlist.SongItem playlistItem = new KodiSimplSharp.Playlist.SongItem(this.GetItems()[index].ID);
-                    this.GetClient().Playlist.Add(0, playlistItem);
+                    this.GetClient().Playlist.Add((int)KodiPlayerType.Audio, playlistItem);
                     // Only the chosen song is in the playlist at this point, so playback has to
                     // start at position 0.
                     position = 0;
@@ -174,7 +174,7 @@ internal sealed class SongMenu : MusicMenu {
             options.resume = false;
             options.repeat = this.RepeatMode;
 
-            PlaylistPosition<int, int> start = new PlaylistPosition<int, int>(0, position);
+            PlaylistPosition<int, int> start = new PlaylistPosition<int, int>((int)KodiPlayerType.Audio, position);
             this.GetClient().Player.Open(start, options); //open the playlist, starting at the given position
 
             //What this does is necessary to work around a problem in Kodi where, despite specifying repeat ALL in the Player.Open command, Kodi will not go back to the beginning of the playlist and play to the end
@@ -188,7 +188,7 @@ internal sealed class SongMenu : MusicMenu {
                 if (index + 1 < max) {
                     for (int i = index + 1; i < max; i++) {
                         KodiSimplSharp.Playlist.SongItem playlistItem = new KodiSimplSharp.Playlist.SongItem(this.GetItems()[i].ID);
-                        this.GetClient().Playlist.Add(0, playlistItem);
+                        this.GetClient().Playlist.Add((int)KodiPlayerType.Audio, playlistItem);
                     }
                 }
             }
@@ -205,7 +205,7 @@ internal sealed class SongMenu : MusicMenu {
         // and starts playback.
         if (this.IsPlayerActive(KodiPlayerType.Audio)) {
             KodiSimplSharp.Playlist.SongItem playlistItem = new KodiSimplSharp.Playlist.SongItem(item.ID);
-            this.GetClient().Playlist.Add(0, playlistItem);
+            this.GetClient().Playlist.Add((int)KodiPlayerType.Audio, playlistItem);
         } else {
             Play(index);
         }

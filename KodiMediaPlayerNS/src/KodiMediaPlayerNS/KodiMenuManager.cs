@@ -631,7 +631,7 @@ namespace KodiMediaPlayerNS
 
                     if (slideshowIsPlaying)
                     {
-                        PlaylistPosition<int, int> playoptions = new PlaylistPosition<int, int>(2, 0);
+                        PlaylistPosition<int, int> playoptions = new PlaylistPosition<int, int>((int)KodiPlayerType.Picture, 0);
                         ParentClass.Client.Player.Open(playoptions);
                     }
                     break;
@@ -867,7 +867,7 @@ namespace KodiMediaPlayerNS
 
             if (slideshowIsPlaying)
             {
-                PlaylistPosition<int, int> playoptions = new PlaylistPosition<int, int>(2, 0);
+                PlaylistPosition<int, int> playoptions = new PlaylistPosition<int, int>((int)KodiPlayerType.Picture, 0);
                 ParentClass.Client.Player.Open(playoptions);
             }
             return true;

@@ -402,7 +402,7 @@ namespace KodiMediaPlayerNS
         {
             try
             {
-                var audioItems = MP.Client.Playlist.GetItems(0).items;
+                var audioItems = MP.Client.Playlist.GetItems((int)KodiPlayerType.Audio).items;
                 lock (playlists) audioPlaylist.Clear();
                 if (audioItems != null)
                 {
@@ -419,7 +419,7 @@ namespace KodiMediaPlayerNS
                     }
                 }
 
-                var videoItems = MP.Client.Playlist.GetItems(1).items;
+                var videoItems = MP.Client.Playlist.GetItems((int)KodiPlayerType.Video).items;
                 lock (playlists) videoPlaylist.Clear();
                 if (videoItems != null)
                 {
@@ -434,7 +434,7 @@ namespace KodiMediaPlayerNS
                     }
                 }
 
-                var pictureItems = MP.Client.Playlist.GetItems(2).items;
+                var pictureItems = MP.Client.Playlist.GetItems((int)KodiPlayerType.Picture).items;
                 lock (playlists) picturePlaylist.Clear();
                 if (pictureItems != null)
                 {
