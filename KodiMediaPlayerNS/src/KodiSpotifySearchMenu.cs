@@ -25,7 +25,7 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
     private FileBaseFile[] _fileList;
 
     /* flag: set when the listed items must be opened through the player's screen */
-    private bool is_top_directory = false;
+    private bool play_on_screen = false;
 
     /* flag: to indicate we have connected our GUI handler */
     private bool _guiInputHandlerConnected = false;
@@ -180,7 +180,7 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
     }
 
     /* Update the labels and paths of the search items from the player's screen */
-    private void update_icons_and_labels_async(string theParam)
+    private void update_labels_from_screen(string sender)
     {
         int milliseconds_to_sleep = 1000;
         try
@@ -253,7 +253,7 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
     }
     protected override FileBaseFile[] FetchDirectory(string addressIn, Media mediaType, Files properties, Sort sort, KodiSimplSharp.List.Limits limits)
     {
-        is_top_directory = false;
+        play_on_screen = false;
         /*
          * Parse the query parameters of the plugin path so they can be
          * passed on to the addon.
@@ -291,7 +291,7 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
         {
             GetClient().Addons.ExecuteAddon("plugin.audio.spotify", query_params, false);
             _fileList = base.FetchDirectory(addressIn, mediaType, properties, sort, limits);
-            is_top_directory = true;
+            play_on_screen = true;
             
             return _fileList;
         }
@@ -331,7 +331,7 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
         {
             // When the listing came from a browse_* folder, play by focusing and selecting the
             // item on the player's screen; otherwise use the normal play.
-            if (is_top_directory)
+            if (play_on_screen)
             {
                 var commandCollection = get_ListItemCommandCollection(itemNumber);
                 commandCollection.Execute();
@@ -420,7 +420,7 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
         {
             if (!this._guiInputHandlerConnected)
             {
-                GetClient().Input.OnInputFinished += update_icons_and_labels_async;
+                GetClient().Input.OnInputFinished += update_labels_from_screen;
                 this._guiInputHandlerConnected = true;
             }
         }
@@ -428,7 +428,7 @@ internal sealed class KodiSpotifySearchMenu : AddonItemsMenu
         {
             if (this._guiInputHandlerConnected)
             {
-                GetClient().Input.OnInputFinished -= update_icons_and_labels_async;
+                GetClient().Input.OnInputFinished -= update_labels_from_screen;
                 this._guiInputHandlerConnected = false;
             }
         }
